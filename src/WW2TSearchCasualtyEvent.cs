@@ -1,0 +1,110 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows the search roll and the searchable hexes for the last moving stack. It waits for
+/// PerformSearchRule.
+/// </summary>
+public class WW2TSearchCasualtyEvent : WW2TEvent
+{
+    public int originLocationID;
+    public int searchableHexesOtherThanOwn;
+    public int originalDr;
+    public int drm;
+    public int finalDr;
+    private PerformSearchRule performSearchRule;
+    private bool haveRulesBeenAdded;
+    private MovingStack movingStack;
+
+    public WW2TSearchCasualtyEvent()
+    {
+    }
+
+    /// <summary>
+    /// Note the argument order: finalDr comes before drm, while the display shows dr + drm = final.
+    /// </summary>
+    public WW2TSearchCasualtyEvent(bool isBlocking_, string previousActor_, Location originLocation_, int searchableHexesOtherThanOwn_, int originalDr_, int finalDr_, int drm_) : base(isBlocking_, previousActor_)
+    {
+        originLocationID = originLocation_.id;
+        originalDr = originalDr_;
+        finalDr = finalDr_;
+        drm = drm_;
+        searchableHexesOtherThanOwn = searchableHexesOtherThanOwn_;
+        haveRulesBeenAdded = false;
+    }
+
+    public override void IsInitialized()
+    {
+        base.IsInitialized();
+        movingStack = ww2t.scenario.GetLastMovingStack();
+        hasBeenDisplayed = false;
+    }
+
+    public override void Block()
+    {
+        if (isBlocking)
+        {
+            if (!haveRulesBeenAdded)
+            {
+                AddRules();
+            }
+            // Unlike the other blocking events, this does not change the actor. Free still
+            // restores previousActor.
+            vM.Display("EnableEventSearchMenu", new object[]
+            {
+                ww2t.scenario.actor == ww2t.guiActor
+            });
+        }
+    }
+
+    private void AddRules()
+    {
+        performSearchRule = new PerformSearchRule(ww2t.scenarioPlayer.GetCurrentPhase(), this);
+        ww2t.scenarioPlayer.GetCurrentPhase().AddRule(performSearchRule);
+        haveRulesBeenAdded = true;
+    }
+
+    public override void Free()
+    {
+        ww2t.scenarioPlayer.GetCurrentPhase().RemoveRule(performSearchRule);
+        ww2t.scenarioPlayer.UnblockEvent(this);
+        ww2t.scenario.actor = previousActor;
+        ww2t.scenarioPlayer.GetCurrentPhase().Refresh();
+    }
+
+    public override void Display()
+    {
+        if (isBlocking)
+        {
+            ViewEvent viewEvent = new ViewEvent(ww2t.map.GetLocationByID(originLocationID));
+            viewEvent.AddLine();
+            viewEvent.AddValue("Search for concealed Units (1 MF)", Color.white);
+            viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(ww2t.scenario.attacker), Color.blue);
+            viewEvent.AddLine();
+            viewEvent.AddValue(string.Concat(new object[]
+            {
+                "dr ",
+                originalDr,
+                " + ",
+                drm,
+                " (drm) = ",
+                finalDr
+            }), new object[0]);
+            viewEvent.AddLine();
+            // The count leaves out the hex the stack occupies, so "3" means 3 hexes plus its own.
+            viewEvent.AddValue("Searchable Hexes: " + searchableHexesOtherThanOwn + " + occupied Hex", new object[0]);
+            viewEvent.AddLine();
+            viewEvent.AddValue("Units", new object[0]);
+            foreach (Unit unit in movingStack.GetUnits())
+            {
+                viewEvent.AddValue(" #" + unit.id, new object[0]);
+            }
+            ww2t.game.vM.Display("ShowEventColored", new object[]
+            {
+                viewEvent,
+                Color.red
+            });
+            // A non-blocking search event is never marked as displayed.
+            hasBeenDisplayed = true;
+        }
+    }
+}
