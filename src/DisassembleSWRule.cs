@@ -10,6 +10,7 @@ public class DisassembleSWRule : AbstractPhaseRule {
 	private Infantry infantry;
 	private WW2TSetupUnitsEvent setupUnitsEvent;
 
+	public DisassembleSWRule(Phase phase_) : this(phase_, null) { }
 	public DisassembleSWRule(Phase phase_, WW2TEvent ww2tEvent_) : base(phase_) {
 		priority = 180;
 		if (ww2tEvent_ != null) {

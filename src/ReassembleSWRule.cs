@@ -8,6 +8,7 @@ public class ReassembleSWRule : AbstractPhaseRule
 
     WW2TSetupUnitsEvent setupUnitsEvent;
 
+    public ReassembleSWRule(Phase phase_) : this(phase_, null) { }
     public ReassembleSWRule(Phase phase_, WW2TEvent ww2tEvent_)
         : base(phase_)
     {

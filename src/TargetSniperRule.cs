@@ -98,13 +98,13 @@ public class TargetSniperRule : AbstractPhaseRule
 				ve.AddLine();
 				List<PlayerCounter> enemyPCs = newTargetHex.GetUnitsOrSnipers(sniperEvent.againstSide);
 				List<Location> enemyPCOnLocations = new List<Location>();
-				foreach (PlayerCounter enemyPC in enemyPCs)
+				foreach (PlayerCounter enemyPCOnHex in enemyPCs)
 				{
 					// Locations are de-duplicated so each Location of the hex is equally likely,
 					// whatever the number of counters stacked in it.
-					if (!enemyPCOnLocations.Contains(enemyPC.location))
+					if (!enemyPCOnLocations.Contains(enemyPCOnHex.location))
 					{
-						enemyPCOnLocations.Add(enemyPC.location);
+						enemyPCOnLocations.Add(enemyPCOnHex.location);
 					}
 				}
 				Location enemyPCTargetLocation = enemyPCOnLocations[ UnityEngine.Random.Range(0, enemyPCOnLocations.Count) ];

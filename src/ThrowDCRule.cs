@@ -21,6 +21,7 @@ public class  ThrowDCRule : AbstractPhaseRule
 	private float elevationDelta;
 	private MovingStack movingStack;
 	
+	public ThrowDCRule(Phase phase_) : this(phase_, null) { }
 	public ThrowDCRule (Phase phase_, WW2TEvent ww2tEvent_) : base (phase_)
 	{
 		priority = 160;

@@ -1,0 +1,244 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// Plays the part of the Unity editor and player: builds the scene the editor would hold (the canvas
+/// with its views and inputs, the prefabs they instantiate, and the Game prefab), runs frames, and
+/// works the screen as a user would: clicking and pointing at buttons, pressing keys, typing into the
+/// console field, and reading what the screen shows.
+/// </summary>
+public class Scene {
+	public Game game;
+
+	private GameObject canvas;
+	private HashSet<Text> printedLogLines = new HashSet<Text>();
+
+	public Scene(string dataPath) {
+		Application.dataPath = dataPath;
+		new GameObject("EventSystem", typeof(EventSystem));
+
+		canvas = new GameObject("Canvas");
+		GameObject tooltip = Child(canvas, "Tooltip", typeof(Image));
+		tooltip.GetComponent<Image>().enabled = false;
+		Child(tooltip, "Text", typeof(Text));
+		GameObject layout = Child(canvas, "Layout");
+
+		GameObject infoBar = Child(layout, "Panel InfoBar", typeof(Image), typeof(InfoBarView), typeof(InfoBarInput));
+		InfoBarView infoBarView = infoBar.GetComponent<InfoBarView>();
+		infoBarView.infoBarTextPrefab = TextPrefab("InfoBar Text");
+		infoBarView.infoBarButtonPrefab = ButtonPrefab("InfoBar Button");
+		infoBarView.uiSpacerPrefab = GameObject.CreatePrefab("Spacer");
+
+		GameObject toolBar = Child(layout, "Panel ToolBar", typeof(ToolBarView), typeof(ToolBarInput));
+		toolBar.GetComponent<ToolBarView>().toolBarButtonPrefab = ButtonPrefab("ToolBar Button");
+
+		GameObject console = Child(layout, "Panel Console", typeof(ConsoleView));
+		console.GetComponent<ConsoleView>().logTextPrefab = TextPrefab("Log Text");
+		Child(layout, "Console Input", typeof(InputField), typeof(ConsoleInputNew));
+
+		Menu("File Inspector");
+		Menu("Create Match");
+		Menu("Close Combat Inspector");
+		Menu("Web Service");
+
+		// Net's Awake runs before Game's, which initializes it.
+		GameObject gamePrefab = GameObject.CreatePrefab("Game", typeof(Net), typeof(GameInput), typeof(Game));
+		game = UnityEngine.Object.Instantiate(gamePrefab).GetComponent<Game>();
+		EngineLoop.RunFrame();
+	}
+
+	private static GameObject Child(GameObject parent, string name, params Type[] components) {
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		foreach (Type type in components) {
+			go.AddComponent(type);
+		}
+		return go;
+	}
+
+	private void Menu(string name) {
+		Child(canvas, name).SetActive(false);
+	}
+
+	private static GameObject TextPrefab(string name) {
+		return GameObject.CreatePrefab(name, typeof(Text));
+	}
+
+	private static GameObject ButtonPrefab(string name) {
+		GameObject prefab = GameObject.CreatePrefab(name, typeof(Image), typeof(Button), typeof(ButtonEventHandler));
+		Child(prefab, "Text", typeof(Text));
+		return prefab;
+	}
+
+	public void Frames(int n) {
+		for (int i = 0; i < n; i++) {
+			EngineLoop.RunFrame();
+		}
+	}
+
+	/// <summary>
+	/// The active buttons, in screen order, whose label is the given text.
+	/// </summary>
+	public Button FindButton(string label) {
+		foreach (GameObject root in Roots()) {
+			foreach (Button button in root.GetComponentsInChildren<Button>(false)) {
+				if (Label(button) == label) {
+					return button;
+				}
+			}
+		}
+		return null;
+	}
+
+	private static string Label(Button button) {
+		Text text = button.GetComponentInChildren<Text>();
+		return text != null ? text.text : button.name;
+	}
+
+	/// <summary>
+	/// Clicks the button with that label and runs a frame; returns false when there is no such active
+	/// button. A disabled button does nothing, as on screen.
+	/// </summary>
+	public bool Click(string label) {
+		Button button = FindButton(label);
+		if (button == null) {
+			return false;
+		}
+		button.OnPointerClick(new PointerEventData(EventSystem.current));
+		EngineLoop.RunFrame();
+		return true;
+	}
+
+	/// <summary>
+	/// Points at the button with that label, then leaves it after showing what hovering shows.
+	/// </summary>
+	public string Hover(string label) {
+		Button button = FindButton(label);
+		if (button == null) {
+			return null;
+		}
+		ButtonEventHandler handler = button.GetComponent<ButtonEventHandler>();
+		handler.OnPointerEnter(new PointerEventData(EventSystem.current));
+		EngineLoop.RunFrame();
+		string tooltip = Tooltip();
+		handler.OnPointerExit(new PointerEventData(EventSystem.current));
+		return tooltip;
+	}
+
+	/// <summary>
+	/// The tooltip's text while it is shown, else null.
+	/// </summary>
+	public string Tooltip() {
+		Transform tooltip = canvas.transform.Find("Tooltip");
+		return tooltip.GetComponent<Image>().enabled ? tooltip.GetComponentInChildren<Text>().text : null;
+	}
+
+	/// <summary>
+	/// Holds the key down for one frame, then runs the frame in which it is let go.
+	/// </summary>
+	public void Key(KeyCode key) {
+		Input.PressKey(key);
+		EngineLoop.RunFrame();
+		EngineLoop.RunFrame();
+	}
+
+	/// <summary>
+	/// Types a line into the console field and presses Enter.
+	/// </summary>
+	public void Type(string line) {
+		InputField field = canvas.transform.Find("Layout/Console Input").GetComponent<InputField>();
+		field.ActivateInputField();
+		field.text = line;
+		field.DeactivateInputField();
+		EventSystem.current.SetSelectedGameObject(null);
+		EngineLoop.RunFrame();
+	}
+
+	/// <summary>
+	/// Log lines that appeared since the last call, errors marked.
+	/// </summary>
+	public List<string> NewLogLines() {
+		List<string> lines = new List<string>();
+		foreach (Text text in canvas.transform.Find("Layout/Panel Console").GetComponentsInChildren<Text>(false)) {
+			if (printedLogLines.Add(text)) {
+				lines.Add((text.color == Color.red ? "log (error): " : text.color == Color.yellow ? "log (message): " : "log: ") + text.text);
+			}
+		}
+		return lines;
+	}
+
+	/// <summary>
+	/// What the screen shows, one line a panel: its texts, and its buttons in brackets ("(off)" when
+	/// disabled). The log is left out, since it is printed as it comes.
+	/// </summary>
+	public string Show() {
+		StringBuilder screen = new StringBuilder();
+		foreach (GameObject root in Roots()) {
+			foreach (Transform panel in Panels(root.transform)) {
+				List<string> items = new List<string>();
+				Items(panel, items);
+				if (items.Count > 0) {
+					screen.AppendLine(panel.name + ": " + string.Join(" | ", items));
+				}
+			}
+		}
+		return screen.ToString();
+	}
+
+	private static List<GameObject> Roots() {
+		List<GameObject> roots = new List<GameObject>();
+		foreach (string name in new string[] { "/Canvas" }) {
+			GameObject root = GameObject.Find(name);
+			if (root != null) {
+				roots.Add(root);
+			}
+		}
+		return roots;
+	}
+
+	private static IEnumerable<Transform> Panels(Transform root) {
+		foreach (Transform child in root) {
+			if (!child.gameObject.activeInHierarchy || child.name == "Panel Console") {
+				continue;
+			}
+			if (child.name == "Layout") {
+				foreach (Transform panel in Panels(child)) {
+					yield return panel;
+				}
+			}
+			else {
+				yield return child;
+			}
+		}
+	}
+
+	private static void Items(Transform t, List<string> items) {
+		if (!t.gameObject.activeInHierarchy) {
+			return;
+		}
+		Button button = t.GetComponent<Button>();
+		if (button != null) {
+			items.Add("[" + Label(button) + "]" + (button.interactable ? string.Empty : " (off)"));
+			return;
+		}
+		Image image = t.GetComponent<Image>();
+		if (image != null && !image.enabled) {
+			return;
+		}
+		Text text = t.GetComponent<Text>();
+		if (text != null && text.text != string.Empty) {
+			items.Add(text.text.Replace("\n", " "));
+		}
+		InputField field = t.GetComponent<InputField>();
+		if (field != null) {
+			items.Add("<" + field.text + ">");
+		}
+		foreach (Transform child in t) {
+			Items(child, items);
+		}
+	}
+}

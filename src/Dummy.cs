@@ -1,0 +1,15 @@
+/// <summary>
+/// A dummy counter: a concealed stand-in with no strength of its own, bought with a setup area's
+/// concealment points and removed when revealed.
+/// </summary>
+public class Dummy : Unit {
+	public Dummy() {
+	}
+
+	public Dummy(string nationality_, string owner_, int locationID_, SetupCondition setupCondition_) {
+		nationality = nationality_;
+		owner = owner_;
+		locationID = locationID_;
+		setupCondition = setupCondition_;
+	}
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Road terrain.
+/// </summary>
+public class Road : Terrain2D {
+}

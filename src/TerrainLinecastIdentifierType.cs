@@ -1,0 +1,8 @@
+/// <summary>
+/// What a map object carrying a TerrainLinecastIdentifier stands for.
+/// </summary>
+public enum TerrainLinecastIdentifierType {
+	Location,
+	HexSide,
+	HexVertex
+}

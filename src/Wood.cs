@@ -1,0 +1,5 @@
+/// <summary>
+/// Woods terrain.
+/// </summary>
+public class Wood : Terrain2D {
+}
