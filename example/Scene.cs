@@ -35,18 +35,30 @@ public class Scene {
 
 		GameObject toolBar = Child(layout, "Panel ToolBar", typeof(ToolBarView), typeof(ToolBarInput));
 		toolBar.GetComponent<ToolBarView>().toolBarButtonPrefab = ButtonPrefab("ToolBar Button");
+		GameObject mapToolBar = Child(layout, "Panel MapToolBar", typeof(MapToolBarView), typeof(MapToolBarInput));
+		mapToolBar.GetComponent<MapToolBarView>().buttonPrefab = ButtonPrefab("MapToolBar Button");
+		mapToolBar.SetActive(false);
+		Child(canvas, "Map View", typeof(MapView)).GetComponent<MapView>().mapCamera = new GameObject("Map Camera", typeof(Camera)).GetComponent<Camera>();
 
 		GameObject console = Child(layout, "Panel Console", typeof(ConsoleView));
 		console.GetComponent<ConsoleView>().logTextPrefab = TextPrefab("Log Text");
 		Child(layout, "Console Input", typeof(InputField), typeof(ConsoleInputNew));
 
-		Menu("File Inspector");
+		InspectorHexView inspectorHexView = Child(layout, "Panel Inspector Hex", typeof(InspectorHexView), typeof(InspectorHexInput)).GetComponent<InspectorHexView>();
+		inspectorHexView.textPrefab = TextPrefab("Inspector Text");
+		inspectorHexView.buttonPrefab = ButtonPrefab("Inspector Button");
+		InspectorCountersView inspectorCountersView = Child(layout, "Panel Inspector Counters", typeof(InspectorCountersView), typeof(InspectorCountersInput)).GetComponent<InspectorCountersView>();
+		inspectorCountersView.textPrefab = inspectorHexView.textPrefab;
+		inspectorCountersView.buttonPrefab = inspectorHexView.buttonPrefab;
+
+		Menu("File Inspector", typeof(FileInspectorView), typeof(FileInspectorInput)).GetComponent<FileInspectorView>().fileButtonPrefab = ButtonPrefab("File Button");
 		Menu("Create Match");
 		Menu("Close Combat Inspector");
 		Menu("Web Service");
 
 		// Net's Awake runs before Game's, which initializes it.
 		GameObject gamePrefab = GameObject.CreatePrefab("Game", typeof(Net), typeof(GameInput), typeof(Game));
+		gamePrefab.GetComponent<Game>().scenarioDescriptionDialogPrefab = DialogPrefab();
 		game = UnityEngine.Object.Instantiate(gamePrefab).GetComponent<Game>();
 		EngineLoop.RunFrame();
 	}
@@ -60,8 +72,19 @@ public class Scene {
 		return go;
 	}
 
-	private void Menu(string name) {
-		Child(canvas, name).SetActive(false);
+	private GameObject Menu(string name, params Type[] components) {
+		GameObject menu = Child(canvas, name, components);
+		menu.SetActive(false);
+		return menu;
+	}
+
+	private static GameObject DialogPrefab() {
+		GameObject prefab = GameObject.CreatePrefab("Scenario Description Dialog", typeof(Image), typeof(ScenarioDescriptionDialogView), typeof(ScenarioDescriptionDialogInput));
+		Child(prefab, "Description", typeof(Text));
+		Child(prefab, "Victory Conditions", typeof(Text));
+		GameObject close = Child(prefab, "CLOSE", typeof(Image), typeof(Button), typeof(ButtonEventHandler));
+		Child(close, "Text", typeof(Text)).GetComponent<Text>().text = "CLOSE";
+		return prefab;
 	}
 
 	private static GameObject TextPrefab(string name) {
@@ -186,7 +209,37 @@ public class Scene {
 				}
 			}
 		}
+		ShowMap(screen);
 		return screen.ToString();
+	}
+
+	/// <summary>
+	/// While a map is shown: where the camera is, and one line per hex with what is drawn on it
+	/// (terrain, markers, counters, cursors), rotation (clockwise) and scale when not plain.
+	/// </summary>
+	private static void ShowMap(StringBuilder screen) {
+		GameObject map = GameObject.Find("/Map");
+		if (map == null) {
+			return;
+		}
+		Camera camera = GameObject.Find("/Map Camera").GetComponent<Camera>();
+		screen.AppendLine("Map Camera: " + Number(camera.transform.position.x) + " " + Number(camera.transform.position.y) + ", size " + Number(camera.orthographicSize));
+		foreach (Transform hex in map.transform) {
+			if (!hex.name.StartsWith("Hex ")) {
+				continue;
+			}
+			List<string> items = new List<string>();
+			foreach (SpriteRenderer sprite in hex.GetComponentsInChildren<SpriteRenderer>(false)) {
+				Transform t = sprite.transform;
+				float clockwise = (360 - t.localEulerAngles.z) % 360;
+				items.Add(t.name + (clockwise != 0 ? " rotated " + Number(clockwise) + "°" : string.Empty) + (t.localScale.x != 1 ? " scale " + Number(t.localScale.x) : string.Empty));
+			}
+			screen.AppendLine(hex.name + ": " + string.Join(", ", items));
+		}
+	}
+
+	private static string Number(float f) {
+		return f.ToString("0.#", System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	private static List<GameObject> Roots() {

@@ -1,10 +1,22 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// A building: one terrain spread over the locations of its hexes and levels, controlled and
-/// mopped up as a whole.
+/// A building of one hex: its kind (the terrain chart row, e.g. "woodenbuilding"), the art
+/// template it is drawn with at a scale and a clockwise rotation in degrees, and its levels, one
+/// location each; with a stairwell its levels are joined. Controlled and mopped up as a whole.
 /// </summary>
 public class Building : Terrain2D {
+	/// <summary>
+	/// Buildings have the ids FIRST_ID + the index of their hex, so ids stay the same when the
+	/// map is saved and loaded.
+	/// </summary>
+	public const int FIRST_ID = 100;
+
+	public string template;
+	public float scale;
+	public int rotation;
+	public int levels = 1;
+	public bool stairwell;
 	public List<Location> locations = new List<Location>();
 
 	/// <summary>

@@ -32,6 +32,14 @@ public class EventView : AbstractView {
 	}
 
 	/// <summary>
+	/// Back in the main menu the panel is cleared and hidden.
+	/// </summary>
+	public void EnableMainMenu() {
+		ResetEvents();
+		gameObject.SetActive(false);
+	}
+
+	/// <summary>
 	/// Clears the panel, at the start of each phase.
 	/// </summary>
 	public void ResetEvents() {

@@ -1,20 +1,35 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
 /// <summary>
-/// The file inspector, the menu object vM.fileInspector ("Canvas/File Inspector"): it lists the
-/// files of a folder to load or select one.
+/// The file inspector, the menu object vM.fileInspector ("Canvas/File Inspector"): a list of the
+/// files of a folder, one button each; FileInspectorInput sends the list's action for the file
+/// clicked.
 /// </summary>
 public class FileInspectorView : AbstractView {
+	public GameObject fileButtonPrefab;
+
+	/// <summary>
+	/// Lists the maps of the folder for the map editor to load.
+	/// </summary>
+	public void EnableMapLoadMenu(string folder) {
+		List(folder, "LoadMap");
+	}
+
 	/// <summary>
 	/// Lists the scenarios of the folder for the scenario editor to load.
 	/// </summary>
 	public void EnableScenarioLoadMenu(string folder) {
-		throw new System.NotImplementedException();
+		List(folder, "LoadScenario");
 	}
 
 	/// <summary>
-	/// Lists the matches of the folder for the scenario player to load.
+	/// Lists the matches of the folder for the scenario player to play from their last save.
 	/// </summary>
 	public void EnableMatchLoadMenu(string folder) {
-		throw new System.NotImplementedException();
+		List(folder, "Play", "false");
 	}
 
 	/// <summary>
@@ -22,6 +37,31 @@ public class FileInspectorView : AbstractView {
 	/// </summary>
 	public void EnableScenarioSelectMenu(string folder) {
 		throw new System.NotImplementedException();
+	}
+
+	/// <summary>
+	/// Replaces the list by the files of the folder (hidden ones left out), in name order; a click
+	/// sends the action with the file name and then the given parameters.
+	/// </summary>
+	private void List(string folder, string action, params string[] parameters) {
+		foreach (Transform child in transform) {
+			Destroy(child.gameObject);
+		}
+		FileInspectorInput input = GetComponent<FileInspectorInput>();
+		input.SetAction(action, parameters);
+		string[] files = Directory.GetFiles(folder);
+		Array.Sort(files, StringComparer.Ordinal);
+		foreach (string file in files) {
+			string name = Path.GetFileName(file);
+			if (name.StartsWith(".")) {
+				continue;
+			}
+			GameObject button = Instantiate(fileButtonPrefab);
+			button.transform.SetParent(transform, false);
+			button.GetComponentInChildren<Text>().text = name;
+			button.GetComponent<Button>().onClick.AddListener(delegate { input.Clicked(name); });
+			button.GetComponent<ButtonEventHandler>().Initialize(input, name);
+		}
 	}
 
 	public override void Log(string output) {

@@ -36,6 +36,10 @@ public class Game : MonoBehaviour {
 	public WW2T ww2t;
 	public Net net;
 	public InputManager iM;
+	/// <summary>
+	/// The dialog ViewManager.CreateScenarioDescriptionDialog instantiates.
+	/// </summary>
+	public GameObject scenarioDescriptionDialogPrefab;
 
 	void Awake() {
 		LoadConfig();
@@ -64,6 +68,12 @@ public class Game : MonoBehaviour {
 		InfoBarView infoBarView = canvas.GetComponentInChildren<InfoBarView>(true);
 		infoBarView.SetInfoBarInput(infoBarView.GetComponent<InfoBarInput>());
 		infoBarView.GetComponent<InfoBarInput>().SetInfoBarView(infoBarView);
+		MapToolBarView mapToolBarView = canvas.GetComponentInChildren<MapToolBarView>(true);
+		mapToolBarView.GetComponent<MapToolBarInput>().SetMapToolBarView(mapToolBarView);
+		InspectorHexView inspectorHexView = canvas.GetComponentInChildren<InspectorHexView>(true);
+		inspectorHexView.GetComponent<InspectorHexInput>().SetInspectorView(inspectorHexView);
+		InspectorCountersView inspectorCountersView = canvas.GetComponentInChildren<InspectorCountersView>(true);
+		inspectorCountersView.GetComponent<InspectorCountersInput>().SetInspectorView(inspectorCountersView);
 	}
 
 	void Start() {
@@ -71,11 +81,15 @@ public class Game : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Shows the next queued event once no blocking event is waiting for an answer.
+	/// Shows the next queued event once no blocking event is waiting for an answer; an event that
+	/// now blocks gets its buttons tested for the player at the screen.
 	/// </summary>
 	void Update() {
 		if (ww2t.ww2tmode == WW2TMode.Scenario && ww2t.scenarioPlayer.GetBlockingEvent() == null) {
 			ww2t.scenarioPlayer.CheckEventQueue();
+			if (ww2t.scenarioPlayer.GetBlockingEvent() != null) {
+				ww2t.scenarioPlayer.GetCurrentPhase().Test_UI(ww2t.guiActor);
+			}
 		}
 	}
 

@@ -1,15 +1,27 @@
-using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// A hex of the map at column x, row y: it holds its locations (a center at ground level among
-/// them), its six hexsides and vertices, and the counters standing on it.
+/// A hex of the map at column x, row y: its terrain pieces (the base terrain, a road drawn with a
+/// template and a clockwise rotation in degrees, a building), its locations (a center at ground
+/// level among them, one more for each upper level of its building), its six hexsides and
+/// vertices, and the counters standing on it.
 /// </summary>
 public class Hex {
 	public Map map;
 	public int x;
 	public int y;
 	public HexCubeCoord cubeCoord;
+	/// <summary>
+	/// The base terrain: open ground, woods, orchard or offboard.
+	/// </summary>
+	public Terrain2D terrain;
+	/// <summary>
+	/// The road's art template, null without a road. A road runs straight through the hex: through
+	/// the N and S hexsides, turned clockwise by roadRotation.
+	/// </summary>
+	public string roadTemplate;
+	public int roadRotation;
+	public Building building;
 	public List<Location> locations = new List<Location>();
 	public List<HexSide> hexSides = new List<HexSide>();
 	public List<HexVertex> hexVertices = new List<HexVertex>();
@@ -64,6 +76,17 @@ public class Hex {
 
 	public bool IsRoad() {
 		return GetTerrain().Is(typeof(Road));
+	}
+
+	/// <summary>
+	/// The hex across the hexside of that Direction value, null at the map's edge.
+	/// </summary>
+	public Hex GetAdjacentHex(int direction) {
+		return map.GetHexByCubeCoord(HexCubeCoord.ADD(cubeCoord, HexCubeCoord.CUBE_DIRECTIONS[direction]));
+	}
+
+	public bool HasRoadThrough(int direction) {
+		return roadTemplate != null && (direction + 6 - roadRotation / 60 % 6) % 3 == 0;
 	}
 
 	public bool IsAdjacent(Hex hex) {
@@ -145,19 +168,33 @@ public class Hex {
 		}
 	}
 
+	/// <summary>
+	/// Whether the terrain of the ground level is open ground on the terrain chart.
+	/// </summary>
 	public bool IsOpenGroundForMovement() {
-		throw new NotImplementedException();
+		return map.ww2t.terrainChart.IsOpenGround(GetTerrain());
 	}
 
+	/// <summary>
+	/// Whether one of the hexsides borders an open ground hex.
+	/// </summary>
 	public bool HasOpenGroundHexSide() {
-		throw new NotImplementedException();
+		for (int direction = 0; direction < 6; direction++) {
+			Hex hex = GetAdjacentHex(direction);
+			if (hex != null && hex.IsOpenGroundForMovement()) {
+				return true;
+			}
+		}
+		return false;
 	}
 
+	/// <summary>
+	/// The map view draws the target marker from isTarget in every frame, so there is nothing to
+	/// push to it.
+	/// </summary>
 	public void RefreshTarget() {
-		throw new NotImplementedException();
 	}
 
 	public void RefreshRoutTarget() {
-		throw new NotImplementedException();
 	}
 }

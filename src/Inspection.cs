@@ -36,6 +36,17 @@ public class Inspection : AbstractFact {
 		Refresh();
 	}
 
+	/// <summary>
+	/// Closing the scenario, or the editor with it, empties both inspectors.
+	/// </summary>
+	public void Command_CloseScenario(string actor) {
+		Clear();
+	}
+
+	public void Command_CloseScenarioEditor(string actor) {
+		Clear();
+	}
+
 	public void Command_InspectCountersAttacker(string actor) {
 		side = Scenario.SCENARIO_ATTACKER;
 		Refresh();
@@ -65,7 +76,8 @@ public class Inspection : AbstractFact {
 	}
 
 	/// <summary>
-	/// Shows the inspected hex and the counters of the inspected side now on the inspected hexes.
+	/// Shows the inspected hex and the counters of the inspected side now on the inspected hexes;
+	/// null for either when nothing is inspected there.
 	/// </summary>
 	public void Refresh() {
 		List<PlayerCounter> playerCounters = new List<PlayerCounter>();
@@ -77,6 +89,6 @@ public class Inspection : AbstractFact {
 			}
 		}
 		vM.Display("InspectHex", hex);
-		vM.Display("InspectCounters", playerCounters);
+		vM.Display("InspectCounters", counterHexes.Count > 0 ? playerCounters : null);
 	}
 }

@@ -1,20 +1,81 @@
 using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// The hex inspector: one column for each location of the inspected hex, and the setup areas it
-/// lies in, each with a show and a select button (InspectorHexInput sends the clicks).
+/// The hex inspector: a button for each location of the inspected hex with its terrain and level,
+/// and the setup areas it lies in, each with a show and a select button (InspectorHexInput sends
+/// the clicks). A shown setup area lists its locations and concealment points.
 /// </summary>
 public class InspectorHexView : AbstractView {
 	/// <summary>
 	/// The location id shown in each column.
 	/// </summary>
 	public Dictionary<int, int> locationColsToID = new Dictionary<int, int>();
+	public GameObject textPrefab;
+	public GameObject buttonPrefab;
+
+	private Hex hex;
+	private List<int> shownSetupAreas = new List<int>();
 
 	/// <summary>
 	/// Shows the hex's locations, or nothing for null.
 	/// </summary>
-	public void InspectHex(Hex hex) {
-		throw new System.NotImplementedException();
+	public void InspectHex(Hex hex_) {
+		hex = hex_;
+		foreach (Transform child in transform) {
+			Destroy(child.gameObject);
+		}
+		locationColsToID.Clear();
+		if (hex == null) {
+			return;
+		}
+		InspectorHexInput input = GetComponent<InspectorHexInput>();
+		AddText("Hex " + hex.x + " " + hex.y);
+		List<int> ids = new List<int>();
+		foreach (Location location in hex.locations) {
+			int col = locationColsToID.Count;
+			locationColsToID.Add(col, location.id);
+			ids.Add(location.id);
+			AddButton("Location " + location.id, input).onClick.AddListener(delegate { input.Clicked(col); });
+			AddText(location.terrain.name + " level " + location.level);
+		}
+		// the map editor has no scenario, so no setup areas
+		if (vM.game.ww2t.scenario == null) {
+			return;
+		}
+		foreach (Counter counter in vM.game.ww2t.scenario.counters) {
+			if (counter.Is(typeof(SetupArea)) && ((SetupArea)counter).locationIDs.Exists(ids.Contains)) {
+				SetupArea setupArea = (SetupArea)counter;
+				AddText("Setup Area " + setupArea.id + (shownSetupAreas.Contains(setupArea.id) ? ": locations " + string.Join(" ", setupArea.locationIDs) + ", concealment points " + setupArea.concealmentPoints : string.Empty));
+				AddButton("Show Setup Area " + setupArea.id, input).onClick.AddListener(delegate { input.ClickedSetupAreaShow(setupArea.id); });
+				AddButton("Select Setup Area " + setupArea.id, input).onClick.AddListener(delegate { input.ClickedSetupAreaSelect(setupArea.id); });
+			}
+		}
+	}
+
+	/// <summary>
+	/// Shows or hides the setup area's locations and concealment points.
+	/// </summary>
+	public void ShowHideSetupArea(int setupAreaID) {
+		if (!shownSetupAreas.Remove(setupAreaID)) {
+			shownSetupAreas.Add(setupAreaID);
+		}
+		InspectHex(hex);
+	}
+
+	private void AddText(string s) {
+		GameObject go = Instantiate(textPrefab);
+		go.transform.SetParent(transform, false);
+		go.GetComponent<Text>().text = s;
+	}
+
+	private Button AddButton(string label, InputInterface input) {
+		GameObject go = Instantiate(buttonPrefab);
+		go.transform.SetParent(transform, false);
+		go.GetComponentInChildren<Text>().text = label;
+		go.GetComponent<ButtonEventHandler>().Initialize(input, label);
+		return go.GetComponent<Button>();
 	}
 
 	public override void Log(string output) {

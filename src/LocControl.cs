@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// The saved record of who controls a location (by its id): Scenario keeps one per location that
 /// changed hands and gives it back to the map's location when loaded.
@@ -25,7 +23,12 @@ public class LocControl {
 		byDummyUnit = byDummyUnit_;
 	}
 
+	/// <summary>
+	/// Takes away a control that a dummy unit gave: the location is controlled by nobody.
+	/// </summary>
 	public void RemoveDummyControl(WW2T ww2t) {
-		throw new NotImplementedException();
+		ww2t.map.GetLocationByID(loc).control = null;
+		side = null;
+		byDummyUnit = false;
 	}
 }

@@ -31,9 +31,18 @@ public abstract class PlayerCounter : Counter {
 		setupCondition.setupArea = (SetupArea)ww2t.scenario.GetCounterByID(setupCondition.setupAreaID);
 	}
 
+	/// <summary>
+	/// An infantry leaving play lets its weapons go, so they stay where they lie and no saved
+	/// weapon names a holder that is gone (weapons removed with it are gone too).
+	/// </summary>
 	public override void Remove() {
 		base.Remove();
 		isRemoved = true;
+		if (Is(typeof(Infantry))) {
+			foreach (SupportWeapon sw in ((Infantry)this).supportWeapons.ToArray()) {
+				sw.DropFromInfantry();
+			}
+		}
 	}
 
 	/// <summary>

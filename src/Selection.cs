@@ -103,11 +103,21 @@ public class Selection : AbstractFact {
 	/// Selects the vertex of the hex in the direction (the int value of the vertex's direction).
 	/// </summary>
 	public void Command_SelectHexVertex(string actor, string x_, string y_, string direction_) {
-		throw new System.NotImplementedException();
+		string side = Side(actor);
+		HexVertex hexVertex = ww2t.map.GetHex(int.Parse(x_), int.Parse(y_)).hexVertices[int.Parse(direction_)];
+		bool wasSelected = hexVertices[side].Contains(hexVertex);
+		hexVertices[side].Clear();
+		if (!wasSelected) {
+			hexVertices[side].Add(hexVertex);
+		}
 	}
 
 	public void Command_SelectHexVertexAdd(string actor, string x_, string y_, string direction_) {
-		throw new System.NotImplementedException();
+		string side = Side(actor);
+		HexVertex hexVertex = ww2t.map.GetHex(int.Parse(x_), int.Parse(y_)).hexVertices[int.Parse(direction_)];
+		if (!hexVertices[side].Remove(hexVertex)) {
+			hexVertices[side].Add(hexVertex);
+		}
 	}
 
 	/// <summary>
@@ -294,6 +304,18 @@ public class Selection : AbstractFact {
 
 	public List<Location> GetLocations(string actor) {
 		return locations[Side(actor)];
+	}
+
+	public List<Hex> GetHexes(string actor) {
+		return hexes[Side(actor)];
+	}
+
+	public List<HexSide> GetHexSides(string actor) {
+		return hexSides[Side(actor)];
+	}
+
+	public List<HexVertex> GetHexVertices(string actor) {
+		return hexVertices[Side(actor)];
 	}
 
 	/// <summary>

@@ -7,8 +7,8 @@ using UnityEngine;
 [XmlInclude(typeof(Dummy))]
 public class Unit : PlayerCounter
 {
-    public List<int> locationsPassed;
-    public List<int> terrainsPassed;
+    public List<int> locationsPassed = new List<int>();
+    public List<int> terrainsPassed = new List<int>();
 
     public float mf;
     public float mfSpent;

@@ -14,6 +14,7 @@ public class ViewManager {
 	public GameObject webService;
 
 	private List<AbstractView> views;
+	private GameObject scenarioDescriptionDialog;
 
 	public ViewManager(Game game_) {
 		game = game_;
@@ -58,17 +59,27 @@ public class ViewManager {
 	}
 
 	/// <summary>
-	/// Opens the dialog showing the scenario's description.
+	/// Opens the dialog showing the scenario's description: an instance of the Game's dialog
+	/// prefab on the canvas, its view and input joined to the game.
 	/// </summary>
 	public void CreateScenarioDescriptionDialog() {
-		throw new System.NotImplementedException();
+		scenarioDescriptionDialog = Object.Instantiate(game.scenarioDescriptionDialogPrefab);
+		scenarioDescriptionDialog.name = game.scenarioDescriptionDialogPrefab.name;
+		scenarioDescriptionDialog.transform.SetParent(GameObject.Find("/Canvas").transform, false);
+		ScenarioDescriptionDialogView view = scenarioDescriptionDialog.GetComponent<ScenarioDescriptionDialogView>();
+		AddView(view);
+		ScenarioDescriptionDialogInput input = scenarioDescriptionDialog.GetComponent<ScenarioDescriptionDialogInput>();
+		game.iM.AddInput(input);
+		input.SetView(view);
+		view.ShowScenarioDescription(game.ww2t.scenario);
 	}
 
 	/// <summary>
 	/// Closes the scenario description dialog.
 	/// </summary>
 	public void DestroyScemarioDescriptionDialog() {
-		throw new System.NotImplementedException();
+		views.Remove(scenarioDescriptionDialog.GetComponent<ScenarioDescriptionDialogView>());
+		Object.Destroy(scenarioDescriptionDialog);
 	}
 
 	public void Log(string output) {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Camera, Screen and Sprite: an orthographic mapping and a fixed screen size, no rendering.
+// Stand-in for Unity's UnityEngine.Camera, Screen, Sprite and SpriteRenderer: an orthographic mapping and a fixed screen size, no rendering.
 namespace UnityEngine {
     public class Camera : Behaviour {
         public float orthographicSize { get; set; } = 5f;
@@ -23,5 +23,9 @@ namespace UnityEngine {
     }
 
     public class Sprite : Object {
+    }
+
+    public class SpriteRenderer : Behaviour {
+        public Sprite sprite { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Input and KeyCode: keyboard state fed by Input.PressKey (stand-in only); no mouse.
+// Stand-in for Unity's UnityEngine.Input and KeyCode: keyboard and mouse button state fed by Input.PressKey, the pointer placed by setting mousePosition (both stand-in only); no scroll wheel.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -18,6 +18,7 @@ namespace UnityEngine {
 
         // Called by EngineLoop.Reset.
         internal static void Reset() {
+            mousePosition = Vector3.zero;
             queued.Clear();
             held.Clear();
             down.Clear();
@@ -53,15 +54,13 @@ namespace UnityEngine {
             get { return down.Count > 0; }
         }
 
-        /// <summary>There is no mouse in this stand-in: always zero.</summary>
+        /// <summary>There is no scroll wheel in this stand-in: always zero.</summary>
         public static Vector2 mouseScrollDelta {
             get { return Vector2.zero; }
         }
 
-        /// <summary>There is no mouse in this stand-in: always zero.</summary>
-        public static Vector3 mousePosition {
-            get { return Vector3.zero; }
-        }
+        /// <summary>Where the pointer is, in screen pixels; setting it is stand-in only (zero until set).</summary>
+        public static Vector3 mousePosition { get; set; }
     }
 
     public enum KeyCode {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Transform and RectTransform: hierarchy and positions only (no rotation or scale).
+// Stand-in for Unity's UnityEngine.Transform and RectTransform: hierarchy and positions; local rotation and scale are kept as plain values.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,6 +9,10 @@ namespace UnityEngine {
         internal List<Transform> children = new List<Transform>();   // in insertion (sibling) order
 
         public Vector3 localPosition { get; set; }
+
+        public Vector3 localEulerAngles { get; set; }
+
+        public Vector3 localScale { get; set; } = Vector3.one;
 
         public Vector3 position {
             get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The file inspector's input: a click on a file sends the action of the list shown
+/// (LoadMap, LoadScenario, Play ...) with the file name and the list's other parameters.
+/// </summary>
+public class FileInspectorInput : MonoBehaviour, InputInterface {
+	InputManager iM;
+	string action;
+	string[] parameters;
+
+	public void SetInputManager(InputManager iM_) {
+		iM = iM_;
+	}
+
+	public void SetAction(string action_, string[] parameters_) {
+		action = action_;
+		parameters = parameters_;
+	}
+
+	public void Clicked(string file) {
+		List<object> words = new List<object> { file };
+		words.AddRange(parameters);
+		iM.ww2t.Do(WW2T.ACTOR_ENGINE, action, words.ToArray());
+	}
+
+	public void OnPointerEnter(string item) {
+	}
+
+	public void OnPointerExit(string item) {
+	}
+}
