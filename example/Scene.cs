@@ -52,7 +52,8 @@ public class Scene {
 		inspectorCountersView.buttonPrefab = inspectorHexView.buttonPrefab;
 
 		Menu("File Inspector", typeof(FileInspectorView), typeof(FileInspectorInput)).GetComponent<FileInspectorView>().fileButtonPrefab = ButtonPrefab("File Button");
-		Menu("Create Match");
+		Menu("Create Match", typeof(CreateMatchView), typeof(CreateMatchInput)).GetComponent<CreateMatchView>().buttonPrefab = ButtonPrefab("Create Match Button");
+		Menu("Panel Event", typeof(EventView)).GetComponent<EventView>().eventTextPrefab = TextPrefab("Event Text");
 		Menu("Close Combat Inspector");
 		Menu("Web Service");
 
@@ -202,6 +203,10 @@ public class Scene {
 		StringBuilder screen = new StringBuilder();
 		foreach (GameObject root in Roots()) {
 			foreach (Transform panel in Panels(root.transform)) {
+				if (panel.GetComponent<EventView>() != null) {
+					ShowEvents(panel, screen);
+					continue;
+				}
 				List<string> items = new List<string>();
 				Items(panel, items);
 				if (items.Count > 0) {
@@ -235,6 +240,24 @@ public class Scene {
 				items.Add(t.name + (clockwise != 0 ? " rotated " + Number(clockwise) + "°" : string.Empty) + (t.localScale.x != 1 ? " scale " + Number(t.localScale.x) : string.Empty));
 			}
 			screen.AppendLine(hex.name + ": " + string.Join(", ", items));
+		}
+	}
+
+	/// <summary>
+	/// One line an event on the event panel, the newest last: its lines, " | " between them, and
+	/// "(red)" for an event waiting for an answer.
+	/// </summary>
+	private static void ShowEvents(Transform panel, StringBuilder screen) {
+		foreach (Transform shown in panel) {
+			List<string> lines = new List<string>();
+			foreach (Transform line in shown) {
+				List<string> values = new List<string>();
+				foreach (Text text in line.GetComponentsInChildren<Text>(false)) {
+					values.Add(text.text);
+				}
+				lines.Add(string.Join(" ", values));
+			}
+			screen.AppendLine("Event" + (shown.GetComponent<Image>().color == Color.red ? " (red)" : string.Empty) + ": " + string.Join(" | ", lines));
 		}
 	}
 

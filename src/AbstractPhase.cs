@@ -65,11 +65,16 @@ public abstract class AbstractPhase : AbstractFact, Phase {
 	}
 
 	/// <summary>
-	/// The phase's menu comes from the override; this retests the buttons for the player at the
-	/// screen and shows whose turn it is.
+	/// The phase's menu comes from the override; while an event blocks, its menu replaces it (for
+	/// the player now at the screen). This retests the buttons of the phase and of the scenario
+	/// player for that player and shows whose turn it is.
 	/// </summary>
 	public virtual void Refresh() {
+		if (ww2t.scenarioPlayer.GetBlockingEvent() != null) {
+			ww2t.scenarioPlayer.GetBlockingEvent().Block();
+		}
 		Test_UI(ww2t.guiActor);
+		ww2t.scenarioPlayer.Test();
 		vM.Display("ShowActivePlayerColor", null);
 	}
 
@@ -83,12 +88,6 @@ public abstract class AbstractPhase : AbstractFact, Phase {
 		ww2t.Remove(rule);
 	}
 
-	public void Command_EndPhase(string actor) {
-		if (ww2t.scenarioPlayer.GetCurrentPhase() == this) {
-			EndPhaseCommand(actor);
-		}
-	}
-
 	public void Command_AskCanEndPhase(string actor, string item) {
 		if (ww2t.scenarioPlayer.GetCurrentPhase() == this) {
 			vM.Display("ShowToolBarTooltip", tooltipEndPhase, item);
@@ -96,36 +95,60 @@ public abstract class AbstractPhase : AbstractFact, Phase {
 	}
 
 	public virtual void Command_SelectCounter(string actor, string id) {
-		if (ww2t.scenarioPlayer.GetCurrentPhase() == this) {
-			Test_UI(actor);
-		}
+		Retest(actor);
 	}
 
 	public virtual void Command_SelectHex(string actor, string x_, string y_) {
-		if (ww2t.scenarioPlayer.GetCurrentPhase() == this) {
-			Test_UI(actor);
-		}
+		Retest(actor);
 	}
 
 	public virtual void Command_SelectHexAdd(string actor, string x_, string y_) {
-		if (ww2t.scenarioPlayer.GetCurrentPhase() == this) {
-			Test_UI(actor);
-		}
+		Retest(actor);
 	}
 
 	public virtual void Command_SelectLocation(string actor, string type) {
-		if (ww2t.scenarioPlayer.GetCurrentPhase() == this) {
-			Test_UI(actor);
-		}
+		Retest(actor);
 	}
 
 	public virtual void Command_SelectPlayerCountersAdd(string actor, string x_, string y_) {
-		if (ww2t.scenarioPlayer.GetCurrentPhase() == this) {
-			Test_UI(actor);
-		}
+		Retest(actor);
 	}
 
 	public virtual void Command_SelectPlayerCountersNew(string actor, string x_, string y_) {
+		Retest(actor);
+	}
+
+	// The other selections: the buttons follow them too.
+
+	public void Command_SelectHexSide(string actor, string x_, string y_, string direction_) {
+		Retest(actor);
+	}
+
+	public void Command_SelectHexSideAdd(string actor, string x_, string y_, string direction_) {
+		Retest(actor);
+	}
+
+	public void Command_SelectHexVertex(string actor, string x_, string y_, string direction_) {
+		Retest(actor);
+	}
+
+	public void Command_SelectHexVertexAdd(string actor, string x_, string y_, string direction_) {
+		Retest(actor);
+	}
+
+	public void Command_SelectLocationAdd(string actor, string id_) {
+		Command_SelectLocation(actor, id_);
+	}
+
+	public void Command_SelectSetupArea(string actor, string id_) {
+		Retest(actor);
+	}
+
+	public void Command_DeselectAll(string actor) {
+		Retest(actor);
+	}
+
+	private void Retest(string actor) {
 		if (ww2t.scenarioPlayer.GetCurrentPhase() == this) {
 			Test_UI(actor);
 		}

@@ -37,15 +37,18 @@ public class CreateMatchView : AbstractView {
 		string[] files = Directory.GetFiles(Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
 		Array.Sort(files, StringComparer.Ordinal);
 		CreateMatchInput input = GetComponent<CreateMatchInput>();
+		scenario = string.Empty;
 		foreach (string file in files) {
-			if (!Path.GetFileName(file).StartsWith(".")) {
-				AddButton(input, Path.GetFileName(file));
+			string name = Path.GetFileName(file);
+			if (!name.StartsWith(".")) {
+				AddButton(input, name);
+				scenario = scenario == string.Empty ? name : scenario;
 			}
 		}
 		AddButton(input, BUTTON_ATTACKER);
 		AddButton(input, BUTTON_DEFENDER);
 		AddButton(input, BUTTON_OK);
-		Choose(files.Length > 0 ? Path.GetFileName(files[0]) : string.Empty, Scenario.SCENARIO_ATTACKER);
+		Choose(scenario, Scenario.SCENARIO_ATTACKER);
 	}
 
 	/// <summary>

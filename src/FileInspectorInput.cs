@@ -6,6 +6,8 @@ using UnityEngine;
 /// (LoadMap, LoadScenario, Play ...) with the file name and the list's other parameters.
 /// </summary>
 public class FileInspectorInput : MonoBehaviour, InputInterface {
+	public static string CREATE_MATCH = "Create Match";
+
 	InputManager iM;
 	string action;
 	string[] parameters;
@@ -23,6 +25,13 @@ public class FileInspectorInput : MonoBehaviour, InputInterface {
 		List<object> words = new List<object> { file };
 		words.AddRange(parameters);
 		iM.ww2t.Do(WW2T.ACTOR_ENGINE, action, words.ToArray());
+	}
+
+	/// <summary>
+	/// The match list's Create Match button: opens the create-match menu in its place.
+	/// </summary>
+	public void CreateMatch() {
+		iM.ww2t.scenarioPlayer.CreateMatch();
 	}
 
 	public void OnPointerEnter(string item) {

@@ -26,10 +26,17 @@ public class FileInspectorView : AbstractView {
 	}
 
 	/// <summary>
-	/// Lists the matches of the folder for the scenario player to play from their last save.
+	/// Lists the matches of the folder for the scenario player to play from their last save, and
+	/// a Create Match button that opens the create-match menu.
 	/// </summary>
 	public void EnableMatchLoadMenu(string folder) {
 		List(folder, "Play", "false");
+		FileInspectorInput input = GetComponent<FileInspectorInput>();
+		GameObject button = Instantiate(fileButtonPrefab);
+		button.transform.SetParent(transform, false);
+		button.GetComponentInChildren<Text>().text = FileInspectorInput.CREATE_MATCH;
+		button.GetComponent<Button>().onClick.AddListener(input.CreateMatch);
+		button.GetComponent<ButtonEventHandler>().Initialize(input, FileInspectorInput.CREATE_MATCH);
 	}
 
 	/// <summary>

@@ -5,6 +5,7 @@ public interface Phase {
 	void StartPhase();
 	void Refresh();
 	void Test_UI(string actor);
+	void EndPhaseCommand(string actor);
 	void AddRule(Rule rule);
 	void RemoveRule(Rule rule);
 }

@@ -314,6 +314,13 @@ public class ScenarioPlayer : AbstractFact {
 		return p;
 	}
 
+	/// <summary>
+	/// End Phase goes to the current phase alone: the phase it starts must not take it too.
+	/// </summary>
+	public void Command_EndPhase(string actor) {
+		GetCurrentPhase().EndPhaseCommand(actor);
+	}
+
 	public void NextPhase() {
 		ww2t.scenario.attackerHasEndedPhase = false;
         ww2t.scenario.defenderHasEndedPhase = false;
