@@ -12,6 +12,7 @@ using UnityEngine;
 ///   hover LABEL   points at it and prints its tooltip
 ///   key KEYCODE   holds a key (a UnityEngine.KeyCode name such as P, Tab, Escape) down for one frame
 ///   type TEXT     types TEXT into the console field and presses Enter
+///   field NAME TEXT  types TEXT into the input field named NAME
 ///   show          prints the screen
 ///   frames N      runs N frames
 ///   quit          ends the program
@@ -52,7 +53,10 @@ public static class Program {
 		return 0;
 	}
 
-	private static bool Step(Scene scene, string line) {
+	/// <summary>
+	/// Does one input line; false for quit.
+	/// </summary>
+	public static bool Step(Scene scene, string line) {
 		int space = line.IndexOf(' ');
 		string verb = space < 0 ? line : line.Substring(0, space);
 		string rest = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
@@ -78,6 +82,17 @@ public static class Program {
 				break;
 			case "type":
 				scene.Type(rest);
+				break;
+			case "field":
+				// the longest run of first words that names a field, the rest its text
+				string[] words = rest.Split(' ');
+				int named = words.Length;
+				while (named > 0 && !scene.Field(string.Join(" ", words, 0, named), string.Join(" ", words, named, words.Length - named))) {
+					named--;
+				}
+				if (named == 0) {
+					Console.WriteLine("no input field " + rest);
+				}
 				break;
 			case "show":
 				Console.Write(scene.Show());

@@ -54,13 +54,23 @@ public class Scene {
 		Menu("File Inspector", typeof(FileInspectorView), typeof(FileInspectorInput)).GetComponent<FileInspectorView>().fileButtonPrefab = ButtonPrefab("File Button");
 		Menu("Create Match", typeof(CreateMatchView), typeof(CreateMatchInput)).GetComponent<CreateMatchView>().buttonPrefab = ButtonPrefab("Create Match Button");
 		Menu("Panel Event", typeof(EventView)).GetComponent<EventView>().eventTextPrefab = TextPrefab("Event Text");
-		Menu("Close Combat Inspector");
-		Menu("Web Service");
+		CloseCombatInspectorView closeCombatInspectorView = Menu("Close Combat Inspector", typeof(CloseCombatInspectorView), typeof(CloseCombatInspectorInput)).GetComponent<CloseCombatInspectorView>();
+		closeCombatInspectorView.textPrefab = inspectorHexView.textPrefab;
+		closeCombatInspectorView.buttonPrefab = inspectorHexView.buttonPrefab;
+		WebServiceMenu();
+		LANSelect();
 
 		// Net's Awake runs before Game's, which initializes it.
 		GameObject gamePrefab = GameObject.CreatePrefab("Game", typeof(Net), typeof(GameInput), typeof(Game));
+		gamePrefab.GetComponent<Net>().unityNetSyncPrefab = GameObject.CreatePrefab("UnityNetSync", typeof(NetworkView), typeof(UnityNetSync));
 		gamePrefab.GetComponent<Game>().scenarioDescriptionDialogPrefab = DialogPrefab();
+		GameObject photonNetSync = GameObject.CreatePrefab("PhotonNetSync", typeof(PhotonView), typeof(PhotonNetSync));
+		gamePrefab.GetComponent<Net>().photonNetSyncPrefab = PhotonNetwork.PrefabCache[photonNetSync.name] = photonNetSync;
 		game = UnityEngine.Object.Instantiate(gamePrefab).GetComponent<Game>();
+		// the Photon server settings the Unity editor keeps, here from the settings file
+		string[] photonServer = Game.CONFIG["photonserver"].Split(':');
+		PhotonNetwork.PhotonServerSettings.ServerAddress = photonServer[0];
+		PhotonNetwork.PhotonServerSettings.ServerPort = int.Parse(photonServer[1]);
 		EngineLoop.RunFrame();
 	}
 
@@ -77,6 +87,87 @@ public class Scene {
 		GameObject menu = Child(canvas, name, components);
 		menu.SetActive(false);
 		return menu;
+	}
+
+	/// <summary>
+	/// The LAN dialog: the side chosen, Attacker and Defender choose, OK and Cancel close it.
+	/// </summary>
+	private void LANSelect() {
+		GameObject dialog = Menu("LAN Select", typeof(LANSelectView), typeof(LANSelectInput));
+		LANSelectInput input = dialog.GetComponent<LANSelectInput>();
+		dialog.GetComponent<LANSelectView>().sideText = Child(dialog, "Side", typeof(Text)).GetComponent<Text>();
+		DialogButton(dialog, input, "Attacker", input.SelectAttacker);
+		DialogButton(dialog, input, "Defender", input.SelectDefender);
+		DialogButton(dialog, input, "OK", delegate { input.Clicked("OK"); dialog.SetActive(false); });
+		DialogButton(dialog, input, "Cancel", delegate { input.Clicked("Cancel"); dialog.SetActive(false); });
+	}
+
+	private static void DialogButton(GameObject dialog, InputInterface input, string label, UnityEngine.Events.UnityAction action) {
+		GameObject button = Child(dialog, label, typeof(Image), typeof(Button), typeof(ButtonEventHandler));
+		Child(button, "Text", typeof(Text)).GetComponent<Text>().text = label;
+		button.GetComponent<Button>().onClick.AddListener(action);
+		button.GetComponent<ButtonEventHandler>().Initialize(input, label);
+	}
+
+	/// <summary>
+	/// The web service menu, left active for Game.Awake to find its fields by name (the main menu
+	/// hides it): a panel per menu with its Title, fields and buttons, a List where the view adds
+	/// lines. A button sends its label to WebServiceInput, the Cancel buttons with the trailing
+	/// spaces that tell their menus apart.
+	/// </summary>
+	private void WebServiceMenu() {
+		GameObject menu = Child(canvas, "Web Service", typeof(WebServiceView), typeof(WebServiceInput));
+		WebServiceInput input = menu.GetComponent<WebServiceInput>();
+		menu.GetComponent<WebServiceView>().buttonPrefab = ButtonPrefab("Web Service Button");
+		menu.GetComponent<WebServiceView>().textPrefab = TextPrefab("Web Service Text");
+		GameObject panel = Panel(menu, WebServiceView.MENU_LOGIN, false);
+		AddField(panel, "Login Input User Name", "User name");
+		AddField(panel, "Login Input Password", "Password");
+		Buttons(panel, input, "Login", "Register New User", "Cancel ");
+		panel = Panel(menu, WebServiceView.MENU_REGISTRATION, false);
+		AddField(panel, "Registration Input User Name", "User name");
+		AddField(panel, "Registration Input Password", "Password");
+		AddField(panel, "Registration Input Email", "Email");
+		Buttons(panel, input, "Register", "Cancel  ");
+		Buttons(Panel(menu, WebServiceView.MENU_USER, false), input, "New Matches", "My Matches", "Create Match", "My Applications", "Logout", "Cancel ");
+		panel = Panel(menu, WebServiceView.MENU_CREATE_MATCH, false);
+		AddField(panel, "Create Match Input Scenario", string.Empty);
+		Buttons(panel, input, "Select Scenario");
+		MenuButton(panel, "Create Match Rated Yes", "Rated Yes", input, input.CreateMatchSelectRatedYes);
+		MenuButton(panel, "Create Match Rated No", "Rated No", input, input.CreateMatchSelectRatedNo);
+		MenuButton(panel, "Create Match Role Attacker", "Attacker", input, input.CreateMatchSelectAttacker);
+		MenuButton(panel, "Create Match Role Defender", "Defender", input, input.CreateMatchSelectDefender);
+		Buttons(panel, input, "Save Match", "Cancel   ");
+		Buttons(Panel(menu, WebServiceView.MENU_MATCHES, true), input, "Cancel    ");
+		Buttons(Panel(menu, WebServiceView.MENU_MATCH, true), input, "Delete Match", "Apply to Match", "List Applications", "Host Match (last Save)", "Host Match (last Autosave)", "Join Match", "Cancel     ");
+		Buttons(Panel(menu, WebServiceView.MENU_APPLICATIONS, true), input, "Cancel      ");
+		Buttons(Panel(menu, WebServiceView.MENU_APPLICATION, true), input, "Accept Application", "Deny Application", "Revoke Application", "Cancel      ");
+	}
+
+	private static GameObject Panel(GameObject menu, string name, bool list) {
+		GameObject panel = Child(menu, name);
+		Child(panel, "Title", typeof(Text));
+		if (list) {
+			Child(panel, "List");
+		}
+		return panel;
+	}
+
+	private static void AddField(GameObject panel, string name, string text) {
+		Child(panel, name, typeof(InputField)).GetComponent<InputField>().text = text;
+	}
+
+	private static void Buttons(GameObject panel, WebServiceInput input, params string[] items) {
+		foreach (string item in items) {
+			MenuButton(panel, item, item.TrimEnd(), input, delegate { input.Clicked(item); });
+		}
+	}
+
+	private static void MenuButton(GameObject panel, string name, string label, InputInterface input, UnityEngine.Events.UnityAction clicked) {
+		GameObject button = Child(panel, name, typeof(Image), typeof(Button), typeof(ButtonEventHandler));
+		Child(button, "Text", typeof(Text)).GetComponent<Text>().text = label;
+		button.GetComponent<Button>().onClick.AddListener(clicked);
+		button.GetComponent<ButtonEventHandler>().Initialize(input, name);
 	}
 
 	private static GameObject DialogPrefab() {
@@ -180,6 +271,19 @@ public class Scene {
 		field.DeactivateInputField();
 		EventSystem.current.SetSelectedGameObject(null);
 		EngineLoop.RunFrame();
+	}
+
+	/// <summary>
+	/// Types the text into the active input field of that name; false when there is none.
+	/// </summary>
+	public bool Field(string name, string text) {
+		GameObject field = GameObject.Find(name);
+		if (field == null || field.GetComponent<InputField>() == null) {
+			return false;
+		}
+		field.GetComponent<InputField>().text = text;
+		EngineLoop.RunFrame();
+		return true;
 	}
 
 	/// <summary>

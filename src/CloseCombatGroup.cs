@@ -1,8 +1,11 @@
+using System.Collections.Generic;
+
 /// <summary>
-/// A row of the close combat inspector: units of one side grouped to attack together. Which units
-/// stand in which row is kept in CloseCombatAttack's unitsToRows; isAttacking is the row's attack
-/// mode.
+/// A row of the close combat inspector: the ids of one side's units grouped in it (as one side
+/// arranges them, see CloseCombatAttack) and, for a side's own row, its attack mode: an attacking
+/// row attacks the enemy units of the same row.
 /// </summary>
 public class CloseCombatGroup {
 	public bool isAttacking;
+	public List<int> unitIDs = new List<int>();
 }

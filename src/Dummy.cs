@@ -11,5 +11,7 @@ public class Dummy : Unit {
 		owner = owner_;
 		locationID = locationID_;
 		setupCondition = setupCondition_;
+		// A dummy is a concealment counter: it enters play concealed.
+		isConcealed = true;
 	}
 }

@@ -21,7 +21,15 @@ public class FileInspectorInput : MonoBehaviour, InputInterface {
 		parameters = parameters_;
 	}
 
+	/// <summary>
+	/// In LAN play the match picked is only chosen: the LAN dialog opens to pick the side.
+	/// </summary>
 	public void Clicked(string file) {
+		if (action == "Play" && iM.ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN) {
+			iM.ww2t.scenarioPlayer.matchFileNameChoice = file;
+			iM.ww2t.game.vM.Display("EnableLANSelectMenu", null);
+			return;
+		}
 		List<object> words = new List<object> { file };
 		words.AddRange(parameters);
 		iM.ww2t.Do(WW2T.ACTOR_ENGINE, action, words.ToArray());

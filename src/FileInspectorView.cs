@@ -40,15 +40,21 @@ public class FileInspectorView : AbstractView {
 	}
 
 	/// <summary>
-	/// Lists the scenarios of the folder to pick one for a new online match.
+	/// Lists the scenarios of the folder to pick one for a new online match: a click puts it in
+	/// the online Create Match menu's scenario field and closes the list.
 	/// </summary>
 	public void EnableScenarioSelectMenu(string folder) {
-		throw new System.NotImplementedException();
+		List(folder, null);
+	}
+
+	private void SelectScenario(string file) {
+		vM.webService.GetComponent<WebServiceInput>().inputFieldCreateMatchScenario.text = file;
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>
 	/// Replaces the list by the files of the folder (hidden ones left out), in name order; a click
-	/// sends the action with the file name and then the given parameters.
+	/// sends the action with the file name and then the given parameters (no action: selects it).
 	/// </summary>
 	private void List(string folder, string action, params string[] parameters) {
 		foreach (Transform child in transform) {
@@ -66,7 +72,7 @@ public class FileInspectorView : AbstractView {
 			GameObject button = Instantiate(fileButtonPrefab);
 			button.transform.SetParent(transform, false);
 			button.GetComponentInChildren<Text>().text = name;
-			button.GetComponent<Button>().onClick.AddListener(delegate { input.Clicked(name); });
+			button.GetComponent<Button>().onClick.AddListener(delegate { if (action != null) { input.Clicked(name); } else { SelectScenario(name); } });
 			button.GetComponent<ButtonEventHandler>().Initialize(input, name);
 		}
 	}

@@ -209,9 +209,9 @@ public class FinalFireRule : AbstractPhaseRule {
 				if (!supportWeapon.isMalfunctioned && !supportWeapon.HasCoveredArc()) {
 					supportWeapon.SetSWCoveredArc(fireAttack.fireAttackTarget.fireAttackTargetLocations);
 					// Up and Down need no direction choice, so only other directions queue an
-					// event for the attacker.
+					// event for the defender, whose weapon it is.
 					if (supportWeapon.coveredArc.direction != CADirection.Up && supportWeapon.coveredArc.direction != CADirection.Down) {
-						ww2t.scenario.QueueEvent(new WW2TSetSWCoveredArcEvent(WW2TEvent.BLOCKING, ww2t.scenario.attacker, supportWeapon, fireAttack.fireAttackTarget.fireAttackTargetLocations));
+						ww2t.scenario.QueueEvent(new WW2TSetSWCoveredArcEvent(WW2TEvent.BLOCKING, ww2t.scenario.defender, supportWeapon, fireAttack.fireAttackTarget.fireAttackTargetLocations));
 					}
 				}
 			}

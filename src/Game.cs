@@ -28,6 +28,10 @@ public class Game : MonoBehaviour {
 	public static string CONFIG_DIR_MATCHES = "matches";
 	public static string CONFIG_DIR_AUTOSAVE = "autosave";
 	/// <summary>
+	/// The address the LAN host broadcasts its own to (UDPBroadcast).
+	/// </summary>
+	public static string CONFIG_LAN_BROADCAST = "lanBroadcast";
+	/// <summary>
 	/// The settings file's values, folders as full paths.
 	/// </summary>
 	public static Dictionary<string, string> CONFIG;
@@ -74,6 +78,12 @@ public class Game : MonoBehaviour {
 		inspectorHexView.GetComponent<InspectorHexInput>().SetInspectorView(inspectorHexView);
 		InspectorCountersView inspectorCountersView = canvas.GetComponentInChildren<InspectorCountersView>(true);
 		inspectorCountersView.GetComponent<InspectorCountersInput>().SetInspectorView(inspectorCountersView);
+		// the web service menu is still active here (the main menu hides it), so its fields are found
+		WebServiceView webServiceView = canvas.GetComponentInChildren<WebServiceView>(true);
+		webServiceView.GetComponent<WebServiceInput>().SetWebServiceView(webServiceView);
+		webServiceView.GetComponent<WebServiceInput>().SetInputFields();
+		LANSelectView lanSelectView = canvas.GetComponentInChildren<LANSelectView>(true);
+		lanSelectView.GetComponent<LANSelectInput>().SetLANSelectView(lanSelectView);
 	}
 
 	void Start() {

@@ -51,7 +51,9 @@ public class InspectorCountersView : AbstractView {
 
 	/// <summary>
 	/// The counter's printed values and state, e.g. "German Squad 1 4-6-7", "Russian Leader 8-1",
-	/// "German LightMachineGun 3-8 ROF 1 held by counter 4", and its setup condition.
+	/// "German LightMachineGun 3-8 ROF 1 held by counter 4 covered arc S", in the movement phase the
+	/// MF the attacker's units have left once they have some (or that their move ended), and its
+	/// setup condition.
 	/// </summary>
 	private static string Values(PlayerCounter pc) {
 		string s = pc.nationality + " " + pc.GetType();
@@ -65,11 +67,17 @@ public class InspectorCountersView : AbstractView {
 		}
 		else if (pc.Is(typeof(SupportWeapon))) {
 			SupportWeapon sw = (SupportWeapon)pc;
-			s += " " + sw.fp + "-" + sw.range + " ROF " + sw.rateOfFire + (sw.isPossessed ? " held by counter " + sw.isPossessedByInfantryID : string.Empty);
+			s += " " + sw.fp + "-" + sw.range + " ROF " + sw.rateOfFire + (sw.isPossessed ? " held by counter " + sw.isPossessedByInfantryID : string.Empty)
+				+ (sw.isDismantled ? " dismantled" : string.Empty) + (sw.isMalfunctioned ? " malfunctioned" : string.Empty)
+				+ (sw.HasCoveredArc() ? " covered arc " + sw.coveredArc.direction + (sw.coveredArc.isValid ? string.Empty : " not valid") : string.Empty);
 		}
 		if (pc.Is(typeof(Unit))) {
 			Unit unit = (Unit)pc;
-			s += (unit.isBroken ? " broken" : string.Empty) + (unit.isPinned ? " pinned" : string.Empty) + (unit.IsConcealed() ? " concealed" : string.Empty);
+			s += (unit.isBroken ? " broken" : string.Empty) + (unit.isPinned ? " pinned" : string.Empty) + (unit.IsConcealed() ? " concealed" : string.Empty)
+				+ (unit.isExhausted ? " CX" : string.Empty) + (unit.isTemporarilyImmobilized ? " TI" : string.Empty);
+			if (unit.owner == unit.ww2t.scenario.attacker && unit.ww2t.scenario.phaseName == Scenario.PHASE_NAME_MOVEMENT) {
+				s += unit.hasMoveEnded ? " move ended" : unit.mf > 0 || unit.mfSpent > 0 ? " MF " + unit.mf + " left" : string.Empty;
+			}
 		}
 		return s + ", setup turn " + pc.setupCondition.turn + " phase " + pc.setupCondition.phase + " area " + pc.setupCondition.setupAreaID;
 	}

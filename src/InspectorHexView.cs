@@ -3,9 +3,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The hex inspector: a button for each location of the inspected hex with its terrain and level,
-/// and the setup areas it lies in, each with a show and a select button (InspectorHexInput sends
-/// the clicks). A shown setup area lists its locations and concealment points.
+/// The hex inspector: a button for each location of the inspected hex with its terrain, level and
+/// the side controlling it, and the setup areas it lies in, each with a show and a select button
+/// (InspectorHexInput sends the clicks). A shown setup area lists its locations and concealment
+/// points.
 /// </summary>
 public class InspectorHexView : AbstractView {
 	/// <summary>
@@ -38,7 +39,7 @@ public class InspectorHexView : AbstractView {
 			locationColsToID.Add(col, location.id);
 			ids.Add(location.id);
 			AddButton("Location " + location.id, input).onClick.AddListener(delegate { input.Clicked(col); });
-			AddText(location.terrain.name + " level " + location.level);
+			AddText(location.terrain.name + " level " + location.level + (location.control != null ? " controlled by " + location.control : string.Empty));
 		}
 		// the map editor has no scenario, so no setup areas
 		if (vM.game.ww2t.scenario == null) {

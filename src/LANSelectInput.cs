@@ -31,7 +31,8 @@ public class LANSelectInput : MonoBehaviour, InputInterface {
 			// file chosen earlier with the side picked in this dialog.
 			case "OK":
                 // Start Multiplayer LAN
-                iM.ww2t.Do(WW2T.ACTOR_ENGINE, "StartMultiplayerLAN", new object[]{string.Empty, iM.ww2t.scenarioPlayer.masterOrClientChoice, lanSelectView.playerTypeSelected, iM.ww2t.scenarioPlayer.matchFileNameChoice}, true, Net.DONT_SEND_OVER_NETWORK);
+                iM.ww2t.scenarioPlayer.attackerOrDefenderChoice = lanSelectView.playerTypeSelected;
+                iM.ww2t.Do(WW2T.ACTOR_ENGINE, "StartMultiplayerLAN", new object[]{string.Empty, iM.ww2t.scenarioPlayer.masterOrClientChoice, iM.ww2t.scenarioPlayer.matchFileNameChoice, "false"}, true, Net.DONT_SEND_OVER_NETWORK);
 
                 break;
 

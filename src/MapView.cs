@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -30,6 +31,10 @@ public class MapView : AbstractView {
 	/// Whether the camera follows the hex the opponent selects.
 	/// </summary>
 	public bool isWatchingOpponent;
+	/// <summary>
+	/// The setup areas whose locations are marked.
+	/// </summary>
+	private List<SetupArea> shownSetupAreas = new List<SetupArea>();
 
 	private Map map;
 	private GameObject mapRoot;
@@ -40,6 +45,7 @@ public class MapView : AbstractView {
 	private GameObject hexSideCursor;
 	private GameObject hexVertexCursor;
 	private GameObject counterCursor;
+	private Dictionary<Location, int> routSteps = new Dictionary<Location, int>();
 
 	public override void Log(string output) {
 	}
@@ -83,6 +89,7 @@ public class MapView : AbstractView {
 		hexObjects.Clear();
 		drawings.Clear();
 		drawnObjects.Clear();
+		shownSetupAreas.Clear();
 	}
 
 	/// <summary>
@@ -145,6 +152,11 @@ public class MapView : AbstractView {
 		if (hex.isTarget) {
 			items.Add(Tuple.Create("target", Vector3.zero, 0, 1f, (Counter)null));
 		}
+		foreach (KeyValuePair<Location, int> routStep in routSteps) {
+			if (routStep.Key.hex == hex) {
+				items.Add(Tuple.Create("rout path step " + routStep.Value + Level(routStep.Key), Vector3.zero, 0, 1f, (Counter)null));
+			}
+		}
 		Selection selection = ww2t.selection;
 		foreach (Location location in selection.GetLocations(ww2t.guiActor)) {
 			if (location.hex == hex) {
@@ -168,12 +180,38 @@ public class MapView : AbstractView {
 				}
 			}
 		}
+		foreach (SetupArea setupArea in shownSetupAreas) {
+			foreach (Location location in hex.locations) {
+				if (setupArea.locationIDs.Contains(location.id)) {
+					items.Add(Tuple.Create("setup area " + setupArea.id + Level(location), Vector3.zero, 0, 1f, (Counter)null));
+				}
+			}
+		}
 		if (areCountersVisible) {
-			foreach (Counter counter in hex.counters) {
-				items.Add(Tuple.Create(CounterName(counter), Vector3.zero, 0, 1f, counter));
+			// the stack is drawn from the bottom up, in the order of the player counters' sorting
+			foreach (Counter counter in hex.counters.OrderBy(c => c is PlayerCounter ? ((PlayerCounter)c).GetSorting() : 0)) {
+				if (!(counter is SetupArea && ((SetupArea)counter).isHidden) && !IsHiddenFromPlayer(ww2t, counter)) {
+					items.Add(Tuple.Create(IsConcealedFromPlayer(ww2t, counter) ? "concealed " + ((Unit)counter).owner : CounterName(counter), Vector3.zero, 0, 1f, counter));
+				}
 			}
 		}
 		return items;
+	}
+
+	/// <summary>
+	/// In play, the player at the screen sees no hidden enemy unit, and a concealed one only as a
+	/// concealment counter.
+	/// </summary>
+	private static bool IsHiddenFromPlayer(WW2T ww2t, Counter counter) {
+		return IsEnemyUnit(ww2t, counter) && ((Unit)counter).IsHidden();
+	}
+
+	private static bool IsConcealedFromPlayer(WW2T ww2t, Counter counter) {
+		return IsEnemyUnit(ww2t, counter) && ((Unit)counter).IsConcealed();
+	}
+
+	private static bool IsEnemyUnit(WW2T ww2t, Counter counter) {
+		return ww2t.ww2tmode == WW2TMode.Scenario && counter is Unit && ((Unit)counter).owner != ww2t.guiActor;
 	}
 
 	private static string Level(Location location) {
@@ -298,6 +336,16 @@ public class MapView : AbstractView {
 	}
 
 	/// <summary>
+	/// Marks the setup area's locations on the map, or takes the marks away when they show.
+	/// </summary>
+	public void ShowHideSetupArea(int setupAreaID) {
+		SetupArea setupArea = (SetupArea)vM.game.ww2t.scenario.GetCounterByID(setupAreaID);
+		if (!shownSetupAreas.Remove(setupArea)) {
+			shownSetupAreas.Add(setupArea);
+		}
+	}
+
+	/// <summary>
 	/// Switches following the opponent's moves with the camera on or off; item is the label of
 	/// the button that shows it.
 	/// </summary>
@@ -315,7 +363,16 @@ public class MapView : AbstractView {
 	public void ClearLineOfSights() {
 	}
 
+	/// <summary>
+	/// Keeps the cheapest rout paths to draw: every location of a path after its start shows the
+	/// step it is on.
+	/// </summary>
 	public void RefreshRoutPaths(Dictionary<int, List<Location>> paths) {
-		throw new NotImplementedException();
+		routSteps.Clear();
+		foreach (List<Location> path in paths.Values) {
+			for (int step = 1; step < path.Count; step++) {
+				routSteps[path[step]] = step;
+			}
+		}
 	}
 }

@@ -42,6 +42,7 @@ public class Match : AbstractFact {
 
 	public Match(string name_, string scenarioFileName_, string role_, bool isTransient_) {
 		name = name_;
+		scenarioName = scenarioFileName_;
 		scenarioFileName = scenarioFileName_;
 		hostRole = role_;
 		isTransient = isTransient_;
@@ -102,10 +103,14 @@ public class Match : AbstractFact {
 	}
 
 	/// <summary>
-	/// Writes the match file; a transient match is not kept.
+	/// Writes the match file; a transient match is not kept, and the web service keeps an online
+	/// match's saves.
 	/// </summary>
 	private static void Write(Match match) {
-		if (!match.isTransient) {
+		if (!match.isTransient && match.ww2t != null && match.ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) {
+			match.ww2t.webService.SaveMatch(match);
+		}
+		else if (!match.isTransient) {
 			File.WriteAllBytes(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_MATCHES], match.name), Game.SerializeObjectGetBytes(match, new XmlSerializer(typeof(Match))));
 		}
 	}

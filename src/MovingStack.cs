@@ -157,56 +157,90 @@ public class MovingStack : AbstractFact {
 	}
 
 	/// <summary>
-	/// Checks the stack for stacking violations (needed after loading from XML).
+	/// Called after loading from XML. StackingLimit counts the units standing in a location when
+	/// asked, so a loaded stack has no stacking state to rebuild.
 	/// </summary>
 	public void Refresh() {
-		throw new System.NotImplementedException();
 	}
 
 	/// <summary>
-	/// Keeps in the stack only the given units, the ones left after an attack or a move.
+	/// Keeps in the stack only the given units, the ones left after an attack or a move; units
+	/// that left play (moved offboard, eliminated, replaced by a reduced unit) drop out.
 	/// </summary>
 	public void SyncUnits(List<Unit> units_) {
-		throw new System.NotImplementedException();
+		units = units_.FindAll(u => !u.isRemoved);
+		unitIDs = units.ConvertAll(u => u.id);
+	}
+
+	/// <summary>
+	/// Records one step of the stack: the location it is in after the step and the MF it spent.
+	/// The defender may fire at the stack again after each step.
+	/// </summary>
+	private void Step(Location location, float mfCost, int bypassedHexSide = NO_BYPASS, int bypassDirection = NO_BYPASS) {
+		locations.Add(location);
+		locationIDs.Add(location.id);
+		mfSpent.Add(mfCost);
+		bypassedHexSides.Add(bypassedHexSide);
+		bypassDirections.Add(bypassDirection);
+		firedUponByIDs.Clear();
 	}
 
 	public void Move(Location location, float mfCost) {
-		throw new System.NotImplementedException();
+		Step(location, mfCost);
 	}
 
 	public void AssaultMove(Location location, float mfCost) {
-		throw new System.NotImplementedException();
+		Step(location, mfCost);
 	}
 
+	/// <summary>
+	/// A bypass into the hex of location along its hexside in the direction hexSide, towards the
+	/// hex in bypassDirection (BypassRule.GetEnterableHexesFromBypass).
+	/// </summary>
+	public void Bypass(Location location, int hexSide, int bypassDirection, float mfCost) {
+		Step(location, mfCost, hexSide, bypassDirection);
+	}
+
+	/// <summary>
+	/// The first step of a dash, into the road location; the next step must enter the dash target.
+	/// </summary>
 	public void Dash(Location originLocation, Location roadLocation, Location dashTargetLocation, float mfCost) {
-		throw new System.NotImplementedException();
+		dashLocations = new List<int> { originLocation.id, roadLocation.id, dashTargetLocation.id };
+		Step(roadLocation, mfCost);
 	}
 
 	public void Advance(Location location, float mfCost) {
-		throw new System.NotImplementedException();
+		Step(location, mfCost);
 	}
 
 	public void Rout(Location location, float mfCost) {
-		throw new System.NotImplementedException();
+		Step(location, mfCost);
 	}
 
 	public void LowCrawl(Location location, float mfCost) {
-		throw new System.NotImplementedException();
+		Step(location, mfCost);
 	}
 
+	/// <summary>
+	/// Smoke placing spends MF in the stack's own location; a dash is still allowed afterwards
+	/// to units that spent no more than that.
+	/// </summary>
 	public void PlaceSmoke(Location location, float mfCost) {
-		throw new System.NotImplementedException();
+		Step(location, mfCost);
+		foreach (Unit unit in units) {
+			smokePlacedMF = System.Math.Max(smokePlacedMF, unit.mfSpent);
+		}
 	}
 
 	public void PlaceDC(Location location, Location dcLocation, float mfCost) {
-		throw new System.NotImplementedException();
+		Step(location, mfCost);
 	}
 
 	public void RecoverSW(Location location, float mfCost) {
-		throw new System.NotImplementedException();
+		Step(location, mfCost);
 	}
 
 	public void Search(Location location, float mfCost) {
-		throw new System.NotImplementedException();
+		Step(location, mfCost);
 	}
 }

@@ -86,7 +86,7 @@ public class PlaceSmokeRule : AbstractPhaseRule {
 					movingUnits.Add (placingMMC);
 				}
 			}
-			if (placingMMC == null) {
+			if (canDo && placingMMC == null) {
 				tooltip = Tooltip.TOOLTIP_PLACE_SMOKE_SELECT;
 				canDo = false;
 			}

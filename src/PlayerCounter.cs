@@ -85,6 +85,6 @@ public abstract class PlayerCounter : Counter {
 	/// units, one band of 1000 per size.
 	/// </summary>
 	public virtual int GetSorting() {
-		throw new System.NotImplementedException();
+		return 0;
 	}
 }

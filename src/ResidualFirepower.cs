@@ -14,9 +14,14 @@ public class ResidualFirepower : MapCounter {
 	}
 
 	/// <summary>
-	/// Attacks the units that have entered the location.
+	/// Attacks the units of the last moving stack, which has entered the location; those left
+	/// stay in the stack.
 	/// </summary>
 	public void Resolve() {
-		throw new System.NotImplementedException();
+		MovingStack movingStack = ww2t.scenario.GetLastMovingStack();
+		FireAttack fireAttack = new FireAttack(ww2t, FireAttackType.FirstFire);
+		fireAttack.SetupAttackedUnitsAndLocations(ww2t.scenario.defender, movingStack, null);
+		fireAttack.ExecuteResidualFirepower(firepower);
+		movingStack.SyncUnits(fireAttack.fireAttackTarget.resultingUnits);
 	}
 }

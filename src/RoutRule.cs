@@ -29,6 +29,8 @@ public class RoutRule : AbstractPhaseRule {
 	private int lastFrameTestedCanOrMustRoutUnits;
 	private int lastFrameTestedLocations;
 	private int lastFrameTestedRoutingUnits;
+	private bool routingUnitsCanDo;
+	private string routingUnitsTooltip;
 
 	public RoutRule (Phase phase_, LowCrawlRule lowCrawlRule_) : base (phase_)
 	{
@@ -240,13 +242,13 @@ public class RoutRule : AbstractPhaseRule {
 				}
 				routingUnits.Add (unit);
 			}
-			canDo = canDoRef;
-			tooltip = tooltipRef;
+			routingUnitsCanDo = canDoRef;
+			routingUnitsTooltip = tooltipRef;
 			lastFrameTestedRoutingUnits = UnityEngine.Time.frameCount;
 		}
 		else{
-			canDoRef = canDo;
-			tooltipRef = tooltip;
+			canDoRef = routingUnitsCanDo;
+			tooltipRef = routingUnitsTooltip;
 		}
 	}
 

@@ -176,7 +176,7 @@ public class ScenarioPlayer : AbstractFact {
 				onHoldTillOtherPlayerIsReady = false;
 			}
 			else if (masterOrClientChoice == MULTIPLAYER_ROLE_MASTER) {
-				attackerOrDefenderChoice = match.hostRole;
+				match.hostRole = attackerOrDefenderChoice;
 			}
             
             StartGamePlay();
@@ -406,8 +406,8 @@ public class ScenarioPlayer : AbstractFact {
 	}
 
 	public void Command_SaveMatch(string actor) {
-        // Only the active actor, or ACTOR_BOTH, may save.
-        if (ww2t.ww2tmode == WW2TMode.Scenario && (actor == ww2t.scenario.actor || actor == WW2T.ACTOR_BOTH)) {
+        // Only the active actor may save, either side while both act.
+        if (ww2t.ww2tmode == WW2TMode.Scenario && (actor == ww2t.scenario.actor || ww2t.scenario.actor == WW2T.ACTOR_BOTH)) {
             Match.Save(ww2t.match, vM, ref scenarioMD5, false);
             VerifyScenarioHash();
         }
@@ -420,7 +420,7 @@ public class ScenarioPlayer : AbstractFact {
         if (ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) {
             vM.Log("Cannot SaveAs an online match", Game.LOG_TYPE_ERROR);
         }
-        else if (ww2t.ww2tmode == WW2TMode.Scenario && (actor == ww2t.scenario.actor || actor == WW2T.ACTOR_BOTH)) {
+        else if (ww2t.ww2tmode == WW2TMode.Scenario && (actor == ww2t.scenario.actor || ww2t.scenario.actor == WW2T.ACTOR_BOTH)) {
 			Match.SaveAs(ww2t.match, filename, vM, ref scenarioMD5);
             VerifyScenarioHash();
         } 

@@ -12,6 +12,10 @@ public class SetupArea : MapCounter {
 	/// Ids of the locations where concealment was bought, one point each.
 	/// </summary>
 	public List<int> locationsWithConcealedUnits;
+	/// <summary>
+	/// Set when setup is over: the map no longer draws the area.
+	/// </summary>
+	public bool isHidden;
 
 	public SetupArea() {
 		locationIDs = new List<int>();
@@ -23,5 +27,16 @@ public class SetupArea : MapCounter {
 			locationIDs.Add(location_.id);
 		}
 		locationID = locations[0].id;
+	}
+
+	/// <summary>
+	/// The hex inspector shows the area's concealment points, so it shows them again.
+	/// </summary>
+	public override void Refresh() {
+		ww2t.inspection.Refresh();
+	}
+
+	public override void Hide() {
+		isHidden = true;
 	}
 }

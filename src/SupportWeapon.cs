@@ -134,7 +134,7 @@ public abstract class SupportWeapon : PlayerCounter {
 	/// Whether the weapon can add firepower to an attack.
 	/// </summary>
 	public bool HasFirepower() {
-		throw new System.NotImplementedException();
+		return !isMalfunctioned && !isDismantled && !Is(typeof(DemolitionCharge));
 	}
 
 	public bool HasCoveredArc() {
@@ -145,7 +145,8 @@ public abstract class SupportWeapon : PlayerCounter {
 	/// Gives the weapon a covered arc over the locations it attacked.
 	/// </summary>
 	public void SetSWCoveredArc(Dictionary<Location, FireAttackTargetLocation> attackedLocations) {
-		throw new System.NotImplementedException();
+		coveredArc = new CoveredArc(location, attackedLocations.Keys);
+		Refresh();
 	}
 
 	public void RemoveSWCoveredArc() {

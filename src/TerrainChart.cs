@@ -34,10 +34,24 @@ public class TerrainChart {
 
 	/// <summary>
 	/// The MF a unit pays to move from one location into the other: the cost of the terrain it
-	/// enters, also for another level of the same hex.
+	/// enters, of the hex's own terrain for a road hex entered across a hexside without road, and
+	/// the chart's "upstairs" or "downstairs" cost for another level of the same hex.
 	/// </summary>
 	public float GetMF(Location from, Location to) {
-		return float.Parse(rows[to.terrain.name][MF], System.Globalization.CultureInfo.InvariantCulture);
+		if (from.hex == to.hex) {
+			return GetMF(to.level > from.level ? "upstairs" : "downstairs");
+		}
+		if (to.terrain.Is(typeof(Road)) && !to.hex.HasRoadThrough(((int)from.GetLocationDirectionTo(to) + 3) % 6)) {
+			return GetMF(to.hex.terrain.name);
+		}
+		return GetMF(to.terrain.name);
+	}
+
+	/// <summary>
+	/// The MF of a chart row: a terrain, or "bypass" (moving along a hexside of an obstacle hex).
+	/// </summary>
+	public float GetMF(string row) {
+		return float.Parse(rows[row][MF], System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>

@@ -26,7 +26,11 @@ public class UDPBroadcast
 		// Sender and receiver both bind the broadcast port, so one process cannot run both at
 		// once.
 		sender = new UdpClient (Net.BROADCAST_PORT, AddressFamily.InterNetwork);
-		IPEndPoint ep = new IPEndPoint (IPAddress.Broadcast, Net.BROADCAST_PORT);
+		// The address is the settings file's (IPAddress.Broadcast without one); a subnet's
+		// broadcast address is sent to only with EnableBroadcast.
+		string broadcast;
+		sender.EnableBroadcast = true;
+		IPEndPoint ep = new IPEndPoint (Game.CONFIG.TryGetValue (Game.CONFIG_LAN_BROADCAST, out broadcast) ? IPAddress.Parse (broadcast) : IPAddress.Broadcast, Net.BROADCAST_PORT);
 		sender.Connect (ep);
 	}
 	
@@ -55,12 +59,14 @@ public class UDPBroadcast
 		}
 		
 		if (receiver != null) {
+			// Cleared before Close, as Close ends the pending receive, whose callback must see null.
+			UdpClient closing = receiver;
+			receiver = null;
 			try {
-				receiver.Close ();
+				closing.Close ();
 			} catch (Exception e) {
 				Debug.Log ("Could not close udp client: " + e.ToString ());
 			}
-			receiver = null;
 		}
 	}
 	

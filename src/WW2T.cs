@@ -181,6 +181,7 @@ public class WW2T {
 	public void CloseScenarioPlayer() {
 		if (scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN || scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) {
 			game.net.StopNetwork();
+			game.net.SetNetSync(null);
 		}
 		Remove(scenarioPlayer);
 		scenarioPlayer = null;

@@ -18,6 +18,7 @@ public class WW2TRevealUnitEvent : WW2TEvent
     /// </summary>
     [XmlIgnore]
     public List<Unit> revealableUnits;
+    [XmlIgnore]
     public Unit unitToUnconceal;
     private DontRevealUnitRule dontRevealUnitRule;
     private RevealUnitRule revealUnitRule;

@@ -1,8 +1,9 @@
 using System.Xml.Serialization;
+using UnityEngine;
 
 /// <summary>
-/// Follows a sniper attack on againstSide in a Location: the check that may then be made against
-/// the sniper (CheckSniper) or skipped (DontCheckSniper).
+/// Follows a sniper attack on againstSide in a Location: that side's units there may check for
+/// the sniper (CheckSniper) or skip it (DontCheckSniper).
 /// </summary>
 public class WW2TSniperCheckEvent : WW2TEvent {
 	/// <summary>
@@ -15,6 +16,9 @@ public class WW2TSniperCheckEvent : WW2TEvent {
 	/// </summary>
 	[XmlIgnore]
 	public Location location;
+	private CheckSniperRule checkSniperRule;
+	private DontCheckSniperRule dontCheckSniperRule;
+	private bool haveRulesBeenAdded;
 
 	public WW2TSniperCheckEvent() {
 	}
@@ -34,17 +38,37 @@ public class WW2TSniperCheckEvent : WW2TEvent {
 	}
 
 	public override void Display() {
-		throw new System.NotImplementedException();
+		ViewEvent viewEvent = new ViewEvent(location);
+		viewEvent.AddLine();
+		viewEvent.AddValue("Sniper Check", Color.white);
+		viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(againstSide), Color.cyan);
+		viewEvent.AddLine();
+		viewEvent.AddValue("Units in Loc #" + locationID + " may look for the sniper", Color.yellow);
+		vM.Display("ShowEventColored", viewEvent, Color.red);
+		hasBeenDisplayed = true;
 	}
 
 	/// <summary>
-	/// Would add the CheckSniper rule, which src does not hold yet, and DontCheckSniperRule.
+	/// The attacked side answers: Check Sniper or Skip Check.
 	/// </summary>
 	public override void Block() {
-		throw new System.NotImplementedException();
+		if (!haveRulesBeenAdded) {
+			checkSniperRule = new CheckSniperRule(ww2t.scenarioPlayer.GetCurrentPhase(), this);
+			ww2t.scenarioPlayer.GetCurrentPhase().AddRule(checkSniperRule);
+			dontCheckSniperRule = new DontCheckSniperRule(ww2t.scenarioPlayer.GetCurrentPhase(), this);
+			ww2t.scenarioPlayer.GetCurrentPhase().AddRule(dontCheckSniperRule);
+			haveRulesBeenAdded = true;
+		}
+		ww2t.scenario.actor = againstSide;
+		vM.Display("EnableEventSniperCheckMenu", ww2t.scenario.actor == ww2t.guiActor);
+		vM.Display("ShowActivePlayerColor", null);
 	}
 
 	public override void Free() {
-		throw new System.NotImplementedException();
+		ww2t.scenarioPlayer.GetCurrentPhase().RemoveRule(checkSniperRule);
+		ww2t.scenarioPlayer.GetCurrentPhase().RemoveRule(dontCheckSniperRule);
+		ww2t.scenarioPlayer.UnblockEvent(this);
+		ww2t.scenario.actor = previousActor;
+		ww2t.scenarioPlayer.GetCurrentPhase().Refresh();
 	}
 }

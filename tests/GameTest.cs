@@ -34,7 +34,7 @@ public abstract class GameTest : IDisposable {
 		return dir;
 	}
 
-	private static void Copy(string from, string to) {
+	protected static void Copy(string from, string to) {
 		Directory.CreateDirectory(to);
 		foreach (string file in Directory.GetFiles(from)) {
 			File.Copy(file, Path.Combine(to, Path.GetFileName(file)));

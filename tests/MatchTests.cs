@@ -56,13 +56,27 @@ public class MatchTests : GameTest {
 		scene.Frames(1);
 	}
 
+	/// <summary>
+	/// Runs frames for a while, so that the worker threads of the sniper rule's earlier tests have
+	/// shown their answers: two tests in flight may show their answers in either order.
+	/// </summary>
+	private void Settle() {
+		for (int i = 0; i < 20; i++) {
+			scene.Frames(1);
+			Thread.Sleep(5);
+		}
+	}
+
 	private void PlaceSniper(string nationality, int id) {
 		As(nationality);
+		Settle();
 		scene.Type("SelectCounter " + id);
+		Settle();
 		scene.Type("SelectHex 0 0");
 		WaitFor("[Place Sniper] |");
 		scene.Click("Place Sniper");
 		WaitFor("[Commit Sniper]\n");
+		Settle();
 		scene.Click("Commit Sniper");
 		scene.Frames(1);
 	}

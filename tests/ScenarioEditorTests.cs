@@ -165,8 +165,8 @@ public class ScenarioEditorTests : GameTest {
 	public void TheInspectorsShowAHexAndAStackAndTheirClicksSelect() {
 		OpenVillageHouse();
 		scene.Type("InspectHex 3 2");
-		Assert.Equal("Panel Inspector Hex: Hex 3 2 | [Location 13] | woodenbuilding level 0 | [Location 38] | woodenbuilding level 1 | Setup Area 0 "
-			+ "| [Show Setup Area 0] | [Select Setup Area 0]", Line("Panel Inspector Hex"));
+		Assert.Equal("Panel Inspector Hex: Hex 3 2 | [Location 13] | woodenbuilding level 0 controlled by scenarioDefender | [Location 38] "
+			+ "| woodenbuilding level 1 controlled by scenarioDefender | Setup Area 0 | [Show Setup Area 0] | [Select Setup Area 0]", Line("Panel Inspector Hex"));
 		Assert.True(scene.Click("Show Setup Area 0"));
 		Assert.Contains("| Setup Area 0: locations 13 38 14, concealment points 2 |", Line("Panel Inspector Hex"));
 		Assert.True(scene.Click("Select Setup Area 0"));

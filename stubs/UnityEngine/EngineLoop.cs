@@ -17,7 +17,7 @@ namespace UnityEngine {
 
     /// <summary>
     /// Stand-in only: plays the engine's part. RunFrame runs one frame: input of the frame, due Invoke and
-    /// coroutine callbacks, Start then Update on the behaviours live at the frame's start, then pending
+    /// coroutine callbacks, what the network received, Start then Update on the behaviours live at the frame's start, then pending
     /// Destroy calls, then Time.frameCount advances.
     /// </summary>
     public static class EngineLoop {
@@ -54,6 +54,7 @@ namespace UnityEngine {
                 Input.BeginFrame();
                 RunInvokes();
                 RunCoroutines();
+                Network.HandleReceived();
 
                 var live = new List<MonoBehaviour>();
                 foreach (GameObject root in roots.ToArray()) {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.GameObject: only the members the project calls, plus CreatePrefab (stand-in only).
+// Stand-in for Unity's UnityEngine.GameObject: only the members the project calls, plus CreatePrefab and the prefabs by name (stand-in only).
 using System;
 using System.Collections.Generic;
 
@@ -43,11 +43,16 @@ namespace UnityEngine {
         }
 
         /// <summary>
+        /// Stand-in only: the prefabs by name, the last made of a name; Network.Instantiate's other side finds them here.
+        /// </summary>
+        internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+        /// <summary>
         /// Stand-in only: makes a prefab, i.e. an asset outside the scene. It is not found by Find and gets
         /// no messages; Instantiate it to put a copy in the scene. Children parented under it leave the scene too.
         /// </summary>
         public static GameObject CreatePrefab(string name, params Type[] components) {
-            return new GameObject(name, false, components);
+            return prefabs[name] = new GameObject(name, false, components);
         }
 
         public Transform transform {

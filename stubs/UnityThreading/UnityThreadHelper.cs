@@ -1,5 +1,6 @@
 // Stand-in for the UnityThreading package (UnityThreadHelper, Dispatcher, Task): only the members the
-// project calls. Threads are real; dispatched work runs on the frame loop's thread.
+// project calls. Threads are real; dispatched work runs on the frame loop's thread, in the dispatcher's
+// Update, which first lets the threads run until they wait for it.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -22,14 +23,49 @@ public static class UnityThreadHelper {
     }
 
     /// <summary>
-    /// Called on the frame loop's thread, so its dispatcher exists before the thread needs it.
+    /// Called on the frame loop's thread, so its dispatcher exists before the thread needs it. As in
+    /// Unity, an exception ends the thread and is logged, and the program goes on.
     /// </summary>
     public static Thread CreateThread(Action action) {
         Dispatcher dispatcherOfThisThread = Dispatcher;
-        Thread thread = new Thread(() => action());
+        ChangeBusyThreads(1);
+        Thread thread = new Thread(() => {
+            isWorker = true;
+            try {
+                action();
+            } catch (Exception e) {
+                Debug.LogError(e.ToString());
+            } finally {
+                ChangeBusyThreads(-1);
+            }
+        });
         thread.IsBackground = true;
         thread.Start();
         return thread;
+    }
+
+    // Stand-in only: the threads that run and do not wait for the frame loop. Between two frames of
+    // Unity the threads get their turn; the stand-in's frames take no time, so the dispatcher waits
+    // for them (a second at most) before it runs what they dispatched.
+    internal static readonly object gate = new object();
+    internal static int busyThreads;
+    [ThreadStatic]
+    internal static bool isWorker;
+
+    internal static void ChangeBusyThreads(int change) {
+        lock (gate) {
+            busyThreads += change;
+            Monitor.PulseAll(gate);
+        }
+    }
+
+    internal static void WaitForBusyThreads() {
+        DateTime end = DateTime.UtcNow.AddSeconds(1);
+        lock (gate) {
+            while (busyThreads > 0 && DateTime.UtcNow < end) {
+                Monitor.Wait(gate, end - DateTime.UtcNow);
+            }
+        }
     }
 }
 
@@ -60,8 +96,13 @@ namespace UnityThreading {
             return task;
         }
 
+        /// <summary>
+        /// Runs what the threads dispatch until they have ended or wait for something not yet
+        /// dispatched.
+        /// </summary>
         void Update() {
             while (true) {
+                UnityThreadHelper.WaitForBusyThreads();
                 Task task;
                 lock (queue) {
                     if (queue.Count == 0) {
@@ -78,16 +119,25 @@ namespace UnityThreading {
         private readonly Func<object> work;
         private readonly ManualResetEventSlim done = new ManualResetEventSlim(false);
         private object result;
+        private bool awaitedByWorker;
 
         internal Task(Func<object> work_) {
             work = work_;
         }
 
+        /// <summary>
+        /// A thread waiting for the work runs again from here on.
+        /// </summary>
         internal void Run() {
             try {
                 result = work();
             } finally {
-                done.Set();
+                lock (UnityThreadHelper.gate) {
+                    if (awaitedByWorker) {
+                        UnityThreadHelper.busyThreads++;
+                    }
+                    done.Set();
+                }
             }
         }
 
@@ -95,11 +145,20 @@ namespace UnityThreading {
         /// Blocks until the work has run.
         /// </summary>
         public void Wait() {
+            if (UnityThreadHelper.isWorker) {
+                lock (UnityThreadHelper.gate) {
+                    if (!done.IsSet) {
+                        awaitedByWorker = true;
+                        UnityThreadHelper.busyThreads--;
+                        Monitor.PulseAll(UnityThreadHelper.gate);
+                    }
+                }
+            }
             done.Wait();
         }
 
         public T Wait<T>() {
-            done.Wait();
+            Wait();
             return (T)result;
         }
     }
