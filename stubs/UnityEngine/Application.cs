@@ -4,20 +4,12 @@ using System.IO;
 
 namespace UnityEngine {
     public static class Application {
-        public static event Action quitting;
-
         /// <summary>Stand-in only: true once Quit has been called.</summary>
         public static bool isQuitRequested { get; internal set; }
 
-        /// <summary>Nothing is stopped; raises quitting (once) and sets isQuitRequested.</summary>
+        /// <summary>Nothing is stopped; sets isQuitRequested, for the host to end.</summary>
         public static void Quit() {
-            if (isQuitRequested) {
-                return;
-            }
             isQuitRequested = true;
-            if (quitting != null) {
-                quitting();
-            }
         }
 
         /// <summary>The game's data folder; stand-in only: settable, so the host points it at that folder. The current directory by default.</summary>

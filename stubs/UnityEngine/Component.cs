@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Component, Behaviour, MonoBehaviour, Coroutine and WaitForSeconds: only the members the project calls.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -73,54 +72,18 @@ namespace UnityEngine {
             started = false;
         }
 
-        public void Invoke(string methodName, float time) {
-            EngineLoop.AddInvoke(this, methodName, time, -1f);
-        }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate) {
             EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke() {
-            EngineLoop.CancelInvokes(this, null);
         }
 
         public void CancelInvoke(string methodName) {
             EngineLoop.CancelInvokes(this, methodName);
         }
-
-        /// <summary>
-        /// Runs the routine now up to its first yield; it then resumes during EngineLoop.RunFrame: after a
-        /// WaitForSeconds once that much Time.time has passed, after a Coroutine once that one has finished,
-        /// after anything else on the next frame.
-        /// </summary>
-        public Coroutine StartCoroutine(IEnumerator routine) {
-            if (routine == null) {
-                Debug.LogError("StartCoroutine: routine is null.");
-                return null;
-            }
-            if (!gameObject.activeInHierarchy) {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
-                return null;
-            }
-            return EngineLoop.StartCoroutine(this, routine);
-        }
     }
 
-    public sealed class Coroutine {
-        internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
-        internal bool done;
-        internal int resumeFrame;
-        internal float resumeTime;
-        internal Coroutine waitFor;
-
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
-            this.owner = owner;
-            this.routine = routine;
-        }
-    }
-
+    /// <summary>
+    /// What a coroutine yields to wait; the project starts no coroutine, so it only holds the time.
+    /// </summary>
     public sealed class WaitForSeconds {
         internal readonly float seconds;
 

@@ -11,13 +11,11 @@ namespace UnityEngine {
 
         /// <summary>Real seconds from the start of the first frame to the start of the current (or last) frame.</summary>
         public static float time { get; internal set; }
-
-        public static float deltaTime { get; internal set; }
     }
 
     /// <summary>
-    /// Stand-in only: plays the engine's part. RunFrame runs one frame: input of the frame, due Invoke and
-    /// coroutine callbacks, what the network received, Start then Update on the behaviours live at the frame's start, then pending
+    /// Stand-in only: plays the engine's part. RunFrame runs one frame: input of the frame, due InvokeRepeating
+    /// callbacks, what the network received, Start then Update on the behaviours live at the frame's start, then pending
     /// Destroy calls, then Time.frameCount advances.
     /// </summary>
     public static class EngineLoop {
@@ -31,7 +29,6 @@ namespace UnityEngine {
         internal static readonly List<GameObject> roots = new List<GameObject>();    // scene roots in order
         private static readonly List<Object> pendingDestroy = new List<Object>();
         private static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
-        private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
         private static readonly Stopwatch clock = new Stopwatch();
         private static long serialCounter;
@@ -49,11 +46,9 @@ namespace UnityEngine {
                     clock.Start();
                 }
                 float now = (float)clock.Elapsed.TotalSeconds;
-                Time.deltaTime = Time.frameCount == 0 ? 0f : now - Time.time;
                 Time.time = now;
                 Input.BeginFrame();
                 RunInvokes();
-                RunCoroutines();
                 Network.HandleReceived();
 
                 var live = new List<MonoBehaviour>();
@@ -80,7 +75,7 @@ namespace UnityEngine {
 
         /// <summary>
         /// Stand-in only: ends the scene at once, so a host can build a new one in the same process:
-        /// destroys every scene object and drops pending invokes, coroutines, keys and a quit request.
+        /// destroys every scene object and drops pending invokes, keys and a quit request.
         /// </summary>
         public static void Reset() {
             foreach (GameObject root in roots.ToArray()) {
@@ -88,7 +83,6 @@ namespace UnityEngine {
             }
             ProcessPendingDestroy();
             invokes.Clear();
-            coroutines.Clear();
             Input.Reset();
             Application.isQuitRequested = false;
         }
@@ -161,10 +155,6 @@ namespace UnityEngine {
             } else if (!shouldBeEnabled && behaviour.onEnableSent) {
                 behaviour.onEnableSent = false;
                 Send(behaviour, "OnDisable");
-            }
-            if (behaviour.isDestroyed || !go.inScene || !go.activeInHierarchy) {
-                // Like Unity, deactivating the GameObject (not merely disabling the behaviour) stops its coroutines.
-                StopCoroutines(behaviour);
             }
         }
 
@@ -248,7 +238,6 @@ namespace UnityEngine {
                 if (behaviour.awoken) {
                     Send(behaviour, "OnDestroy");
                 }
-                StopCoroutines(behaviour);
                 CancelInvokes(behaviour, null);
             }
             component.isDestroyed = true;
@@ -281,58 +270,6 @@ namespace UnityEngine {
                     Call(entry.target, method, new object[0]);
                 }
             }
-        }
-
-        // ---- Coroutines ----
-
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
-            var coroutine = new Coroutine(owner, routine);
-            Step(coroutine);
-            if (!coroutine.done) {
-                coroutines.Add(coroutine);
-            }
-            return coroutine;
-        }
-
-        private static void StopCoroutines(MonoBehaviour owner) {
-            foreach (Coroutine coroutine in coroutines) {
-                if (ReferenceEquals(coroutine.owner, owner)) {
-                    coroutine.done = true;
-                }
-            }
-            coroutines.RemoveAll(c => ReferenceEquals(c.owner, owner));
-        }
-
-        private static void RunCoroutines() {
-            foreach (Coroutine coroutine in coroutines.ToArray()) {
-                if (coroutine.done || Time.frameCount < coroutine.resumeFrame || Time.time < coroutine.resumeTime
-                    || (coroutine.waitFor != null && !coroutine.waitFor.done)) {
-                    continue;
-                }
-                Step(coroutine);
-                if (coroutine.done) {
-                    coroutines.Remove(coroutine);
-                }
-            }
-        }
-
-        private static void Step(Coroutine coroutine) {
-            bool more;
-            try {
-                more = coroutine.routine.MoveNext();
-            } catch (Exception e) {
-                Debug.LogError(e.ToString());
-                more = false;
-            }
-            if (!more) {
-                coroutine.done = true;
-                return;
-            }
-            object yielded = coroutine.routine.Current;
-            // At least one frame: the next RunFrame, or the one after the current frame when inside a frame.
-            coroutine.resumeFrame = inFrame ? Time.frameCount + 1 : Time.frameCount;
-            coroutine.resumeTime = yielded is WaitForSeconds ? Time.time + ((WaitForSeconds)yielded).seconds : float.MinValue;
-            coroutine.waitFor = yielded as Coroutine;
         }
 
         // ---- Messages by name ----

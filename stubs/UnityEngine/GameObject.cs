@@ -10,12 +10,6 @@ namespace UnityEngine {
         private bool active = true;
         private Transform ownTransform;
 
-        public GameObject() : this("New Game Object") {
-        }
-
-        public GameObject(string name) : this(name, new Type[0]) {
-        }
-
         public GameObject(string name, params Type[] components) : this(name, true, components) {
         }
 
@@ -60,10 +54,6 @@ namespace UnityEngine {
         }
 
         public int layer { get; set; }
-
-        public bool activeSelf {
-            get { return active; }
-        }
 
         public bool activeInHierarchy {
             get {

@@ -50,10 +50,6 @@ namespace UnityEngine {
             get { return held.Count > 0; }
         }
 
-        public static bool anyKeyDown {
-            get { return down.Count > 0; }
-        }
-
         /// <summary>There is no scroll wheel in this stand-in: always zero.</summary>
         public static Vector2 mouseScrollDelta {
             get { return Vector2.zero; }

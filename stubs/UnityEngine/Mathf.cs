@@ -3,67 +3,20 @@ using System;
 
 namespace UnityEngine {
     public static class Mathf {
-        public const float PI = (float)Math.PI;
-        public const float Infinity = float.PositiveInfinity;
-
         public static int Max(int a, int b) {
             return a > b ? a : b;
-        }
-
-        public static int Max(params int[] values) {
-            if (values.Length == 0) {
-                return 0;
-            }
-            int max = values[0];
-            foreach (int v in values) {
-                max = v > max ? v : max;
-            }
-            return max;
         }
 
         public static float Max(float a, float b) {
             return a > b ? a : b;
         }
 
-        public static float Max(params float[] values) {
-            if (values.Length == 0) {
-                return 0f;
-            }
-            float max = values[0];
-            foreach (float v in values) {
-                max = v > max ? v : max;
-            }
-            return max;
-        }
-
         public static int Min(int a, int b) {
             return a < b ? a : b;
         }
 
-        public static int Min(params int[] values) {
-            if (values.Length == 0) {
-                return 0;
-            }
-            int min = values[0];
-            foreach (int v in values) {
-                min = v < min ? v : min;
-            }
-            return min;
-        }
-
         public static float Min(float a, float b) {
             return a < b ? a : b;
-        }
-
-        public static float Min(params float[] values) {
-            if (values.Length == 0) {
-                return 0f;
-            }
-            float min = values[0];
-            foreach (float v in values) {
-                min = v < min ? v : min;
-            }
-            return min;
         }
 
         public static int Abs(int value) {
@@ -72,10 +25,6 @@ namespace UnityEngine {
 
         public static float Abs(float f) {
             return Math.Abs(f);
-        }
-
-        public static int Clamp(int value, int min, int max) {
-            return value < min ? min : (value > max ? max : value);
         }
 
         public static float Clamp(float value, float min, float max) {
@@ -87,37 +36,8 @@ namespace UnityEngine {
             return f >= 0f ? 1f : -1f;
         }
 
-        public static float Floor(float f) {
-            return (float)Math.Floor(f);
-        }
-
-        public static float Ceil(float f) {
-            return (float)Math.Ceiling(f);
-        }
-
-        /// <summary>Halves round to the even neighbour (as Unity).</summary>
-        public static float Round(float f) {
-            return (float)Math.Round(f);
-        }
-
-        public static int FloorToInt(float f) {
-            return (int)Math.Floor(f);
-        }
-
-        public static int CeilToInt(float f) {
-            return (int)Math.Ceiling(f);
-        }
-
-        public static int RoundToInt(float f) {
-            return (int)Math.Round(f);
-        }
-
         public static float Sqrt(float f) {
             return (float)Math.Sqrt(f);
-        }
-
-        public static float Pow(float f, float p) {
-            return (float)Math.Pow(f, p);
         }
     }
 
@@ -140,14 +60,6 @@ namespace UnityEngine {
                 return minInclusive;
             }
             return generator.Next(minInclusive, maxExclusive);
-        }
-
-        public static float Range(float minInclusive, float maxInclusive) {
-            return minInclusive + (float)generator.NextDouble() * (maxInclusive - minInclusive);
-        }
-
-        public static float value {
-            get { return (float)generator.NextDouble(); }
         }
     }
 }

@@ -27,10 +27,6 @@ namespace UnityEngine {
             return (Object)MemberwiseClone();
         }
 
-        public static Object Instantiate(Object original) {
-            return CloneObject(original, null);
-        }
-
         public static T Instantiate<T>(T original) where T : Object {
             return (T)CloneObject(original, null);
         }
@@ -45,10 +41,6 @@ namespace UnityEngine {
             EngineLoop.QueueDestroy(obj);
         }
 
-        public static implicit operator bool(Object exists) {
-            return !IsNull(exists);
-        }
-
         public static bool operator ==(Object x, Object y) {
             if ((object)x == null) {
                 return IsNull(y);
@@ -61,21 +53,6 @@ namespace UnityEngine {
 
         public static bool operator !=(Object x, Object y) {
             return !(x == y);
-        }
-
-        public override bool Equals(object other) {
-            if (other == null) {
-                return isDestroyed;
-            }
-            return other is Object && this == (Object)other;
-        }
-
-        public override int GetHashCode() {
-            return base.GetHashCode();
-        }
-
-        public override string ToString() {
-            return name + " (" + GetType().FullName + ")";
         }
 
         private static bool IsNull(Object o) {

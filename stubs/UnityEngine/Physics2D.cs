@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
     public class Collider2D : Behaviour {
-        public Vector2 offset { get; set; }
 
         internal virtual bool ContainsPoint(Vector2 point) {
             return false;
@@ -14,7 +13,7 @@ namespace UnityEngine {
         public float radius { get; set; } = 0.5f;
 
         internal override bool ContainsPoint(Vector2 point) {
-            Vector2 centre = (Vector2)transform.position + offset;
+            Vector2 centre = (Vector2)transform.position;
             return (point - centre).magnitude <= radius;
         }
     }
@@ -23,14 +22,13 @@ namespace UnityEngine {
         public Vector2 size { get; set; } = Vector2.one;
 
         internal override bool ContainsPoint(Vector2 point) {
-            Vector2 d = point - ((Vector2)transform.position + offset);
+            Vector2 d = point - ((Vector2)transform.position);
             return Mathf.Abs(d.x) <= size.x / 2f && Mathf.Abs(d.y) <= size.y / 2f;
         }
     }
 
     public struct RaycastHit2D {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
 
         public Transform transform {
             get { return collider != null ? collider.transform : null; }
@@ -66,7 +64,6 @@ namespace UnityEngine {
                     if (collider.enabled && collider.ContainsPoint(origin)) {
                         best = go.serial;
                         hit.collider = collider;
-                        hit.point = origin;
                         break;
                     }
                 }

@@ -32,10 +32,6 @@ namespace UnityEngine {
             return children[index];
         }
 
-        public void SetParent(Transform parent) {
-            SetParent(parent, true);
-        }
-
         public void SetParent(Transform parent, bool worldPositionStays) {
             if (parent == parentTransform) {
                 return;

@@ -24,10 +24,6 @@ namespace UnityEngine {
             get { return (float)Math.Sqrt(x * x + y * y); }
         }
 
-        public static Vector2 operator +(Vector2 a, Vector2 b) {
-            return new Vector2(a.x + b.x, a.y + b.y);
-        }
-
         public static Vector2 operator -(Vector2 a, Vector2 b) {
             return new Vector2(a.x - b.x, a.y - b.y);
         }
@@ -38,14 +34,6 @@ namespace UnityEngine {
 
         public static Vector2 operator *(Vector2 a, float d) {
             return new Vector2(a.x * d, a.y * d);
-        }
-
-        public static Vector2 operator *(float d, Vector2 a) {
-            return new Vector2(a.x * d, a.y * d);
-        }
-
-        public static Vector2 operator /(Vector2 a, float d) {
-            return new Vector2(a.x / d, a.y / d);
         }
 
         // Like Unity: equal when closer than 1e-5.
@@ -69,14 +57,6 @@ namespace UnityEngine {
 
         public bool Equals(Vector2 other) {
             return x.Equals(other.x) && y.Equals(other.y);
-        }
-
-        public override bool Equals(object other) {
-            return other is Vector2 && Equals((Vector2)other);
-        }
-
-        public override int GetHashCode() {
-            return x.GetHashCode() ^ (y.GetHashCode() << 2);
         }
 
         public override string ToString() {
@@ -103,10 +83,6 @@ namespace UnityEngine {
             get { return new Vector3(1f, 1f, 1f); }
         }
 
-        public float magnitude {
-            get { return (float)Math.Sqrt(x * x + y * y + z * z); }
-        }
-
         public static Vector3 operator +(Vector3 a, Vector3 b) {
             return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         }
@@ -115,20 +91,8 @@ namespace UnityEngine {
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         }
 
-        public static Vector3 operator -(Vector3 a) {
-            return new Vector3(-a.x, -a.y, -a.z);
-        }
-
         public static Vector3 operator *(Vector3 a, float d) {
             return new Vector3(a.x * d, a.y * d, a.z * d);
-        }
-
-        public static Vector3 operator *(float d, Vector3 a) {
-            return new Vector3(a.x * d, a.y * d, a.z * d);
-        }
-
-        public static Vector3 operator /(Vector3 a, float d) {
-            return new Vector3(a.x / d, a.y / d, a.z / d);
         }
 
         // Like Unity: equal when closer than 1e-5.
@@ -145,14 +109,6 @@ namespace UnityEngine {
 
         public bool Equals(Vector3 other) {
             return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z);
-        }
-
-        public override bool Equals(object other) {
-            return other is Vector3 && Equals((Vector3)other);
-        }
-
-        public override int GetHashCode() {
-            return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
         }
 
         public override string ToString() {

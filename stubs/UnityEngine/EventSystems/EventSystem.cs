@@ -17,9 +17,6 @@ namespace UnityEngine.EventSystems {
             }
         }
 
-        /// <summary>Stand-in only: what IsPointerOverGameObject returns (there is no pointer); false by default.</summary>
-        public bool pointerOverGameObject { get; set; }
-
         public GameObject currentSelectedGameObject {
             get { return selected; }
         }
@@ -37,8 +34,9 @@ namespace UnityEngine.EventSystems {
             }
         }
 
+        /// <summary>The stand-in has no user interface under the pointer: always false.</summary>
         public bool IsPointerOverGameObject() {
-            return pointerOverGameObject;
+            return false;
         }
 
         private void OnEnable() {

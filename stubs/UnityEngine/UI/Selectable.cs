@@ -35,25 +35,14 @@ namespace UnityEngine.UI {
         public class SubmitEvent : UnityEvent<string> {
         }
 
-        public class OnChangeEvent : UnityEvent<string> {
-        }
 
         private string textValue = string.Empty;
         private bool allowInput;
         private SubmitEvent endEditEvent = new SubmitEvent();
-        private OnChangeEvent valueChangedEvent = new OnChangeEvent();
-        private Graphic placeholderGraphic;
 
-        /// <summary>Setting a different value raises onValueChanged.</summary>
         public string text {
             get { return textValue; }
-            set {
-                string newText = value ?? string.Empty;
-                if (newText != textValue) {
-                    textValue = newText;
-                    valueChangedEvent.Invoke(textValue);
-                }
-            }
+            set { textValue = value ?? string.Empty; }
         }
 
         /// <summary>True while activated and selected in the current EventSystem.</summary>
@@ -69,16 +58,6 @@ namespace UnityEngine.UI {
             set { endEditEvent = value; }
         }
 
-        public OnChangeEvent onValueChanged {
-            get { return valueChangedEvent; }
-            set { valueChangedEvent = value; }
-        }
-
-        public Graphic placeholder {
-            get { return placeholderGraphic; }
-            set { placeholderGraphic = value; }
-        }
-
         /// <summary>Selects this field in the current EventSystem and focuses it.</summary>
         public void ActivateInputField() {
             if (!enabled || !gameObject.activeInHierarchy || !interactable) {
@@ -90,15 +69,12 @@ namespace UnityEngine.UI {
             allowInput = true;
         }
 
-        /// <summary>Ends editing: unfocuses, shows the placeholder if empty and raises onEndEdit (as Unity).</summary>
+        /// <summary>Ends editing: unfocuses and raises onEndEdit (as Unity).</summary>
         public void DeactivateInputField() {
             if (!allowInput) {
                 return;
             }
             allowInput = false;
-            if (placeholderGraphic != null) {
-                placeholderGraphic.enabled = string.IsNullOrEmpty(textValue);
-            }
             endEditEvent.Invoke(textValue);
         }
     }
