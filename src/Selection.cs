@@ -306,10 +306,6 @@ public class Selection : AbstractFact {
 		return locations[Side(actor)];
 	}
 
-	public List<Hex> GetHexes(string actor) {
-		return hexes[Side(actor)];
-	}
-
 	public List<HexSide> GetHexSides(string actor) {
 		return hexSides[Side(actor)];
 	}
