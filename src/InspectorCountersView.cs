@@ -1,18 +1,15 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// The counters inspector: a tab for each side, then the inspected player counters, a row for each
 /// location, each counter a button with its values (InspectorCountersInput sends the clicks).
 /// </summary>
-public class InspectorCountersView : AbstractView {
+public class InspectorCountersView : InspectorView {
 	/// <summary>
 	/// The counter id shown in each cell, keyed by KeyPair(row, column).
 	/// </summary>
 	public Dictionary<KeyPair, int> counterRowsColsToID = new Dictionary<KeyPair, int>();
-	public GameObject textPrefab;
-	public GameObject buttonPrefab;
 
 	/// <summary>
 	/// Shows the side tabs and the counters, or nothing for null (no hex inspected).
@@ -80,25 +77,5 @@ public class InspectorCountersView : AbstractView {
 			}
 		}
 		return s + ", setup turn " + pc.setupCondition.turn + " phase " + pc.setupCondition.phase + " area " + pc.setupCondition.setupAreaID;
-	}
-
-	private void AddText(string s) {
-		GameObject go = Instantiate(textPrefab);
-		go.transform.SetParent(transform, false);
-		go.GetComponent<Text>().text = s;
-	}
-
-	private Button AddButton(string label, InputInterface input) {
-		GameObject go = Instantiate(buttonPrefab);
-		go.transform.SetParent(transform, false);
-		go.GetComponentInChildren<Text>().text = label;
-		go.GetComponent<ButtonEventHandler>().Initialize(input, label);
-		return go.GetComponent<Button>();
-	}
-
-	public override void Log(string output) {
-	}
-
-	public override void Log(string output, int logType) {
 	}
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// The hex inspector: a button for each location of the inspected hex with its terrain, level and
@@ -8,13 +7,11 @@ using UnityEngine.UI;
 /// (InspectorHexInput sends the clicks). A shown setup area lists its locations and concealment
 /// points.
 /// </summary>
-public class InspectorHexView : AbstractView {
+public class InspectorHexView : InspectorView {
 	/// <summary>
 	/// The location id shown in each column.
 	/// </summary>
 	public Dictionary<int, int> locationColsToID = new Dictionary<int, int>();
-	public GameObject textPrefab;
-	public GameObject buttonPrefab;
 
 	private Hex hex;
 	private List<int> shownSetupAreas = new List<int>();
@@ -63,25 +60,5 @@ public class InspectorHexView : AbstractView {
 			shownSetupAreas.Add(setupAreaID);
 		}
 		InspectHex(hex);
-	}
-
-	private void AddText(string s) {
-		GameObject go = Instantiate(textPrefab);
-		go.transform.SetParent(transform, false);
-		go.GetComponent<Text>().text = s;
-	}
-
-	private Button AddButton(string label, InputInterface input) {
-		GameObject go = Instantiate(buttonPrefab);
-		go.transform.SetParent(transform, false);
-		go.GetComponentInChildren<Text>().text = label;
-		go.GetComponent<ButtonEventHandler>().Initialize(input, label);
-		return go.GetComponent<Button>();
-	}
-
-	public override void Log(string output) {
-	}
-
-	public override void Log(string output, int logType) {
 	}
 }
