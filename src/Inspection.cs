@@ -37,9 +37,13 @@ public class Inspection : AbstractFact {
 	}
 
 	/// <summary>
-	/// Closing the scenario, or the editor with it, empties both inspectors.
+	/// Closing the scenario, or the editor with it, or leaving play empties both inspectors.
 	/// </summary>
 	public void Command_CloseScenario(string actor) {
+		Clear();
+	}
+
+	public void Command_ExitPlay(string actor) {
 		Clear();
 	}
 
@@ -76,14 +80,14 @@ public class Inspection : AbstractFact {
 	}
 
 	/// <summary>
-	/// Shows the inspected hex and the counters of the inspected side now on the inspected hexes;
-	/// null for either when nothing is inspected there.
+	/// Shows the inspected hex and the counters of the inspected side now on the inspected hexes
+	/// that the player at the screen may see; null for either when nothing is inspected there.
 	/// </summary>
 	public void Refresh() {
 		List<PlayerCounter> playerCounters = new List<PlayerCounter>();
 		foreach (Hex counterHex in counterHexes) {
 			foreach (PlayerCounter pc in counterHex.GetPlayerCounters()) {
-				if (pc.owner == side) {
+				if (pc.owner == side && !MapView.IsHiddenFromPlayer(ww2t, pc)) {
 					playerCounters.Add(pc);
 				}
 			}

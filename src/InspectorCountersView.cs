@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The counters inspector: a tab for each side, then the inspected player counters, a row for each
-/// location, each counter a button with its values (InspectorCountersInput sends the clicks).
+/// location, each counter a button with its values (InspectorCountersInput sends the clicks); an
+/// enemy unit concealed from the player at the screen only a button `concealed SIDE`.
 /// </summary>
 public class InspectorCountersView : InspectorView {
 	/// <summary>
@@ -40,8 +41,11 @@ public class InspectorCountersView : InspectorView {
 			foreach (PlayerCounter pc in playerCounters.FindAll(p => p.locationID == rows[row])) {
 				KeyPair cell = new KeyPair(row, col++);
 				counterRowsColsToID.Add(cell, pc.id);
-				AddButton("Counter " + pc.id, input).onClick.AddListener(delegate { input.Clicked(cell.x, cell.y); });
-				AddText(Values(pc));
+				bool concealed = MapView.IsConcealedFromPlayer(pc.ww2t, pc);
+				AddButton(concealed ? "concealed " + pc.owner : "Counter " + pc.id, input).onClick.AddListener(delegate { input.Clicked(cell.x, cell.y); });
+				if (!concealed) {
+					AddText(Values(pc));
+				}
 			}
 		}
 	}

@@ -11,6 +11,10 @@ public class MapEditor : AbstractFact {
 	/// Rotate turns a road or building clockwise by one hexside.
 	/// </summary>
 	public static int ROTATION_DEFAULT = 60;
+	/// <summary>
+	/// The base terrains of a hex, in the order Set Terrain steps through them.
+	/// </summary>
+	public static string[] HEX_TERRAINS = { "open", "woods", "orchard", "offboard" };
 
 	public override void IsInitialized() {
 		vM.Display("EnableMapEditorMenu", null);
@@ -101,6 +105,43 @@ public class MapEditor : AbstractFact {
 		hex.roadTemplate = templateID;
 		hex.roadRotation = int.Parse(value);
 		Changed(actor, hex, "Road " + templateID);
+	}
+
+	/// <summary>
+	/// Makes the selected hex woods.
+	/// </summary>
+	public void Command_AddWood(string actor) {
+		Command_SetTerrain(actor, "woods");
+	}
+
+	/// <summary>
+	/// Steps the base terrain of the selected hex to the next of HEX_TERRAINS.
+	/// </summary>
+	public void Command_SetTerrain(string actor) {
+		Hex hex = GetSelectedHex(actor);
+		if (hex != null) {
+			Command_SetTerrain(actor, HEX_TERRAINS[(System.Array.IndexOf(HEX_TERRAINS, hex.terrain.name) + 1) % HEX_TERRAINS.Length]);
+		}
+	}
+
+	/// <summary>
+	/// Sets the base terrain of the selected hex to the one of HEX_TERRAINS named.
+	/// </summary>
+	public void Command_SetTerrain(string actor, string name) {
+		Hex hex = GetSelectedHex(actor);
+		if (hex == null) {
+			return;
+		}
+		if (System.Array.IndexOf(HEX_TERRAINS, name) < 0) {
+			vM.Log("Unknown hex terrain " + name, Game.LOG_TYPE_ERROR);
+			return;
+		}
+		foreach (Terrain2D terrain in ww2t.map.terrainByID.Values) {
+			if (terrain.name == name) {
+				hex.terrain = terrain;
+			}
+		}
+		Changed(actor, hex, "Terrain " + name);
 	}
 
 	/// <summary>

@@ -200,13 +200,14 @@ public class MapView : AbstractView {
 
 	/// <summary>
 	/// In play, the player at the screen sees no hidden enemy unit, and a concealed one only as a
-	/// concealment counter.
+	/// concealment counter, nor the weapons either holds (on the map and in the counters inspector).
 	/// </summary>
-	private static bool IsHiddenFromPlayer(WW2T ww2t, Counter counter) {
-		return IsEnemyUnit(ww2t, counter) && ((Unit)counter).IsHidden();
+	public static bool IsHiddenFromPlayer(WW2T ww2t, Counter counter) {
+		Infantry holder = counter is SupportWeapon ? ((SupportWeapon)counter).isPossessedByInfantry : null;
+		return IsEnemyUnit(ww2t, counter) && ((Unit)counter).IsHidden() || holder != null && (IsHiddenFromPlayer(ww2t, holder) || IsConcealedFromPlayer(ww2t, holder));
 	}
 
-	private static bool IsConcealedFromPlayer(WW2T ww2t, Counter counter) {
+	public static bool IsConcealedFromPlayer(WW2T ww2t, Counter counter) {
 		return IsEnemyUnit(ww2t, counter) && ((Unit)counter).IsConcealed();
 	}
 

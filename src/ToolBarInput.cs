@@ -335,6 +335,13 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
             case "Add Building":
                 iM.ww2t.Do(WW2T.ACTOR_ENGINE, "AddBuilding", new object[] { "woodenbuilding", "woodenbuilding_0", "0.5", "0.0" });
                 break;
+            case "Add Wood":
+                iM.ww2t.Do(WW2T.ACTOR_ENGINE, "AddWood");
+                break;
+            case "Set Terrain":
+                // Without a terrain named, the hex steps to the next hex terrain.
+                iM.ww2t.Do(WW2T.ACTOR_ENGINE, "SetTerrain");
+                break;
             case "Rotate":
                 iM.ww2t.Do(WW2T.ACTOR_ENGINE, "RotateTerrainDefault");
                 break;   

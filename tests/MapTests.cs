@@ -145,6 +145,30 @@ public class MapTests : GameTest {
 	}
 
 	[Fact]
+	public void AddWoodAndSetTerrainSetTheHexTerrainThatSaveMapKeeps() {
+		scene.Click("Edit Map");
+		scene.Click("New Map");
+		scene.Type("AddWood");
+		Assert.Contains("log (error): Select a hex of the map first", Log());
+		scene.Type("SelectHex 1 1");
+		Assert.True(scene.Click("Add Wood"));
+		scene.Type("SelectHex 3 3");
+		Assert.True(scene.Click("Set Terrain"));
+		scene.Type("SelectHex 3 3");
+		Assert.True(scene.Click("Set Terrain"));
+		scene.Type("SelectHex 0 0");
+		scene.Type("SetTerrain swamp");
+		Assert.Contains("log (error): Unknown hex terrain swamp", Log());
+		scene.Type("SetTerrain offboard");
+		scene.Click("Save Map");
+		scene.Click("Close Map");
+		scene.Type("LoadMap map1.map");
+		Assert.Equal("Hex 1 1: woods", HexLine(1, 1));
+		Assert.Equal("Hex 3 3: orchard", HexLine(3, 3));
+		Assert.Equal("Hex 0 0: offboard", HexLine(0, 0));
+	}
+
+	[Fact]
 	public void SelectingMarksHexesSidesVerticesAndLocationsAndEscapeClearsThem() {
 		OpenVillage();
 		scene.Type("SelectHex 0 0");

@@ -278,9 +278,12 @@ public class MatchTests : GameTest {
 		scene.Type("M hello");
 		scene.Type("SendMessage hello");
 		Assert.Equal(2, Log().FindAll(line => line == "log (error): Not possible in hotseat play").Count);
+		scene.Type("InspectHex 3 2");
+		scene.Type("InspectPlayerCountersNew 3 2");
 		Assert.True(scene.Click("Exit Play"));
 		string screen = scene.Show();
 		Assert.Contains("Panel ToolBar: [Exit Game] | [Play Match] | [Edit Map] | [Edit Scenario]", screen);
 		Assert.DoesNotContain("Event", screen);
+		Assert.DoesNotContain("Inspector", screen);
 	}
 }

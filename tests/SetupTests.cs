@@ -237,6 +237,27 @@ public class SetupTests : GameTest {
 	}
 
 	[Fact]
+	public void TheOtherSideSeesNoHiddenUnitNorItsWeaponAndConcealedUnitsOnlyAsConcealed() {
+		PlayToRussianSetup();
+		scene.Type("SelectCounter 2");
+		scene.Type("SelectHex 4 2");
+		scene.Click("Setup Unit");
+		scene.Click("Create Dummy Unit");
+		As("German");
+		Assert.Equal("Hex 4 2: orchard", Line("Hex 4 2"));
+		scene.Type("InspectPlayerCountersNew 4 2");
+		scene.Click("Inspect Defender");
+		Assert.EndsWith("| No counters of this side", Line("Panel Inspector Counters"));
+		Commit("Russian");
+		As("German");
+		Assert.Equal("Hex 4 2: orchard, concealed scenarioDefender, concealed scenarioDefender", Line("Hex 4 2"));
+		scene.Type("InspectPlayerCountersNew 4 2");
+		Assert.EndsWith("| Location 14 | [concealed scenarioDefender] | [concealed scenarioDefender]", Line("Panel Inspector Counters"));
+		As("Russian");
+		Assert.Contains("Squad 2 scenarioDefender, HeavyMachineGun 3 scenarioDefender, Dummy 15 scenarioDefender", Line("Hex 4 2"));
+	}
+
+	[Fact]
 	public void EachSideInspectsTheOtherSidesOrderOfBattleThenCommitsItsSetupInTurn() {
 		Play("village-house.xml");
 		As("German");
