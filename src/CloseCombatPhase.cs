@@ -339,7 +339,7 @@ public class CloseCombatPhase : AbstractPhase
 				EndPhase();
 			}
 			else
-				Test_UI(actor);
+				Test_UI(ww2t.guiActor);
 		}
 		else
 		{

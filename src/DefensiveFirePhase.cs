@@ -119,7 +119,7 @@ public class DefensiveFirePhase : AbstractPhase
 				EndPhase();
 			}
 			else
-				Test_UI(actor);
+				Test_UI(ww2t.guiActor);
 		}
 		else
 		{

@@ -453,7 +453,7 @@ public class MovementPhase : AbstractPhase
 				EndPhase();
 			}
 			else
-				Test_UI(actor);
+				Test_UI(ww2t.guiActor);
 		}
 		else
 		{

@@ -106,7 +106,7 @@ public class PrepFirePhase : AbstractPhase
 				EndPhase();
 			}
 			else
-				Test_UI(actor);
+				Test_UI(ww2t.guiActor);
 		}
 		else
 		{

@@ -123,7 +123,7 @@ public class RallyPhase : AbstractPhase {
 					ww2t.scenario.PassToOtherPlayer (actor);
 					ww2t.scenarioPlayer.Test();
 				}
-				Test_UI (actor);
+				Test_UI (ww2t.guiActor);
 			}
 		} else {
 			vM.Log (tooltipEndPhase, Game.LOG_TYPE_ERROR);

@@ -176,4 +176,49 @@ public class LanTests : GameTest {
 			lan.host.Expect("log (error): The network connection is lost");
 		}
 	}
+
+	[Fact]
+	public void AfterTheOtherSideEndsThePhaseEndPhaseIsOnForThisSide() {
+		using (Lan lan = new Lan(data)) {
+			// a typed command of the host (the Russians) or the client, done on both
+			void Act(Program program, string command) {
+				string line = (program == lan.host ? "scenarioDefender > " : "scenarioAttacker > ") + command;
+				program.Send("type " + command);
+				lan.host.Expect(line);
+				lan.client.Expect(line);
+			}
+			lan.Start("Defender");
+			lan.host.Expect("log: Both players ready to play");
+			Act(lan.host, "EndInspection");
+			Act(lan.client, "EndInspection");
+			Act(lan.host, "CommitSetup");
+			Act(lan.client, "CommitSetup");
+			foreach (Program program in new Program[] { lan.host, lan.client }) {
+				Act(program, "SelectCounter " + (program == lan.host ? 14 : 13));
+				Act(program, "SelectHex 0 0");
+				Act(program, "PlaceSniper");
+				program.Expect("log: Sniper placed");
+				Act(program, "CommitSniperPlacement");
+			}
+			lan.client.Send("click End Phase");
+			lan.host.Expect("log: Setup finished by scenarioAttacker");
+			lan.host.Send("show");
+			Assert.EndsWith("| [End Phase]", lan.host.Expect("Panel InfoBar"));
+			lan.client.Send("show");
+			Assert.EndsWith("| [End Phase] (off)", lan.client.Expect("Panel InfoBar"));
+			lan.host.Send("click End Phase");
+			lan.host.Expect("log: Rally Phase started");
+			lan.client.Expect("log: Rally Phase started");
+		}
+	}
+
+	[Fact]
+	public void AMessageReachesTheOtherSideWithAllItsWords() {
+		using (Lan lan = new Lan(data)) {
+			lan.Start("Defender");
+			lan.host.Expect("log: Both players ready to play");
+			lan.host.Send("type M attack at dawn");
+			Assert.Equal("log (message): Other Player said: attack at dawn", lan.client.Expect("said: "));
+		}
+	}
 }

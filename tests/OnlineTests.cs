@@ -311,8 +311,7 @@ public class OnlineTests : GameTest, IDisposable {
 		Assert.Equal("Close Combat", InfoBar("Phase"));
 		Guest("click End Phase");
 		HostLogs("log: scenarioDefender > EndPhase");
-		// the other side's End Phase turned the button off here
-		Host("type EndPhase");
+		Host("click End Phase");
 		HostLogs("log: Match 1 finished");
 		Host("click Exit Play", "click Play Match", "click Online", "click My Matches", "click Match 1");
 		Assert.Matches(@"Host alice, guest bob, finished \| Created [-0-9: ]+, last save [-0-9: ]+, last autosave [-0-9: ]+ \|", Menu());
