@@ -45,7 +45,7 @@ public class MMC : Infantry
     public override void SetLocation(Location location_)
     {
         // first overtaker gets control, if not controlled
-        if (IsInGoodOrder() && !location_.ContainsEnemyUnit(owner)) {
+        if (IsInGoodOrder() && !location_.ContainsEnemyUnit(ww2t.scenario.GetOtherSide(owner))) {
             location_.SetControl(owner, false);
         }
         base.SetLocation(location_);

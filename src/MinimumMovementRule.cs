@@ -310,11 +310,8 @@ public class MinimumMovementRule : AbstractPhaseRule
 
             foreach (var unit in movingStack.GetUnits())
             {                              
-                // Over-stacking cost is always simulated against the selected location, even when
-                // the stack is forced back to its origin.
-                StackingLimit stackingLimit = location.stackingLimit;
-                float overStackEntryCost = stackingLimit.SimulateAddCounter(unit);
-                entryCost = ww2t.terrainChart.GetMF(unit.location, location) + overStackEntryCost;
+                // A minimum move spends all the unit's MF, whatever the terrain.
+                entryCost = unit.mf;
 
                 unit.Move(entryCost, targetLocation);
                 if (presentMovingStackUnitRemoveFromPlay)

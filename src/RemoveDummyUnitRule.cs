@@ -22,7 +22,7 @@ public class RemoveDummyUnitRule : AbstractPhaseRule {
 		bool result = Test(actor);
 		if(result){
 			vM.Display("EnableButton", new object[]{"Remove Dummy Unit"});
-			tooltip = "Create Dummy Unit for 1 Concealment Point";
+			tooltip = "Remove selected Dummy Unit(s) to regain 1 Concealment Point each";
 		}
 		else {
 			vM.Display("DisableButton", new object[]{"Remove Dummy Unit"});

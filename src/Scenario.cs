@@ -324,7 +324,7 @@ public class Scenario : AbstractFact {
     }
 
 	public Sniper GetSniper(string owner){
-		return sniperByOwner[owner];
+		return sniperByOwner.ContainsKey(owner) ? sniperByOwner[owner] : null;
 	}
 
     public void ResetFireGroups () {
@@ -623,7 +623,7 @@ public class Scenario : AbstractFact {
             // Removing a unit can hand its location to the other side. A good-order MMC takes real
             // control and stops the scan. A dummy sets dummy control, which a later good-order MMC
             // in the same list can still override.
-            if (unit.location.ContainsEnemyUnit(otherSide)) {
+            if (unit.location.ContainsEnemyUnit(otherSide) && !unit.location.ContainsEnemyUnit(unit.owner)) {
                 foreach (Unit enemyUnit in unit.location.GetUnits(otherSide)) {
                     if (enemyUnit.Is(typeof(MMC))) {
                         MMC enemyMMC = (MMC)enemyUnit;

@@ -165,7 +165,8 @@ public class SelfRallyRule : AbstractPhaseRule
 
             // A natural 12 always gives Casualty Reduction, whatever the DRM. CasualtyReduction
             // returns the new unit, which may be null, and the null check further down relies on
-            // this.
+            // this; the event shows the unit that rolled.
+            Unit rollingUnit = unitToSelfRally;
             if (selfRallyDRnat == 12)
             {
                 vM.Log("Infantry: " + unitToSelfRally.id + " Self Rally attempt failed with original DR of 12 which results in Casualty Reduction");
@@ -196,8 +197,8 @@ public class SelfRallyRule : AbstractPhaseRule
 
 
             viewEvent.AddValue(line,
-                             unitToSelfRally.GetType().ToString() + " #"
-                             + unitToSelfRally.id + "  Morale " + unitToSelfRally.brokenMorale + " DR "
+                             rollingUnit.GetType().ToString() + " #"
+                             + rollingUnit.id + "  Morale " + rollingUnit.brokenMorale + " DR "
                              + selfRallyDRnat + (selfRallyDRM < 0 ? " -" : " +") + Mathf.Abs(selfRallyDRM) + " DRM = ", Color.black);
 
             viewEvent.AddValue(line, selfRallyDRfin.ToString(), Color.black);

@@ -261,8 +261,7 @@ public class Unit : PlayerCounter
 
         vM.Log("Infantry # " + id + " performs Pin Task Check, original DR of " + result.originalDR + ", finalDR " + result.finalDR);
 
-        // The original 2d6 sum is tested against morale, not the final DR that the result records.
-        if (diceRoll.sum > GetMorale()) {
+        if (result.finalDR > GetMorale()) {
             if (isBroken) {
                 vM.Log("Infantry # " + id + " pinned to no effect since already broken");
             } else {

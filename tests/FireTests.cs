@@ -368,8 +368,9 @@ public class FireTests : GameTest {
 		UnityEngine.Random.seed = SeedFor(6, 5, 3, 4);
 		MoraleCheck check = new MoraleCheck(new List<Unit> { Counter(9), Counter(12) }, 0, true);
 		Assert.Equal(new string[] { "Leader #12 MC 11+0 = 11: broken", "Squad #9 MC 7+0 = 7: pinned" }, check.results);
+		// the PTC tests the final DR against the morale
 		UnityEngine.Random.seed = SeedFor(4, 4);
-		Assert.Equal(1, new PinTaskCheck(new List<Unit> { Counter(9) }, 0, true).unitsPinned);
+		Assert.Equal(new string[] { "Squad #9 PTC 8-1 = 7: passed" }, new PinTaskCheck(new List<Unit> { Counter(9) }, -1, true).results);
 	}
 
 	[Fact]

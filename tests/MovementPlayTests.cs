@@ -170,6 +170,7 @@ public class MovementPlayTests : GameTest {
 		scene.Type("SelectHex 2 3");
 		Assert.Equal("Minimum Move infantry for MF cost all", scene.Hover("Minimum Move"));
 		ClickAndPass("Minimum Move");
+		Assert.Contains("Minimum Move German | From/to Hex (Loc#) 2,4 (#22) to 2,3 (#17) | 7 MF spent | Units  #9  #12", scene.Show());
 		Assert.Contains("German Squad 1 4-6-7 pinned CX move ended", Inspected(9));
 		scene.Type("SelectHex 2 2");
 		Assert.Equal("This unit has already ended its move", scene.Hover("Move"));

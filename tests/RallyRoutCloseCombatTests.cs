@@ -110,6 +110,18 @@ public class RallyRoutCloseCombatTests : GameTest {
 	}
 
 	[Fact]
+	public void AnOriginalTwelveOnSelfRallyShowsTheRollAndCRWhenItsWoundKillsTheLeader() {
+		Play("Rally", "12 locationID=21 isBroken=true");
+		scene.Type("SelectCounter 12");
+		// 6, 6 for the self rally, 6 for the wound
+		Dice(6, 6, 6);
+		Assert.True(scene.Click("Self Rally"));
+		Assert.Contains("Event: Self Rally German | Leader #12  Morale ", scene.Show());
+		Assert.Contains(" DR 12 +1 DRM =  13 | Self Rallied 0 Failed 0 CR 1", scene.Show());
+		Assert.DoesNotContain("Leader 12", Line("Hex 1 4"));
+	}
+
+	[Fact]
 	public void ASquadDeploysIntoHalfSquadsUnderItsLeaderAndTheyRecombine() {
 		Play("Rally", "7 locationID=22", "8 locationID=22");
 		scene.Type("SelectCounter 7");
@@ -200,6 +212,9 @@ public class RallyRoutCloseCombatTests : GameTest {
 		scene.Click("Advance");
 		Assert.EndsWith("Squad 2 scenarioDefender, HalfSquad 4 scenarioDefender level 1, Leader 6 scenarioDefender level 1, HeavyMachineGun 3 scenarioDefender, "
 			+ "MediumMachineGun 5 scenarioDefender level 1, Squad 7 scenarioAttacker, Flamethrower 8 scenarioAttacker", Line("Hex 3 2"));
+		// the Russian squad still there keeps the location
+		scene.Type("InspectHex 3 2");
+		Assert.Contains("| [Location 13] | woodenbuilding level 0 controlled by scenarioDefender |", Line("Panel Inspector Hex"));
 		scene.Type("SelectHex 3 3");
 		Assert.Equal("This unit has already advanced this phase", scene.Hover("Advance"));
 		scene.Key(KeyCode.Escape);
@@ -277,6 +292,9 @@ public class RallyRoutCloseCombatTests : GameTest {
 		Submit("Russian");
 		Assert.Contains("Event: Close Combat Location #13 | German Group 0 #7 FP 5 vs #2 FP 4 kill 6 DR 8 -1 DRM = 7 Casualty Reduction of Unit #2 | "
 			+ "Russian Group 0 #14 FP 2 vs #7 FP 5 kill 4 DR 12 +1 DRM = 13 No effect | Melee continues", scene.Show());
+		// the half squad left of the squad keeps the location
+		scene.Type("InspectHex 3 2");
+		Assert.Contains("| [Location 13] | woodenbuilding level 0 controlled by scenarioDefender |", Line("Panel Inspector Hex"));
 	}
 
 	[Fact]

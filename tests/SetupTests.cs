@@ -231,6 +231,7 @@ public class SetupTests : GameTest {
 		scene.Type("SelectCounter 6");
 		Assert.Equal("Select only dummy units", scene.Hover("Remove Dummy Unit"));
 		scene.Type("SelectCounter 6");
+		Assert.Equal("Remove selected Dummy Unit(s) to regain 1 Concealment Point each", scene.Hover("Remove Dummy Unit"));
 		Assert.True(scene.Click("Remove Dummy Unit"));
 		Assert.DoesNotContain("Dummy 15", Line("Hex 3 2"));
 		Assert.Equal("1", ConcealmentPoints());
@@ -302,6 +303,22 @@ public class SetupTests : GameTest {
 		Assert.Equal("Hex 4 4: open, Sniper 14 scenarioDefender", Line("Hex 4 4"));
 		Assert.Equal("Hex 2 2: open, dirtroad_0, selected, Sniper 13 scenarioAttacker", Line("Hex 2 2"));
 		// both sides may now end the setup phase
+		Assert.Equal("End Phase", scene.Hover("End Phase"));
+	}
+
+	[Fact]
+	public void ASideWithoutASniperCommitsItsSniperPlacementAtOnce() {
+		// with a SAN of 1 the Germans get no sniper, and the Russian one is counter 13
+		XDocument scenario = XDocument.Load(Path.Combine(data, "scenarios", "village-house.xml"));
+		scenario.Root.Element("sanAttacker").Value = "1";
+		scenario.Save(Path.Combine(data, "scenarios", "village-house.xml"));
+		PlayToRussianSetup();
+		Commit("Russian");
+		Commit("German");
+		PlaceSniper("Russian", 13, "4 4");
+		As("German");
+		Settle();
+		Assert.True(scene.Click("Commit Sniper"));
 		Assert.Equal("End Phase", scene.Hover("End Phase"));
 	}
 
