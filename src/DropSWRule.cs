@@ -32,12 +32,12 @@ public class DropSWRule : AbstractPhaseRule {
 			tooltip = Tooltip.TOOLTIP_DROP_SW_SELECT_ATTACKER_UNIT;
 			canDo = false;
 		}
-		if (canDo && ww2t.selection.GetPlayerCounters(actor).Count == 0) {
+		if (canDo && ww2t.selection.GetPlayerCounters(actor, actor).Count == 0) {
 			tooltip = Tooltip.TOOLTIP_DROP_SW_SELECT_UNIT_IN_POSSESSION_OF_SW;
 			canDo = false;
 		}
 		if (canDo) {
-			List<PlayerCounter> playerCounters = ww2t.selection.GetPlayerCounters(actor);
+			List<PlayerCounter> playerCounters = ww2t.selection.GetPlayerCounters(actor, actor);
 			Infantry infantry = null;
 			droppedSupportWeapon = null;
 			// Each counter is checked for being offboard before its type, so any offboard counter
@@ -76,6 +76,10 @@ public class DropSWRule : AbstractPhaseRule {
 						break;
 					}
 				}
+			}
+			if (canDo && droppedSupportWeapon == null) {
+				tooltip = Tooltip.TOOLTIP_DROP_SW_SELECT_A_SW_AND_ITS_POSSESSING_UNIT;
+				canDo = false;
 			}
 		}
 		return canDo;

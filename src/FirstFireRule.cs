@@ -319,6 +319,7 @@ public class FirstFireRule : AbstractPhaseRule
             List<SupportWeapon> machineGunsECMFROInWoodForResidualFire = new List<SupportWeapon>();
             foreach (SupportWeapon sw in fireGroup.sws)
             {
+                movingStack.FiredUponBy(sw);
                 sw.isPossessedByInfantry.UseSupportWeapon(sw);
                 fireAttack.CheckForMalfunctionedSupportWeapon(sw);
                 if (sw.hasFirstFired)

@@ -14,16 +14,8 @@ public class InspectorHexInput : MonoBehaviour, InputInterface {
 	}
 
 	public void ClickedSetupAreaShow(int setupAreaID) {
-		// The ID must belong to a SetupArea, because the explicit cast throws on any other counter
-		// type.
-		SetupArea setupArea = (SetupArea)iM.ww2t.scenario.GetCounterByID (setupAreaID);
-		// An already selected area gets SelectSetupArea again, and otherwise the view only shows
-		// or hides the area with no game action.
-		if (iM.ww2t.selection.IsSetupAreaSelected(setupArea, iM.ww2t.guiActor)) {
-			iM.ww2t.Do(iM.ww2t.guiActor, "SelectSetupArea", new object[]{setupAreaID.ToString ()});
-		} else {
-			iM.ww2t.game.vM.Display("ShowHideSetupArea", setupAreaID);
-		}
+		// The view only shows or hides the area, with no game action.
+		iM.ww2t.game.vM.Display("ShowHideSetupArea", setupAreaID);
 	}
 
 	public void ClickedSetupAreaSelect(int setupAreaID) {

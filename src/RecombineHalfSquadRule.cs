@@ -167,6 +167,7 @@ public class RecombineHalfSquadRule : AbstractPhaseRule
 
             // SSR
             ww2t.scenario.infantriesAttemptedRecombine.Add(squad.id);
+            ww2t.scenario.infantriesAttemptedRecombine.Add(leader.id);
 
 
             ConcealmentCheck concealmentCheck = new ConcealmentCheck(ww2t);

@@ -328,9 +328,9 @@ public class RoutRule : AbstractPhaseRule {
 						normalRange = sw.GetRange();
 					}
 				}
-				// The enemy counts when its own range or its best functioning weapon range is
-				// above zero.
-				if(normalRange > 0){
+				// The enemy counts when the unit lies within its own range or its best
+				// functioning weapon range.
+				if(enemy.hex.DistanceFrom(unit.hex) <= normalRange){
 					enemyInLOSInNormalRange = true;
 				}
 			}

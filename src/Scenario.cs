@@ -696,14 +696,14 @@ public class Scenario : AbstractFact {
 	}
 
 	public void SetLocationControl(int locationID, string side, bool byDummyUnit) {
-        // Does nothing before IsInitialized has built the index. A new LocControl is created with
-        // side only, and byDummyUnit is not passed to it.
+        // Does nothing before IsInitialized has built the index.
         if (locationControlByLocationID != null) {
             if (locationControlByLocationID.ContainsKey(locationID)) {
                 ((LocControl)locationControlByLocationID[locationID]).SetControl(side, byDummyUnit);
             }
             else {
                 LocControl lC = new LocControl(locationID, side);
+                lC.byDummyUnit = byDummyUnit;
 				this.locationControl.Add(lC);
 				this.locationControlByLocationID.Add(locationID, lC);
 			}
@@ -777,7 +777,8 @@ public class Scenario : AbstractFact {
         if (losBetweenUnits.ContainsKey(unit)) {
             List<Unit> tempVisibleUnitList = new List<Unit>();
             // Enemies seen before are rechecked first. Ones that lost LOS drop this unit from
-            // their own lists. The second loop then adds any enemies newly in sight.
+            // their own lists. The second loop then adds any enemies newly in sight, and
+            // AddLOSUnit puts this unit on their lists.
             foreach (Unit enemyUnit in losBetweenUnits[unit].ToArray()) {
                 LineOfSight los = new LineOfSight(ww2t, unit.location, enemyUnit.location);
                 if (los.hasLOS) {
@@ -803,6 +804,9 @@ public class Scenario : AbstractFact {
 
     private void AddLOSUnit(List<Unit> visibleUnits, Unit unit, Unit enemyUnit, LineOfSight los) {
         visibleUnits.Add(enemyUnit);
+        if (!losBetweenUnits[enemyUnit].Contains(unit)) {
+            losBetweenUnits[enemyUnit].Add(unit);
+        }
         UnitKeyPair keyPair = new UnitKeyPair(unit, enemyUnit);
         if (losBetweenUnitsHindrance.ContainsKey(keyPair)) {
             losBetweenUnitsHindrance[keyPair] = los.hindranceDRM > 0;

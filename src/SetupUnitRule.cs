@@ -127,20 +127,13 @@ public class SetupUnitRule : AbstractPhaseRule
         {
             // CONCEALMENT (19): reduce when splitting concealed and unconcealed
             subtractConcealmentPoint = true;
-
-            // addConcealmentPoint still holds its value from the previous Test call here, because
-            // it is reset only below.
-            if (setupArea.concealmentPoints == 0 && !addConcealmentPoint)
-            {
-                tooltip = Tooltip.TOOLTIP_SETUP_SPLIT_CONCEALED;
-                canDo = false;
-            }
         }
 
-        // A concealed friendly unit already at the target location earns a point. If a point would
-        // be both added and subtracted, the two cancel in Command_SetupUnit.
+        // A concealed moving unit joining a concealed friendly unit already at the target location
+        // earns a point. If a point would be both added and subtracted, the two cancel in
+        // Command_SetupUnit.
         addConcealmentPoint = false;
-        if (canDo)
+        if (canDo && movingContainsConcealedUnit)
         {
             foreach (Unit unit in location.GetUnits(actor))
             {
@@ -150,6 +143,12 @@ public class SetupUnitRule : AbstractPhaseRule
                     break;
                 }
             }
+        }
+
+        if (subtractConcealmentPoint && setupArea.concealmentPoints == 0 && !addConcealmentPoint)
+        {
+            tooltip = Tooltip.TOOLTIP_SETUP_SPLIT_CONCEALED;
+            canDo = false;
         }
 
         if(canDo)

@@ -200,8 +200,8 @@ public class  ThrowDCRule : AbstractPhaseRule
 		}
 		if (canDo)
 		{
-			// These flags are set during Test, before the phase checks, so they stay on the charge
-			// even when a later check fails the throw.
+			// Each Test sets these flags anew from the thrower, before the phase checks.
+			dc.ownerWasCX = dc.ownerWasElite = dc.dcWasCaptured = false;
 			if (throwingInfantry.isExhausted)
 			{
 				dc.ownerWasCX = true;

@@ -209,6 +209,21 @@ public class FireTests : GameTest {
 	}
 
 	[Fact]
+	public void ASupportWeaponFirstFiresOnceForEachMFTheStackSpends() {
+		PlayToPrepFire();
+		Click("German", "End Phase");
+		scene.Type("SelectPlayerCountersNew 2 4");
+		scene.Type("SelectHex 2 3");
+		scene.Click("Move");
+		As("Russian");
+		// the HMG keeps its rate of fire (first die 1), but the stack spent 1 MF
+		Fire("Defensive First Fire", "2 3", new int[] { 1, 6 }, 3);
+		scene.Type("DeselectAll");
+		scene.Type("SelectCounter 3");
+		Assert.Equal(Tooltip.TOOLTIP_DEFENSIVE_FIRST_FIRE_NOT_ENOUGH_MF, scene.Hover("Defensive First Fire"));
+	}
+
+	[Fact]
 	public void FinalFireNeedsLineOfSightAndHalvesAtLongRangeAndOpportunityFireFiresWholeButCowersInAdvancingFire() {
 		PlayToPrepFire();
 		scene.Type("SelectCounter 7");
@@ -274,6 +289,8 @@ public class FireTests : GameTest {
 	public void AThrownDemolitionChargeAttacksItsTargetAndThenTheThrowersLocation() {
 		PlayToPrepFire();
 		MoveNextToTheHouse(false);
+		// a charge once tested in the hands of a CX unit brings no CX to this thrower
+		SaveEditAndPlay("German", "<ownerWasCX>false</ownerWasCX>", "<ownerWasCX>true</ownerWasCX>");
 		Fire("Throw Demolition Charge", "3 2", new int[] { 1, 1 }, 11);
 		string screen = scene.Show();
 		Assert.Contains("Event: Thrown DC German | Firing DemolitionCharge #11 | DR 1+1 = 2 | Loc #13: 30 FP, column 30, DRM TEM +2 = +2 | Final DR 4: 2KIA | Squad #2 eliminated", screen);

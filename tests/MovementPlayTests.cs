@@ -288,6 +288,14 @@ public class MovementPlayTests : GameTest {
 	[Fact]
 	public void ASquadDropsItsLMGAndRecoversIt() {
 		Play("Movement");
+		// the Russians' squad and HMG are not the German's to drop, nor is a weapon alone
+		scene.Type("SelectCounter 2");
+		scene.Type("SelectCounter 3");
+		Assert.Equal("Select one unit and a SW it possesses", scene.Hover("Drop Support Weapon"));
+		scene.Type("DeselectAll");
+		scene.Type("SelectCounter 10");
+		Assert.Equal("Select a SW and the unit possessing it", scene.Hover("Drop Support Weapon"));
+		scene.Type("SelectCounter 10");
 		scene.Type("SelectCounter 9");
 		Assert.Equal("Select a SW and the unit possessing it", scene.Hover("Drop Support Weapon"));
 		scene.Type("SelectCounter 10");

@@ -138,6 +138,10 @@ public class RallyRoutCloseCombatTests : GameTest {
 		scene.Click("Recombine Half Squad");
 		Assert.Contains("log: Half Squads recombined into Squad # 15", Log());
 		Assert.Contains("Squad 15 scenarioAttacker", Line("Hex 2 4"));
+		// the leader has had his one recombination too
+		scene.Type("DeselectAll");
+		scene.Type("SelectCounter 12");
+		Assert.Equal("This unit has already attempted to recombine", scene.Hover("Recombine Half Squad"));
 	}
 
 	/// <summary>
@@ -177,6 +181,36 @@ public class RallyRoutCloseCombatTests : GameTest {
 		scene.Type("SelectCounter 2");
 		scene.Type("SelectCounter 6");
 		Assert.Equal("Select only units that can or must rout", scene.Hover("Rout"));
+	}
+
+	[Fact]
+	public void ABrokenUnitInSightOfAnEnemyBeyondItsNormalRangeNeedNotRout() {
+		// squad 7 (normal range 4) is six hexes away in hex 3 4
+		Play("Rout", "2 locationID=0 isBroken=true", "3 locationID=0");
+		scene.Click("End Phase");
+		As("Russian");
+		scene.Click("End Phase");
+		Assert.Contains("Squad 2 scenarioDefender", Line("Hex 0 0"));
+	}
+
+	[Fact]
+	public void ABrokenUnitThatAMovingEnemyComesToSeeMustRout() {
+		Play("Movement", "2 locationID=9 isBroken=true", "3 locationID=9");
+		foreach (string move in new string[] { "2 4 to 2 3", "2 3 to 2 2" }) {
+			scene.Type("SelectPlayerCountersNew " + move.Substring(0, 3));
+			scene.Type("SelectHex " + move.Substring(7));
+			scene.Click("Move");
+			scene.Frames(1);
+			scene.Click("Pass other Player");
+		}
+		foreach (string side in new string[] { "German", "Russian", "German", "German" }) {
+			As(side);
+			scene.Click("End Phase");
+		}
+		As("Russian");
+		scene.Type("SelectCounter 2");
+		WaitFor("rout path step 1");
+		Assert.Contains("rout path step 1", scene.Show());
 	}
 
 	[Fact]

@@ -129,6 +129,17 @@ public class SetupTests : GameTest {
 	}
 
 	[Fact]
+	public void ShowSetupAreaMarksTheAreaAndKeepsItSelected() {
+		PlayToRussianSetup();
+		scene.Type("SelectCounter 2");
+		scene.Type("SelectHex 4 2");
+		scene.Type("InspectHex 4 2");
+		scene.Click("Show Setup Area 0");
+		Assert.Contains("setup area 0", Line("Hex 4 2"));
+		Assert.Equal("Setup Unit in designated Location", scene.Hover("Setup Unit"));
+	}
+
+	[Fact]
 	public void SetupAssignSupportWeaponGivesTheWeaponToTheOneSelectedInfantryOfItsArea() {
 		PlayToRussianSetup();
 		scene.Type("SelectCounter 6");
@@ -211,6 +222,31 @@ public class SetupTests : GameTest {
 	}
 
 	[Fact]
+	public void SetupUnitEarnsAConcealmentPointOnlyWhenAConcealedUnitJoinsConcealedOnes() {
+		PlayToRussianSetup();
+		ShowRussianSetupArea();
+		scene.Type("SelectPlayerCountersNew 3 2");
+		scene.Click("(Un-)Conceal Unit");
+		Assert.Equal("0", ConcealmentPoints());
+		// the concealed half squad leaves the concealed leader to join the concealed squad: the
+		// point it costs and the point it earns cancel
+		scene.Key(KeyCode.Escape);
+		scene.Type("SelectCounter 4");
+		scene.Type("SelectLocation 13");
+		Assert.Equal("Setup Unit in designated Location", scene.Hover("Setup Unit"));
+		Assert.True(scene.Click("Setup Unit"));
+		Assert.Equal("0", ConcealmentPoints());
+		// the leader, unconcealed, earns nothing joining them
+		scene.Key(KeyCode.Escape);
+		scene.Type("SelectCounter 6");
+		scene.Click("(Un-)Conceal Unit");
+		Assert.Equal("1", ConcealmentPoints());
+		scene.Type("SelectLocation 13");
+		Assert.True(scene.Click("Setup Unit"));
+		Assert.Equal("1", ConcealmentPoints());
+	}
+
+	[Fact]
 	public void CreateDummyUnitSpendsAConcealmentPointAndRemoveDummyUnitEarnsItBack() {
 		PlayToRussianSetup();
 		ShowRussianSetupArea();
@@ -256,6 +292,24 @@ public class SetupTests : GameTest {
 		Assert.EndsWith("| Location 14 | [concealed scenarioDefender] | [concealed scenarioDefender]", Line("Panel Inspector Counters"));
 		As("Russian");
 		Assert.Contains("Squad 2 scenarioDefender, HeavyMachineGun 3 scenarioDefender, Dummy 15 scenarioDefender", Line("Hex 4 2"));
+	}
+
+	[Fact]
+	public void ControlThatADummyTakesIsSavedAsDummyControl() {
+		PlayToRussianSetup();
+		scene.Type("SelectHex 4 2");
+		scene.Click("Create Dummy Unit");
+		scene.Type("SaveMatch");
+		scene.Type("ExitPlay");
+		// a German leader put beside the dummy in the editor and removed leaves its location to it
+		scene.Click("Edit Scenario");
+		scene.Click("Select Scenario");
+		scene.Click("save-m.xml");
+		scene.Type("AddLeader German scenarioAttacker 9 -1 14");
+		scene.Type("RemoveCounterByID 16");
+		scene.Type("SaveScenarioAs dummy.xml");
+		XElement control = XDocument.Load(Path.Combine(data, "scenarios", "dummy.xml")).Root.Element("locationControl").Elements().First(c => (string)c.Element("loc") == "14");
+		Assert.Equal("scenarioDefender true", (string)control.Element("side") + " " + (string)control.Element("byDummyUnit"));
 	}
 
 	[Fact]
