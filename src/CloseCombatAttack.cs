@@ -157,9 +157,10 @@ public class CloseCombatAttack : AbstractFact {
 
 	/// <summary>
 	/// Starts the attack over with the units now in its location, each side in one row: a
-	/// resolved close combat keeps only its survivors.
+	/// resolved close combat keeps only its survivors, and ambush belongs to its first round.
 	/// </summary>
 	public void Restart() {
+		sideWithAmbushStatus = string.Empty;
 		attackerUnits = new List<Unit>();
 		defenderUnits = new List<Unit>();
 		attackerUnitIDs.Clear();

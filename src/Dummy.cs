@@ -14,4 +14,8 @@ public class Dummy : Unit {
 		// A dummy is a concealment counter: it enters play concealed.
 		isConcealed = true;
 	}
+
+	public override void Unconceal() {
+		RemoveFromPlay();
+	}
 }

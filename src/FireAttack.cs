@@ -166,6 +166,17 @@ public class FireAttack {
 		diceRoll = ww2t.dice.Roll(2);
 		cowering = diceRoll.result[0] == diceRoll.result[1] && !fireGroup.isDirectedByLeader;
 		Resolve(fireGroup, cowering ? 1 : 0, fireAttackType == FireAttackType.FirstFire ? LLMCMode.MovingStack : LLMCMode.Location);
+		// The firers (and the holders of the weapons fired) may lose concealment by firing.
+		List<Unit> firers = new List<Unit>(fireGroup.mmcs);
+		firers.AddRange(fireGroup.leaders);
+		foreach (SupportWeapon sw in fireGroup.sws) {
+			if (!firers.Contains(sw.isPossessedByInfantry)) {
+				firers.Add(sw.isPossessedByInfantry);
+			}
+		}
+		ConcealmentCheck concealmentCheck = new ConcealmentCheck(ww2t);
+		concealmentCheck.CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit(firers);
+		concealmentCheck.RequestRevealEvent(firers, actor, ww2t.scenario.GetOtherSide(actor));
 		WW2TSniperEvent.Probe(ww2t, actor, diceRoll.sum, fireGroup.mmcs.Count > 0 ? fireGroup.mmcs[0].location : fireGroup.sws[0].location);
 	}
 
@@ -189,6 +200,7 @@ public class FireAttack {
 		else {
 			Resolve(fireGroup, 0, llmcMode);
 		}
+		WW2TSniperEvent.Probe(ww2t, actor, diceRoll.sum, fireGroup.sws[0].location);
 		ShowEvent(fireGroup, actor);
 	}
 
@@ -204,6 +216,7 @@ public class FireAttack {
 		}
 		diceRoll = ww2t.dice.Roll(2);
 		Resolve(fireGroup, 0, LLMCMode.MovingStack);
+		WW2TSniperEvent.Probe(ww2t, actor, diceRoll.sum, Targets()[0].location);
 		ShowEvent(fireGroup, ww2t.scenario.defender);
 	}
 

@@ -314,7 +314,7 @@ public class  ThrowDCRule : AbstractPhaseRule
 				fireAttack = new FireAttack(ww2t, FireAttackType.ThrownDC);
 				if (phaseCase == PHASE_CASE_FIRSTFIRE || phaseCase == PHASE_CASE_DEFENSIVEFIRE)
 				{
-					fireAttack.SetupAttackedUnitsInDCLocation(actor, movingStack, throwingInfantry.location, ww2t.scenario.defender, ref canDo, ref tooltip);
+					fireAttack.SetupAttackedUnitsInDCLocation(actor, null, throwingInfantry.location, ww2t.scenario.defender, ref canDo, ref tooltip);
 				} else {
 					fireAttack.SetupAttackedUnitsInDCLocation(actor, null, throwingInfantry.location, ww2t.scenario.attacker, ref canDo, ref tooltip);
 				}

@@ -57,16 +57,22 @@ public class FireTests : GameTest {
 	}
 
 	/// <summary>
-	/// Plays the shipped match match1.xml through setup (both snipers placed in hex 0 0) and the
-	/// rally phase into prep fire, the German at the screen.
+	/// Plays the shipped match match1.xml through setup (both snipers placed in hex 0 0; the
+	/// Russians concealed in the house if asked) and the rally phase into prep fire, the German at
+	/// the screen.
 	/// </summary>
-	private void PlayToPrepFire() {
+	private void PlayToPrepFire(bool concealRussians = false) {
 		scene.Click("Play Match");
 		scene.Click("Hotseat");
 		scene.Click("match1.xml");
 		scene.Frames(1);
 		Click("Russian", "End Inspection");
 		Click("German", "End Inspection");
+		if (concealRussians) {
+			As("Russian");
+			scene.Type("SelectPlayerCountersNew 3 2");
+			Click("Russian", "(Un-)Conceal Unit");
+		}
 		Click("Russian", "Commit Setup");
 		Click("German", "Commit Setup");
 		foreach (string sniper in new string[] { "Russian 14", "German 13" }) {
@@ -189,7 +195,7 @@ public class FireTests : GameTest {
 
 	[Fact]
 	public void DefensiveFirstFireHitsTheMovingStackLeavesResidualFirepowerAndSetsTheHMGsCoveredArc() {
-		PlayToPrepFire();
+		PlayToPrepFire(true);
 		Click("German", "End Phase");
 		scene.Type("SelectCounter 7");
 		scene.Type("SelectCounter 8");
@@ -201,11 +207,17 @@ public class FireTests : GameTest {
 		Assert.Equal("Event: Defensive First Fire Russian | Firing Squad #2, HeavyMachineGun #3 | DR 1+2 = 3 | Loc #18: 20 FP, column 20, DRM TEM +0 = +0 | Final DR 3: 2KIA | Squad #7 eliminated", LastEvent());
 		Assert.EndsWith("Flamethrower 8 scenarioAttacker, ResidualFirepower 15", Line("Hex 3 3"));
 		Assert.Equal(Tooltip.TOOLTIP_FIRST_FIRE_NO_UNITS_LEFT, scene.Hover("Defensive First Fire"));
+		// the squad that fired lost its concealment, the units upstairs keep theirs
+		As("German");
+		Assert.Contains("concealed scenarioDefender, concealed scenarioDefender, Squad 2 scenarioDefender,", Line("Hex 3 2"));
 		// the HMG kept its rate of fire in the building: its covered arc is set over the target
 		Click("Russian", "Pass");
 		Assert.Equal("Event (red): Set Covered Arc German | Support Weapon # 3 in Loc #13 | So it covers the target Locations(s)  #18", LastEvent());
 		Click("German", "Commit CA");
 		Assert.Equal("Event: Covered Arc Set German | Support Weapon # 3 in Loc #13", LastEvent());
+		// the residual firepower attacks the next stack there: its DR 2 activates the German sniper
+		Fire("Move", "3 3", new int[] { 1, 1 }, 9, 10, 11, 12);
+		Assert.Contains("log: DR 2 in Loc #18 equals the SAN 2: the German sniper is activated", Log());
 	}
 
 	[Fact]
@@ -291,12 +303,16 @@ public class FireTests : GameTest {
 		MoveNextToTheHouse(false);
 		// a charge once tested in the hands of a CX unit brings no CX to this thrower
 		SaveEditAndPlay("German", "<ownerWasCX>false</ownerWasCX>", "<ownerWasCX>true</ownerWasCX>");
-		Fire("Throw Demolition Charge", "3 2", new int[] { 1, 1 }, 11);
+		Fire("Throw Demolition Charge", "3 2", new int[] { 1, 1, 1, 1, 2, 6 }, 11);
 		string screen = scene.Show();
 		Assert.Contains("Event: Thrown DC German | Firing DemolitionCharge #11 | DR 1+1 = 2 | Loc #13: 30 FP, column 30, DRM TEM +2 = +2 | Final DR 4: 2KIA | Squad #2 eliminated", screen);
 		Assert.Contains("Event: Thrown DC German | Firing DemolitionCharge #11 | DR ", screen.Substring(screen.IndexOf("Squad #2 eliminated")));
 		Assert.Contains("Loc #17: 30 FP, column 30, DRM Thrown DC +3, TEM +0 = +3", screen);
 		Assert.DoesNotContain("DemolitionCharge", Line("Hex 2 3"));
+		// the second attack's DR 3, the Russian SAN, activates the Russian sniper
+		Assert.Equal("Event (red): Sniper activated Russian | Sniper dr 6 against German", LastEvent());
+		Click("Russian", "Target Sniper");
+		Click("German", "Skip Check");
 		Assert.Equal(Tooltip.TOOLTIP_THROW_DC_SELECT_HEX_AND_LOCATION, scene.Hover("Throw Demolition Charge"));
 	}
 

@@ -263,6 +263,22 @@ public class MovementPlayTests : GameTest {
 	}
 
 	[Fact]
+	public void AStackEnteringTheLocationOfAnEnemyDummyRevealsItAndTheDummyLeavesPlay() {
+		// a Russian dummy in hex 2 3, on the road north of the Germans
+		Copy(6, 13);
+		Counter(13).Attribute(XName.Get("type", "http://www.w3.org/2001/XMLSchema-instance")).Value = "Dummy";
+		Set(13, "locationID", "17");
+		Set(13, "isConcealed", "true");
+		Play("Movement");
+		Assert.Contains("concealed scenarioDefender", Line("Hex 2 3"));
+		scene.Type("SelectPlayerCountersNew 2 4");
+		scene.Type("SelectHex 2 3");
+		ClickAndPass("Move");
+		Assert.Contains("Event: Enemy Dummy stack removed Russian | Enemy entered location", scene.Show());
+		Assert.DoesNotContain("scenarioDefender", Line("Hex 2 3"));
+	}
+
+	[Fact]
 	public void MopUpKillsTheBrokenEnemyAndTakesTheBuildingLeavingTheMopperTI() {
 		foreach (int id in new int[] { 9, 10, 11, 12 }) {
 			Set(id, "locationID", "38");
@@ -283,6 +299,31 @@ public class MovementPlayTests : GameTest {
 		scene.Type("InspectPlayerCountersNew 3 2");
 		Assert.Contains("German Squad 1 4-6-7 TI, setup", Inspected(9));
 		Assert.Contains("Hex 3 2: open, woodenbuilding_0 scale 0.5, level 1, stairwell, objective controlled by scenarioAttacker, objective level 1 controlled by scenarioAttacker, SetupArea 0, Squad 9", scene.Show());
+	}
+
+	[Fact]
+	public void ADemolitionChargeThrownInDefensiveFirstFireThenAttacksTheThrowersLocation() {
+		// Russian squad 2 holds a demolition charge in the house's ground level
+		foreach (int id in new int[] { 2, 3 }) {
+			Set(id, "locationID", "13");
+		}
+		Copy(11, 13);
+		Set(13, "owner", Scenario.SCENARIO_DEFENDER);
+		Set(13, "nationality", "Russian");
+		Set(13, "locationID", "13");
+		Set(13, "isPossessedByInfantryID", "2");
+		Play("Movement");
+		scene.Type("SelectPlayerCountersNew 2 4");
+		scene.Type("SelectHex 2 3");
+		Assert.True(scene.Click("Move"));
+		scene.Frames(1);
+		scene.Key(KeyCode.Tab);
+		scene.Type("SelectCounter 13");
+		scene.Type("SelectHex 2 3");
+		// the dice roll 2, 1: no dud
+		UnityEngine.Random.seed = 1;
+		Assert.True(scene.Click("Throw Demolition Charge"));
+		Assert.Contains("| Loc #13: 30 FP, column 30, DRM Thrown DC +3, TEM +2 = +5 |", scene.Show());
 	}
 
 	[Fact]

@@ -329,6 +329,10 @@ public class RallyRoutCloseCombatTests : GameTest {
 		// the half squad left of the squad keeps the location
 		scene.Type("InspectHex 3 2");
 		Assert.Contains("| [Location 13] | woodenbuilding level 0 controlled by scenarioDefender |", Line("Panel Inspector Hex"));
+		// ambush was the first round's: the Germans can no longer withdraw from it
+		As("German");
+		scene.Type("SelectHexAdd 3 3");
+		Assert.Equal("Only the side with ambush status can withdraw", scene.Hover("Withdraw from Ambush"));
 	}
 
 	[Fact]
