@@ -50,6 +50,18 @@ public class Map : AbstractFact {
 		Refresh();
 	}
 
+	/// <summary>
+	/// The terrain of that name; null when the map has none.
+	/// </summary>
+	public Terrain2D GetTerrain(string name_) {
+		foreach (Terrain2D terrain in terrainByID.Values) {
+			if (terrain.name == name_) {
+				return terrain;
+			}
+		}
+		return null;
+	}
+
 	private void AddTerrain(Terrain2D terrain, int id, string name_) {
 		terrain.id = id;
 		terrain.name = name_;
@@ -74,11 +86,7 @@ public class Map : AbstractFact {
 			map.name = filename;
 			foreach (XElement e in root.Elements("hex")) {
 				Hex hex = map.GetHex((int)e.Attribute("x"), (int)e.Attribute("y"));
-				foreach (Terrain2D terrain in map.terrainByID.Values) {
-					if (terrain.name == (string)e.Attribute("terrain")) {
-						hex.terrain = terrain;
-					}
-				}
+				hex.terrain = map.GetTerrain((string)e.Attribute("terrain")) ?? hex.terrain;
 				XElement road = e.Element("road");
 				if (road != null) {
 					hex.roadTemplate = (string)road.Attribute("template");

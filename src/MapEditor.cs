@@ -136,11 +136,7 @@ public class MapEditor : AbstractFact {
 			vM.Log("Unknown hex terrain " + name, Game.LOG_TYPE_ERROR);
 			return;
 		}
-		foreach (Terrain2D terrain in ww2t.map.terrainByID.Values) {
-			if (terrain.name == name) {
-				hex.terrain = terrain;
-			}
-		}
+		hex.terrain = ww2t.map.GetTerrain(name);
 		Changed(actor, hex, "Terrain " + name);
 	}
 
