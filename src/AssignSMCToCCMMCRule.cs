@@ -58,9 +58,8 @@ public class AssignSMCToCCMMCRule : AbstractPhaseRule
 				smc = (SMC)ww2t.GetCounterByID(smcID);
 				mmc = (MMC)ww2t.GetCounterByID(mmcID);
 
-                // The attacker is checked against the SMC and the defender against the MMC; either
-                // must belong to the combat on either side.
-                if (smc == null || mmc == null || (actor == ww2t.scenario.attacker && (!ccA.attackerUnits.Contains(smc) && !ccA.defenderUnits.Contains(smc))) || (actor == ww2t.scenario.defender && (!ccA.attackerUnits.Contains(mmc) && !ccA.defenderUnits.Contains(mmc)))) {
+                // Both the SMC and the MMC must belong to the combat on either side.
+                if (smc == null || mmc == null || (!ccA.attackerUnits.Contains(smc) && !ccA.defenderUnits.Contains(smc)) || (!ccA.attackerUnits.Contains(mmc) && !ccA.defenderUnits.Contains(mmc))) {
                     tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_UNIT_NOT_PART_OF_CC;
                     canDo = false;
                 }
@@ -91,8 +90,8 @@ public class AssignSMCToCCMMCRule : AbstractPhaseRule
             if (actor == ww2t.scenario.attacker && smc.owner == ww2t.scenario.attacker && mmc.owner == ww2t.scenario.attacker) {
                 // change assignment
                     
-                if (ccA.mmcToSMC[mmc].Contains(smc)) {
-                    ccA.mmcToSMC[mmc].Remove(smc);
+                if (ccA.smcToMMC.ContainsKey(smc)) {
+                    ccA.mmcToSMC[ccA.smcToMMC[smc]].Remove(smc);
                 }
                 ccA.smcToMMC[smc] = mmc;
                 ccA.smcToKeyPair[smc].y = mmc.id;
@@ -105,8 +104,8 @@ public class AssignSMCToCCMMCRule : AbstractPhaseRule
             } else if (actor == ww2t.scenario.defender && smc.owner == ww2t.scenario.defender && mmc.owner == ww2t.scenario.defender) {
                 // change assignment
                     
-                if (ccA.mmcToSMC[mmc].Contains(smc)) {
-                    ccA.mmcToSMC[mmc].Remove(smc);
+                if (ccA.smcToMMC.ContainsKey(smc)) {
+                    ccA.mmcToSMC[ccA.smcToMMC[smc]].Remove(smc);
                 }
                 ccA.smcToMMC[smc] = mmc;
 				ccA.smcToKeyPair[smc].y = mmc.id;

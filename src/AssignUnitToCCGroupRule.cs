@@ -57,13 +57,11 @@ public class AssignUnitToCCGroupRule : AbstractPhaseRule
                 if (u == null || !ccA.attackerUnits.Contains(u) && !ccA.defenderUnits.Contains(u)) {
                     tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_UNIT_NOT_PART_OF_CC;
                     canDo = false;
-                } else if (!u.Is(typeof(SMC))) {
+                } else if (!u.Is(typeof(SMC)) && (!ccA.attackerSMCLocked || !ccA.defenderSMCLocked)) {
                     // Non-SMC units can be regrouped only after both sides have locked their SMC
                     // assignments.
-                    if(!ccA.attackerSMCLocked || !ccA.defenderSMCLocked) {
-                        tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_CANT_CHANCE_BEFORE_SMC_LOCKED;
-                        canDo = false;
-                    }
+                    tooltip = Tooltip.TOOLTIP_CLOSE_COMBAT_CANT_CHANCE_BEFORE_SMC_LOCKED;
+                    canDo = false;
                 } else {
                     bool rowExists = true;
                     if (actor == ww2t.scenario.attacker && u.owner == ww2t.scenario.attacker) {

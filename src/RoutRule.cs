@@ -65,9 +65,8 @@ public class RoutRule : AbstractPhaseRule {
 		if(result){
 			UnityThreadHelper.Dispatcher.Dispatch(() => {
 				vM.Display("EnableButton", new object[]{"Rout"});
+				tooltip = "Rout Unit";
 			}); 
-
-			tooltip = "Rout Unit";
 		}
 		else {
 			UnityThreadHelper.Dispatcher.Dispatch(() => {
@@ -484,7 +483,7 @@ public class RoutRule : AbstractPhaseRule {
 	/// distance, e.g. 2 MF spent and 3 hexes left gives 5.
 	/// </summary>
 	private float GetMFOfShortestPathAndAddToPath(Location start, Location goal, List<Location> path){
-		float pathMF = 0;
+		float pathMF = float.MaxValue;
 		// The comparer allows equal priorities, which a plain SortedList would reject as duplicate
 		// keys.
 		SortedList<float, Location> frontier = new SortedList<float, Location>(new DuplicateKeyComparerLowToHigh<float>());
@@ -523,9 +522,8 @@ public class RoutRule : AbstractPhaseRule {
 				}
 			}
 		}
-		if(current != null){
-			// The cost is that of the last location taken from the frontier, which is the goal
-			// only if it was reached.
+		if(current != null && current.Equals(goal)){
+			// A goal not reached keeps no path and no cost that a caller would take.
 			pathMF = costSoFar[current];
 			current = goal;
 			path.Add(current);

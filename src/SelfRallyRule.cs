@@ -45,7 +45,7 @@ public class SelfRallyRule : AbstractPhaseRule
         unitToSelfRally = null;
         selfRallyDRM = 1;
 
-        if (canDo && ww2t.selection.GetUnits(actor, actor).Count == 0)
+        if (canDo && ww2t.selection.GetUnits(actor, actor).Count != 1)
         {
             // see Inspection and InspectionSelection classes and Inspection.PassMouseOverEventToCounter method
             tooltip = Tooltip.TOOLTIP_SELF_RALLY_SELECT_ONE;
@@ -54,8 +54,8 @@ public class SelfRallyRule : AbstractPhaseRule
 
         if (canDo)
         {
-            // With several units selected, only the last one is kept as unitToSelfRally, but each
-            // one's desperation morale adds +4 and any unbroken one blocks the rally.
+            // The one selected unit's desperation morale adds +4, and an unbroken one cannot
+            // rally.
             foreach (Unit unit_ in ww2t.selection.GetUnits(actor, actor))
             {
                 unitToSelfRally = unit_;

@@ -22,9 +22,8 @@ public class SwitchCCAttackModeRule : AbstractPhaseRule
     }
 
     /// <summary>
-    /// The row index is parsed from text. Row 0 up to the number of the actor's own groups is
-    /// accepted; '+ 1' extends the upper bound by one. A parse failure gives the invalid-row
-    /// tooltip instead of throwing.
+    /// The row index is parsed from text. Row 0 up to the last of the actor's own groups is
+    /// accepted. A parse failure gives the invalid-row tooltip instead of throwing.
     /// </summary>
     public bool Test(string actor, string x_, string y_, string locationType, string rowIx_,
                      ref CloseCombatAttack ccA, ref int rowIx)
@@ -76,13 +75,12 @@ public class SwitchCCAttackModeRule : AbstractPhaseRule
                 rowIx = int.Parse(rowIx_);
                 bool isValid = true;
                 if (actor == ww2t.scenario.attacker) {
-                    // '+ 1' because first Group ix of unitsOfAttacker is after attackerGroupsOfAttacker
-                    if (rowIx >= ccA.attackerGroupsOfAttacker.Count + 1) {
+                    if (rowIx < 0 || rowIx >= ccA.attackerGroupsOfAttacker.Count) {
                         isValid = false;
                     }
                 }
                 else if (actor == ww2t.scenario.defender) {
-                    if (rowIx >= ccA.defenderGroupsOfDefender.Count + 1) {
+                    if (rowIx < 0 || rowIx >= ccA.defenderGroupsOfDefender.Count) {
                         isValid = false;
                     }
                 }

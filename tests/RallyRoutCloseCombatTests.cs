@@ -96,7 +96,10 @@ public class RallyRoutCloseCombatTests : GameTest {
 	[Fact]
 	public void ABrokenSquadWithoutLeaderSelfRalliesAndAnOriginalTwoPromotesALeader() {
 		Play("Rally", "7 isBroken=true", "9 locationID=21 isBroken=true", "10 locationID=21", "11 locationID=21");
+		scene.Type("SelectCounter 9");
 		scene.Type("SelectCounter 7");
+		Assert.Equal("Select the broken unit to self rally", scene.Hover("Self Rally"));
+		scene.Type("SelectCounter 9");
 		Assert.Equal("Self Rally selected Unit with DRM 1", scene.Hover("Self Rally"));
 		Dice(1, 1);
 		scene.Click("Self Rally");
@@ -317,6 +320,16 @@ public class RallyRoutCloseCombatTests : GameTest {
 		Assert.Equal("End Phase", scene.Hover("End Phase"));
 	}
 
+
+	[Fact]
+	public void AnMMCOutsideTheCloseCombatAndAGroupRowThatDoesNotExistAreRefused() {
+		CloseCombat(new int[] { 3, 3 }, "7 locationID=13", "8 locationID=13", "12 locationID=13");
+		scene.Type("AssignSMCToCCMMC 13 12 9");
+		Assert.Contains("log (error): This unit is not part of this close combat", Log());
+		scene.Type("SwitchCCAttackMode 3 2 center 1");
+		scene.Type("SwitchCCAttackMode 3 2 center -1");
+		Assert.Equal(2, Log().Count(line => line == "log (error): This close combat group does not exist"));
+	}
 
 	[Fact]
 	public void TheAmbushingSideStrikesFirstAndOneAboveTheKillNumberReducesTheUnitWhoseRemainsStrikeBack() {
