@@ -43,7 +43,7 @@ public class AdvanceRule : AbstractPhaseRule {
 		}
 
 		// test unit selection
-		if ( canDo && ww2t.selection.GetPlayerCounters(actor, actor).Count == 0 || ww2t.selection.GetLocations(actor).Count != 1 )
+		if ( canDo && (ww2t.selection.GetPlayerCounters(actor, actor).Count == 0 || ww2t.selection.GetLocations(actor).Count != 1) )
 		{
 			tooltip = Tooltip.TOOLTIP_ADVANCE_SELECT_HEX_AND_STACK;
 			canDo = false;

@@ -240,7 +240,7 @@ public class AssaultMovementRule : AbstractPhaseRule
 			movingStack.SyncUnits(movingStack.GetUnits());
 
 			if (showMovedOffboard) {			
-				MovementRule.ShowMovedOffboardEvent(ww2t, actor, location, actualLocation);
+				MovementRule.ShowMovedOffboardEvent(ww2t, actor, originLocation, actualLocation);
 
 			} else if (showStackOfNOTracks) {
 				MovementRule.ShowEnteredEnemyOccupiedLocationEvent(ww2t, actor, originLocation, actualLocation);

@@ -44,7 +44,7 @@ public class CommitSetupRule : AbstractPhaseRule {
       ViewEvent viewEvent = new ViewEvent(ww2t.map.GetHex(0, 0).GetLocation());
 
       viewEvent.AddLine();        
-      viewEvent.AddValue("Setup committed by ");
+      viewEvent.AddValue("Setup committed");
       viewEvent.AddValue("by " + ww2t.scenario.GetNationalityBySide(setupUnitsEvent.bySide));
       viewEvent.AddLine();              
       vM.Display("ShowEvent", viewEvent);

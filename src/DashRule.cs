@@ -124,7 +124,7 @@ public class DashRule : AbstractPhaseRule {
             }                        
           }           
         }     
-        if(roadLocation == null || dashTargetLocation == null) {
+        if(canDo && (roadLocation == null || dashTargetLocation == null)) {
           tooltip = Tooltip.TOOLTIP_DASH_ROAD_LOCATION_SELECT;
           canDo = false;
         }

@@ -46,7 +46,7 @@ public class EndInspectionRule : AbstractPhaseRule {
 			// notify player of inspection end
 			ViewEvent viewEvent = new ViewEvent(ww2t.map.GetHex(0, 0).GetLocation());
 			viewEvent.AddLine();
-			viewEvent.AddValue("Inspection finished by ");
+			viewEvent.AddValue("Inspection finished");
 			viewEvent.AddValue("by " + ww2t.scenario.GetNationalityBySide(inspectScenarioEvent.bySide));
 			viewEvent.AddLine();
 			vM.Display("ShowEvent", viewEvent);

@@ -42,8 +42,7 @@ public class LowCrawlRule : AbstractPhaseRule
         bool ok = t.Wait<bool>();
         if (ok)
         {
-            UnityThreadHelper.Dispatcher.Dispatch(() => vM.Display("EnableButton", "Crawl"));
-            tooltip = "Low Crawl Unit";
+            UnityThreadHelper.Dispatcher.Dispatch(() => { vM.Display("EnableButton", "Crawl"); tooltip = "Low Crawl Unit"; });
         }
         else
         {

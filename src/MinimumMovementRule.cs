@@ -345,7 +345,7 @@ public class MinimumMovementRule : AbstractPhaseRule
             }
             else if (movingStackIsDummyStack)
             {
-                MovementRule.ShowEnteredEnemyOccupiedLocationEvent(ww2t, actor, location, targetLocation);
+                MovementRule.ShowEnteredEnemyOccupiedLocationEvent(ww2t, actor, originLocation, targetLocation);
             }
             else
             {

@@ -253,8 +253,9 @@ public class MovementPhase : AbstractPhase
 	}
 	
 	/// <summary>
-	/// Sets base movement factors for units that have not fired, broken or entered melee. pp is the
-	/// carried portage load; pp above 2 leaves a leader with 0 movement factors.
+	/// Sets base movement factors, with no road bonus yet, for units that have not fired, broken or
+	/// entered melee. pp is the carried portage load; pp above 2 leaves a leader with 0 movement
+	/// factors.
 	/// </summary>
 	public static void GrantUnitMF(Unit u, bool doesLeaderBonusApply, ref int leadersProvidingPPBonus)
 	{
@@ -265,6 +266,7 @@ public class MovementPhase : AbstractPhase
 				Leader leader = (Leader)u;
 				if(!leader.hasMoveEnded && leader.mfSpent == 0)
 				{
+					leader.mfRoadBonus = 0;
 					if(leader.isWounded)
 						leader.mf = 3;
 					else if(leader.isExhausted)
@@ -286,6 +288,7 @@ public class MovementPhase : AbstractPhase
 					// malus, never below 0. For example, 4 + 2 - 1 gives 5.
 					if(mmc.mfSpent == 0)
 					{
+						mmc.mfRoadBonus = 0;
 						if(mmc.isExhausted)
 							mmc.mf = 6;
 						else

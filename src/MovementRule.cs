@@ -35,7 +35,7 @@ public class MovementRule : AbstractPhaseRule
         if (canPass)
         {
             vM.Display("EnableButton", new object[] { "Move" });
-            // mfCost holds the cost of the last unit Test checked, not the highest.
+            // mfCost holds the highest cost of the units Test checked, which the move charges.
             tooltip = "Move infantry for MF cost " + mfCost;
         }
         else
@@ -168,13 +168,14 @@ public class MovementRule : AbstractPhaseRule
 
                     // Each unit must afford its own entry cost; for example, a terrain cost of 2
                     // plus 1 for over-stacking needs mf >= 3.
-                    mfCost = ww2t.terrainChart.GetMF(unit.location, location) + overStackEntryCost;
-                    if (unit.mf < mfCost) 
+                    float unitMFCost = ww2t.terrainChart.GetMF(unit.location, location) + overStackEntryCost;
+                    if (unit.mf < unitMFCost) 
                     {
-                        tooltip = Tooltip.TOOLTIP_MOVEMENT_NOT_ENOUGH_MF + " MF: " + mfCost;
+                        tooltip = Tooltip.TOOLTIP_MOVEMENT_NOT_ENOUGH_MF + " MF: " + unitMFCost;
                         canDo = false;
                         break;
                     }
+                    mfCost = Mathf.Max(unitMFCost, mfCost);
 
                     movingUnits.Add(unit);
                 }
@@ -359,7 +360,7 @@ public class MovementRule : AbstractPhaseRule
             }
             else if (movingStackIsDummyStack)
             {
-                ShowEnteredEnemyOccupiedLocationEvent(ww2t, actor, location, targetLocation);
+                ShowEnteredEnemyOccupiedLocationEvent(ww2t, actor, originLocation, targetLocation);
             }
             else
             {

@@ -141,15 +141,16 @@ public class PerformSearchRule : AbstractPhaseRule {
 				// A final dr of 1 or less causes casualty reduction; e.g. a roll of 3 with drm -2
 				// gives 1, which hits.
 				if (dicesum <= 1) {
-					List<Unit> units = new List<Unit> ();
+					List<Unit> units = new List<Unit> (this.ww2tSearchEvent.GetMovingStack ().GetUnits ());
 					List<Unit> casualInfantry = this.ww2t.dice.RandomSelectUnits (this.ww2tSearchEvent.GetMovingStack ().GetUnits ());
 					foreach (Unit infantry in casualInfantry.ToArray()) {
 						Infantry crInfantry = infantry.CasualtyReduction (false);
+						units.Remove (infantry);
 						if (crInfantry != null) {
 							units.Add (crInfantry);	
 						}
 					}
-					// The moving stack is synced to the units left after reduction, so eliminated
+					// The moving stack is synced to its units left after reduction, so eliminated
 					// units drop out of it.
 					this.ww2tSearchEvent.GetMovingStack ().SyncUnits (units);
 

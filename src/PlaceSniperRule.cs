@@ -43,8 +43,8 @@ public class PlaceSniperRule : AbstractPhaseRule {
 		if (canDo) {
             UnityThreadHelper.Dispatcher.Dispatch (() => {
 			    vM.Display ("EnableButton", "Place Sniper");		
+			    this.tooltip = "Place Sniper on one of the highlighted hexes";
             });
-			this.tooltip = "Place Sniper on one of the highlighted hexes";
 		} else {
             UnityThreadHelper.Dispatcher.Dispatch (() => {
 			    vM.Display ("DisableButton", "Place Sniper");

@@ -150,14 +150,14 @@ public class ReassembleSWRule : AbstractPhaseRule
                         tooltip = Tooltip.TOOLTIP_DISASSEMBLE_USAGE_COUNT;
                         canDo = false;
                     }
-                    // r 156 offboard infantry cant reassemble
-                    if (canDo)
+                }
+                // r 156 offboard infantry cant reassemble
+                if (canDo)
+                {
+                    if (infantry.IsOffboard())
                     {
-                        if (infantry.IsOffboard())
-                        {
-                            tooltip = Tooltip.TOOLTIP_OFFBOARD;
-                            canDo = false;
-                        }
+                        tooltip = Tooltip.TOOLTIP_OFFBOARD;
+                        canDo = false;
                     }
                 }
             }

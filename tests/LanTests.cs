@@ -163,7 +163,7 @@ public class LanTests : GameTest {
 			lan.client.Send("click End Inspection");
 			lan.host.Expect("log: scenarioDefender > EndInspection");
 			lan.host.Send("show");
-			lan.host.Expect("Event: Inspection finished by  by Russian");
+			lan.host.Expect("Event: Inspection finished by Russian");
 			lan.host.Send("type SaveMatch");
 			lan.host.Expect("log: Scenario hash verified");
 			lan.client.Expect("log: scenarioAttacker > SaveMatch");

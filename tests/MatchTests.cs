@@ -240,10 +240,10 @@ public class MatchTests : GameTest {
 		scene.Click("End Inspection");
 		scene.Frames(1);
 		string screen = scene.Show();
-		Assert.Contains("Event: Inspection finished by  by Russian | \nEvent (red): Inspect Scenario OB by German | End Inspection to continue", screen);
+		Assert.Contains("Event: Inspection finished by Russian | \nEvent (red): Inspect Scenario OB by German | End Inspection to continue", screen);
 		scene.Key(KeyCode.Space);
 		Assert.DoesNotContain("Inspect Scenario OB by German", scene.Show());
-		Assert.Contains("Event: Inspection finished by  by Russian", scene.Show());
+		Assert.Contains("Event: Inspection finished by Russian", scene.Show());
 	}
 
 	[Fact]

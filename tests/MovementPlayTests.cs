@@ -88,7 +88,10 @@ public class MovementPlayTests : GameTest {
 		scene.Type("InspectPlayerCountersNew 2 4");
 		scene.Type("SelectHex 2 3");
 		scene.Type("InspectPlayerCountersNew 2 4");
-		// 4 MF, 2 for moving with the leader, 1 for staying on the road
+		// 4 MF, 2 for moving with the leader, 1 for staying on the road, also when selected again
+		Assert.Contains("German Squad 1 4-6-7 MF 7 left", Inspected(9));
+		scene.Type("SelectPlayerCountersNew 2 4");
+		scene.Type("InspectPlayerCountersNew 2 4");
 		Assert.Contains("German Squad 1 4-6-7 MF 7 left", Inspected(9));
 		Assert.Equal("Move infantry for MF cost 1", scene.Hover("Move"));
 		ClickAndPass("Move");
@@ -255,7 +258,7 @@ public class MovementPlayTests : GameTest {
 		Assert.True(scene.Click("Perform Search"));
 		Assert.Contains("log: Concealed enemy Unit #2 revealed due to Search", Log());
 		Assert.Contains("Event: Search Casualty dr Russian | dr 1 + -1 (drm) = 0 | Units CR  #12", scene.Show());
-		Assert.Contains("Event (red): Search (MF spent) German | From/to Hex (Loc#) 2,2 (#12) to 2,2 (#12) | 1 MF spent", LastEvent());
+		Assert.Contains("Event (red): Search (MF spent) German | From/to Hex (Loc#) 2,2 (#12) to 2,2 (#12) | 1 MF spent | Units  #9  #12", LastEvent());
 		Assert.True(scene.Click("Pass other Player"));
 		scene.Type("InspectPlayerCountersNew 3 2");
 		scene.Type("InspectCountersDefender");

@@ -281,7 +281,7 @@ public class OnlineTests : GameTest, IDisposable {
 		Guest("click End Inspection");
 		HostLogs("log: scenarioDefender > EndInspection");
 		Play("click End Inspection");
-		Assert.Contains("Event: Inspection finished by  by Russian", scene.Show());
+		Assert.Contains("Event: Inspection finished by Russian", scene.Show());
 		GuestExpects("log: scenarioAttacker > EndInspection");
 		Guest("frames 10", "show");
 		GuestExpects("Event (red): Set up Units by Russian | Commit Setup to continue");

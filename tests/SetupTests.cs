@@ -331,7 +331,7 @@ public class SetupTests : GameTest {
 		Assert.Equal("Commit setup", scene.Hover("Commit Setup"));
 		Commit("Russian");
 		As("German");
-		Assert.Contains("Event: Setup committed by  by Russian | \nEvent (red): Set up Units by German | Commit Setup to continue", scene.Show());
+		Assert.Contains("Event: Setup committed by Russian | \nEvent (red): Set up Units by German | Commit Setup to continue", scene.Show());
 		Commit("German");
 		Assert.Contains("Event (red): Place Sniper by Russian | Commit to continue", scene.Show());
 	}
