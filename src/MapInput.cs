@@ -150,8 +150,8 @@ public class MapInput : MonoBehaviour, InputInterface {
 				}
 			}
 
-			// Only one branch runs per frame in this order, so pressing A and W in the same frame
-			// sets only the x move.
+			// Only one branch of pans and zooms runs per frame in this order, so pressing A and W in
+			// the same frame sets only the x move; each released pan key is handled on its own.
 			if (Input.GetKeyDown (KeyCode.A) || Input.GetKeyDown (KeyCode.D)) {
 				// Speed is fixed from the zoom at key-down, so zooming during a pan keeps the
 				// earlier speed.
@@ -164,21 +164,25 @@ public class MapInput : MonoBehaviour, InputInterface {
 			} else if (Input.GetKey (KeyCode.X)) {
 				// X
 				cameraZoom = Mathf.Clamp (cameraZoom + ZOOM_SPEED, CAMERA_MAX_ZOOM, CAMERA_MIN_ZOOM);
-			} else if (Input.GetKeyUp (KeyCode.A)) {
+			}
+			if (Input.GetKeyUp (KeyCode.A)) {
 				// Key-up clears an axis only if it still moves that way, so releasing A after
 				// pressing D keeps the D motion.
 				if (cameraMove.x < 0) {
 					cameraMove.x = 0;
 				}
-			} else if (Input.GetKeyUp (KeyCode.D)) {
+			}
+			if (Input.GetKeyUp (KeyCode.D)) {
 				if (cameraMove.x > 0) {
 					cameraMove.x = 0;
 				}
-			} else if (Input.GetKeyUp (KeyCode.W)) {
+			}
+			if (Input.GetKeyUp (KeyCode.W)) {
 				if (cameraMove.y > 0) {
 					cameraMove.y = 0;
 				}
-			} else if (Input.GetKeyUp (KeyCode.S)) {
+			}
+			if (Input.GetKeyUp (KeyCode.S)) {
 				if (cameraMove.y < 0) {
 					cameraMove.y = 0;
 				}

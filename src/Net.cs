@@ -167,7 +167,7 @@ public class Net : Photon.PunBehaviour
 	/// </summary>
 	public void StopNetwork ()
 	{
-		if (Network.connections.Length > 0) {
+		if (Network.connections.Length > 0 || Network.isServer) {
 			Network.Disconnect ();
 		}
 		
@@ -241,7 +241,10 @@ public class Net : Photon.PunBehaviour
 	{
 		game.vM.Log ("Client with IP " + player.ipAddress + " disconnected");
 		isConnected = false;
-		game.ww2t.scenarioPlayer.GetCurrentPhase ().Refresh ();
+		Phase currentPhase = game.ww2t.scenarioPlayer.GetCurrentPhase ();
+		if (currentPhase != null) {
+			currentPhase.Refresh ();
+		}
 		
 		Network.RemoveRPCs (player);
 		Network.DestroyPlayerObjects (player);

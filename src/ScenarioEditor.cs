@@ -115,12 +115,13 @@ public class ScenarioEditor : AbstractFact {
         // Both an area and at least one player counter must be selected; otherwise nothing is
         // changed and an error is logged.
         if (sa != null && ww2t.selection.GetPlayerCounters(actor).Count > 0) {
+            // turn and phase are parsed first, so a bad string throws before any counter changes.
+            int turnNumber = int.Parse(turn);
+            int phaseNumber = int.Parse(phase);
             foreach (PlayerCounter pc in ww2t.selection.GetPlayerCounters(actor)) {
                 pc.setupCondition.setupAreaID = sa.id;
-                // turn and phase are parsed inside the loop, so a bad string throws after earlier
-                // counters have already been given the new area id.
-                pc.setupCondition.turn = int.Parse(turn);
-                pc.setupCondition.phase = int.Parse(phase);
+                pc.setupCondition.turn = turnNumber;
+                pc.setupCondition.phase = phaseNumber;
             }
             vM.Log("Assigned Turn, Phase, SetupArea # to PlayerCounters: " + turn + ", " + phase + ", " + sa.id);
         }
@@ -241,9 +242,7 @@ public class ScenarioEditor : AbstractFact {
         if (ww2t.selection.GetPlayerCounters(actor).Count == 2) {
             SupportWeapon sw = null;
             Infantry inf = null;
-            // The pair is read from the scenario attacker's selection, not from the actor passed
-            // in.
-            foreach (PlayerCounter c in ww2t.selection.GetPlayerCounters(ww2t.scenario.attacker)) {
+            foreach (PlayerCounter c in ww2t.selection.GetPlayerCounters(actor)) {
                 if (c.Is(typeof(SupportWeapon))) {
                     sw = (SupportWeapon)c;
                 }

@@ -35,8 +35,8 @@ public class ScenarioPlayer : AbstractFact {
 	private int currentPhase;
 	private WW2TEvent blockingEvent;
 	private List<Rule> rules;
-    private string myScenarioMD5ToVerify;
-    private string otherScenarioMD5ToVerify;
+    private string myScenarioMD5ToVerify = string.Empty;
+    private string otherScenarioMD5ToVerify = string.Empty;
 
 	public ScenarioPlayer(WW2T ww2t_) {
 		this.ww2t = ww2t_;
@@ -250,6 +250,7 @@ public class ScenarioPlayer : AbstractFact {
 			vM.Log("Choose master or client", Game.LOG_TYPE_ERROR);
 		}
 		matchFileNameChoice = filename;
+		masterOrClientChoice = masterOrClient;
 	}
 
 	public void StartGamePlay() {

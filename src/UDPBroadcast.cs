@@ -96,15 +96,18 @@ public class UDPBroadcast
 		IPEndPoint RemoteIpEndPoint = new IPEndPoint (IPAddress.Any, Net.BROADCAST_PORT);
 		
 		Byte[] bytes;	//data received
-		// After StopUDPClient the receiver is null, so a late callback ends here.
-		if (receiver != null) {
-			bytes = receiver.EndReceive (result, ref RemoteIpEndPoint);
-		} else {
+		// After StopUDPClient the receiver is null or closed, so a late callback ends here.
+		UdpClient client = receiver;
+		if (client == null) {
 			return;
 		}
-		
-		// Each receive has to be started again, or no more packets arrive after this one.
-		receiver.BeginReceive (new AsyncCallback (ReceiveData), null);	// keep receiving!!! very important to receive callbacks!!! must call this all the time
+		try {
+			bytes = client.EndReceive (result, ref RemoteIpEndPoint);
+			// Each receive has to be started again, or no more packets arrive after this one.
+			client.BeginReceive (new AsyncCallback (ReceiveData), null);	// keep receiving!!! very important to receive callbacks!!! must call this all the time
+		} catch (ObjectDisposedException) {
+			return;
+		}
 		ipReceived = Encoding.ASCII.GetString (bytes);
 	}
 	

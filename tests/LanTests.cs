@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 
@@ -127,6 +129,19 @@ public class LanTests : GameTest {
 	}
 
 	[Fact]
+	public void AHostThatStopsBeforeAClientJoinsFreesItsPort() {
+		scene.Click("Play Match");
+		scene.Click("LAN (Host)");
+		scene.Click("match1.xml");
+		scene.Click("OK");
+		scene.Click("Exit Play");
+		Assert.Contains("log: Network stopped", Log());
+		TcpListener port = new TcpListener(IPAddress.Any, Net.GAME_PORT);
+		port.Start();
+		port.Stop();
+	}
+
+	[Fact]
 	public void HostAndClientFindEachOtherAndStartTheSameMatchEachAsItsOwnSide() {
 		scene.Click("Play Match");
 		scene.Click("LAN (Host)");
@@ -135,6 +150,10 @@ public class LanTests : GameTest {
 		scene.Click("Cancel");
 		Assert.DoesNotContain("LAN Select", scene.Show());
 		using (Lan lan = new Lan(data)) {
+			// the client, which holds no copy of the match, looks at the host's menu first
+			File.Delete(Path.Combine(data + "-client", "matches", "match1.xml"));
+			lan.client.Send("click Play Match");
+			lan.client.Send("click LAN (Host)");
 			lan.Start("Defender");
 			lan.host.Expect("log: Master initialized");
 			lan.host.Expect("log: Waiting for other player to join ...");
