@@ -643,6 +643,7 @@ public class Scenario : AbstractFact {
 
     public void AddUnitToKIA(Unit u) {
         unitsKIA.Add(u);
+        unitsKIAByID.Add(u.id, u);
     }
 
     public void SupportWeaponDestroy (SupportWeapon sw) {
@@ -749,14 +750,14 @@ public class Scenario : AbstractFact {
     }
 
     private void RemoveUnitFromLOS(Unit unit) {
-        // Only the enemy side's reverse entries are updated. The catch covers an enemy unit that
+        // The enemy side's reverse entries are updated too. The catch covers an enemy unit that
         // has no LOS entry of its own.
         foreach (Unit enemyUnit in losBetweenUnits[unit].ToArray()) {
             try {
                 losBetweenUnits[enemyUnit].Remove(unit);
-                // Only the (unit, enemyUnit) hindrance key is removed here. A reverse key
-                // (enemyUnit, unit), if present, stays.
+                // Both hindrance keys of the pair are removed.
                 losBetweenUnitsHindrance.Remove(new UnitKeyPair(unit, enemyUnit));
+                losBetweenUnitsHindrance.Remove(new UnitKeyPair(enemyUnit, unit));
             }
             // enemyUnit entry does not exist in LOS Dictionary
             catch (KeyNotFoundException e) {
@@ -786,6 +787,8 @@ public class Scenario : AbstractFact {
                 }
                 else {
                     losBetweenUnits[enemyUnit].Remove(unit);
+                    losBetweenUnitsHindrance.Remove(new UnitKeyPair(unit, enemyUnit));
+                    losBetweenUnitsHindrance.Remove(new UnitKeyPair(enemyUnit, unit));
                 }
             }
             foreach (Unit enemyUnit in unitsByOwner[GetOtherSide(unit.owner)]) {
@@ -796,8 +799,8 @@ public class Scenario : AbstractFact {
                     }
                 }
             }
-            // Replaces the list entirely, so enemies that lost LOS disappear from it, although
-            // their hindrance entries remain.
+            // Replaces the list entirely, so enemies that lost LOS disappear from it, as their
+            // hindrance entries did above.
             losBetweenUnits[unit] = tempVisibleUnitList;
         }
     }
@@ -814,6 +817,7 @@ public class Scenario : AbstractFact {
         else {
             losBetweenUnitsHindrance.Add(keyPair, los.hindranceDRM > 0);
         }
+        losBetweenUnitsHindrance[new UnitKeyPair(enemyUnit, unit)] = los.hindranceDRM > 0;
     }
 
     public List<Unit> GetListOfUnitsInLOSOf(Unit u) {
@@ -827,8 +831,8 @@ public class Scenario : AbstractFact {
     }
 
     public bool HasUnitLOSToUnit(Unit a, Unit b) {
-        // LOS is decided by whether a hindrance key exists. That key can outlive a lost LOS,
-        // because UpdateLOSBetweenUnits does not remove it.
+        // LOS is decided by whether a hindrance key exists; UpdateLOSBetweenUnits removes the keys
+        // of a lost LOS.
         return losBetweenUnitsHindrance.ContainsKey(new UnitKeyPair(a, b));
     }
 

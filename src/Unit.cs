@@ -96,6 +96,7 @@ public class Unit : PlayerCounter
             if (mfLeadershipSpent <= mfLeaderBonus) {
                 mfLeaderBonus -= mfLeadershipSpent;
             } else {
+                mfLeadershipSpent -= mfLeaderBonus;
                 mfLeaderBonus = 0;
                 mfRoadBonus -= mfLeadershipSpent;
                 // Set, not added to, so a second draw on the road bonus replaces the earlier
