@@ -316,10 +316,14 @@ public class ScenarioPlayer : AbstractFact {
 	}
 
 	/// <summary>
-	/// End Phase goes to the current phase alone: the phase it starts must not take it too.
+	/// End Phase goes to the current phase alone: the phase it starts must not take it too. Before
+	/// play starts there is none to take it.
 	/// </summary>
 	public void Command_EndPhase(string actor) {
-		GetCurrentPhase().EndPhaseCommand(actor);
+		Phase currentPhase = GetCurrentPhase();
+		if (currentPhase != null) {
+			currentPhase.EndPhaseCommand(actor);
+		}
 	}
 
 	public void NextPhase() {

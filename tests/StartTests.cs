@@ -26,6 +26,8 @@ public class StartTests : GameTest {
 		Assert.Contains("[Hotseat]", scene.Show());
 		scene.Type("NoSuchAction 1 2");
 		Assert.Contains("log (error): No handler takes NoSuchAction with 2 parameter(s)", Log());
+		// no match is played yet
+		scene.Type("EndPhase");
 		scene.Type("ExitPlay");
 		Assert.Contains("[Play Match]", scene.Show());
 	}
