@@ -100,14 +100,14 @@ public class PlaceSniperRule : AbstractPhaseRule {
         ClearTargetHexes (otherPlayer);
         // determine unit hexes
         var max = 0;
-        var mohdUnitHexes = new List<Hex>();
-        foreach (Unit moxedUnit in this.ww2t.scenario.GetUnits (otherPlayer)) {
-            if (!mohdUnitHexes.Contains (moxedUnit.location.hex) && !moxedUnit.location.hex.IsOffboard ()) {
-                mohdUnitHexes.Add (moxedUnit.location.hex);
+        var enemyUnitHexes = new List<Hex>();
+        foreach (Unit enemyUnit in this.ww2t.scenario.GetUnits (otherPlayer)) {
+            if (!enemyUnitHexes.Contains (enemyUnit.location.hex) && !enemyUnit.location.hex.IsOffboard ()) {
+                enemyUnitHexes.Add (enemyUnit.location.hex);
             } 
         }
         // there must be something on the map already in order to chose a counter		
-        if (mohdUnitHexes.Count == 0) {
+        if (enemyUnitHexes.Count == 0) {
             // use all hexes instead
             foreach (Hex hex in this.ww2t.map.GetHexagons ()) {
                 if (!hex.IsOffboard ()) {
@@ -117,7 +117,7 @@ public class PlaceSniperRule : AbstractPhaseRule {
         } else {
             var targetHexPriorty = new Dictionary<Hex, int> ();
             // determine possible hexes
-            foreach (Hex hex in mohdUnitHexes) {
+            foreach (Hex hex in enemyUnitHexes) {
                 // Candidates lie in rings of radius 1 to 6 around each enemy hex and must hold no
                 // enemy units.
                 for (var ringRadius = 1; ringRadius <= 6; ringRadius++) {
