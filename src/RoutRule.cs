@@ -312,7 +312,7 @@ public class RoutRule : AbstractPhaseRule {
 
 
 
-	private bool IsInLOSNormalRangeOfKnownEnemy(Unit unit, string enemyNationality){
+	private bool IsInLOSNormalRangeOfKnownEnemy(Unit unit, string enemySide){
 		bool enemyInLOSInNormalRange = false;
 		foreach(Unit enemy in ww2t.scenario.GetListOfUnitsInLOSOf(unit)){
 			if(enemy.IsKnownEnemy() && enemy.Is(typeof(Infantry))){
@@ -337,16 +337,13 @@ public class RoutRule : AbstractPhaseRule {
 		return enemyInLOSInNormalRange;
 	}
 
-	private bool IsADJACENTToArmedKnownUnbrokenEnemy(Unit unit, string enemyNationality){
+	private bool IsADJACENTToArmedKnownUnbrokenEnemy(Unit unit, string enemySide){
 		bool enemyIsADJACENT = false;
-		foreach(Unit enemy in ww2t.scenario.GetUnits(enemyNationality)){
+		foreach(Unit enemy in ww2t.scenario.GetUnits(enemySide)){
 			if(enemy.IsOnboard() && enemy.location.IsADJACENT(unit.location) && enemy.IsKnownEnemy() && enemy.Is(typeof(Infantry))){
 				Infantry enemyInfantry = (Infantry) enemy;
 				if(!enemyInfantry.isBroken){
 					enemyIsADJACENT = true;
-					if(enemyIsADJACENT){
-						enemyIsADJACENT = true;
-					}
 				}
 			}
 		}
@@ -447,10 +444,10 @@ public class RoutRule : AbstractPhaseRule {
 	public bool CanEnterLocation(Unit u, Location l){
 		bool blocked = false;
 		bool closerToEnemy = false;
-		string enemyNaitonality = Scenario.SCENARIO_DEFENDER;
-		if(u.owner == Scenario.SCENARIO_DEFENDER) enemyNaitonality = Scenario.SCENARIO_ATTACKER;
+		string enemySide = Scenario.SCENARIO_DEFENDER;
+		if(u.owner == Scenario.SCENARIO_DEFENDER) enemySide = Scenario.SCENARIO_ATTACKER;
 		// Blocked by closer known unit
-		if(l.GetUnits(enemyNaitonality).Count > 0){
+		if(l.GetUnits(enemySide).Count > 0){
 			blocked = true;
 		}
 		else{
