@@ -161,7 +161,7 @@ public class PlaceDCRule : AbstractPhaseRule {
 			MovingStack movingStack = ww2t.scenario.GetMovingStack (movingStackQuery, movingUnits, placingInfantry.location);
 			foreach (Unit unit in movingStack.GetUnits ()) {
 				StackingLimit stackingLimit = location.stackingLimit;
-	 			float newCapacity = stackingLimit.SimulateAddCounter ((Unit)unit);
+	 			float newCapacity = stackingLimit.SimulateAddCounter (unit);
 				movementPointsSpend = ww2t.terrainChart.GetMF (unit.location, location) + newCapacity;
 				unit.Move (movementPointsSpend, placingInfantry.location);
 	 			unit.Refresh ();

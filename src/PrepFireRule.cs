@@ -136,7 +136,7 @@ public class PrepFireRule : AbstractPhaseRule
 
 
                 // although an infantry can only possess 1 sw, keep this code here for consistency with fire code as needed
-                if (!InfantryIsCapableOfFiringSW((Infantry)(sw.isPossessedByInfantry), ref tooltip))
+                if (!InfantryIsCapableOfFiringSW(sw.isPossessedByInfantry, ref tooltip))
                 {
                     canDo = false;
                     break;

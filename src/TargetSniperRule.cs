@@ -112,7 +112,7 @@ public class TargetSniperRule : AbstractPhaseRule
 				Sniper enemySniper = ww2t.scenario.GetSniper(sniperEvent.againstSide);
 				// The enemy sniper is added by hand because the Location query returns units only;
 				// the Contains check keeps it from being listed twice.
-				if (! enemySniper.IsOffboard() &&  enemySniper.hex == enemyPCTargetLocation.hex &&  !enemyPCTargets.Contains( (PlayerCounter) enemySniper))
+				if (! enemySniper.IsOffboard() &&  enemySniper.hex == enemyPCTargetLocation.hex &&  !enemyPCTargets.Contains(enemySniper))
 				{
 					enemyPCTargets.Add(enemySniper);
 				}
