@@ -316,7 +316,7 @@ public class FirstFireRule : AbstractPhaseRule
             // reduced units drop out of it.
             movingStack.SyncUnits(fireAttack.fireAttackTarget.resultingUnits);
 
-            List<SupportWeapon> machineGunsECMFROInWoodForResidualFire = new List<SupportWeapon>();
+            List<SupportWeapon> machineGunsForCoveredArc = new List<SupportWeapon>();
             foreach (SupportWeapon sw in fireGroup.sws)
             {
                 movingStack.FiredUponBy(sw);
@@ -347,7 +347,7 @@ public class FirstFireRule : AbstractPhaseRule
                         {
                             if (sw.Is(typeof(MediumMachineGun)) || sw.Is(typeof(HeavyMachineGun)))
                             {
-                                machineGunsECMFROInWoodForResidualFire.Add(sw);
+                                machineGunsForCoveredArc.Add(sw);
                             }
                         }
                         vM.Log("Support Weapon # " + sw.id + " retains multiple rate of fire");
@@ -432,7 +432,7 @@ public class FirstFireRule : AbstractPhaseRule
             }
 
             // add covered arcs to machine guns which fired
-            foreach (SupportWeapon mg in machineGunsECMFROInWoodForResidualFire)
+            foreach (SupportWeapon mg in machineGunsForCoveredArc)
             {
                 if (!mg.isMalfunctioned && !mg.HasCoveredArc())
                 {

@@ -338,7 +338,7 @@ public class PrepFireRule : AbstractPhaseRule
 
             // R 204 (CG) For fire only purposes, MGs(using canEmplace field as guide) that can emplace may expand their area of possibly combustible terrain in a Building or Wood Location to every level 
             // if the terrain has Emplaced and was in Normal Orientation and did NOT Move previously in the PlayerTurn
-            List<SupportWeapon> manningSws = new List<SupportWeapon>();
+            List<SupportWeapon> swsForCoveredArc = new List<SupportWeapon>();
             // mark
             foreach (SupportWeapon sw in fireGroup.sws)
             {
@@ -372,7 +372,7 @@ public class PrepFireRule : AbstractPhaseRule
                             // Only MMG and HMG in wood or building terrain that keep their rate of
                             // fire are queued for a covered arc, once the attack event has been
                             // shown.
-                            manningSws.Add(sw);
+                            swsForCoveredArc.Add(sw);
                         }
 
                     }
@@ -399,18 +399,18 @@ public class PrepFireRule : AbstractPhaseRule
 
             fireAttack.ShowEvent(fireGroup, ww2t.scenario.attacker);
 
-            foreach (SupportWeapon manningSw in manningSws)
+            foreach (SupportWeapon sw in swsForCoveredArc)
             {
                 // A malfunctioned SW or one that already has a covered arc is left unchanged.
-                if (!manningSw.isMalfunctioned && !manningSw.HasCoveredArc())
+                if (!sw.isMalfunctioned && !sw.HasCoveredArc())
                 {
-                    manningSw.SetSWCoveredArc(fireAttack.fireAttackTarget.fireAttackTargetLocations);
+                    sw.SetSWCoveredArc(fireAttack.fireAttackTarget.fireAttackTargetLocations);
 
                     // Up and Down arcs are set with no event; only horizontal arcs queue a
                     // blocking covered-arc event for the attacker.
-                    if (manningSw.coveredArc.direction != CADirection.Up && manningSw.coveredArc.direction != CADirection.Down)
+                    if (sw.coveredArc.direction != CADirection.Up && sw.coveredArc.direction != CADirection.Down)
                     {
-                        ww2t.scenario.QueueEvent(new WW2TSetSWCoveredArcEvent(WW2TEvent.BLOCKING, ww2t.scenario.attacker, manningSw, fireAttack.fireAttackTarget.fireAttackTargetLocations));
+                        ww2t.scenario.QueueEvent(new WW2TSetSWCoveredArcEvent(WW2TEvent.BLOCKING, ww2t.scenario.attacker, sw, fireAttack.fireAttackTarget.fireAttackTargetLocations));
                     }
                 }
             }
