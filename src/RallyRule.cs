@@ -208,8 +208,8 @@ public class RallyRule : AbstractPhaseRule
             viewEvent.AddValue(lineIndex, "Rally", UnityEngine.Color.black);
             viewEvent.AddValue(lineIndex, ww2t.scenario.GetNationalityBySide(actor), UnityEngine.Color.blue);
 
-            int numFailMRCR = 0;
-            int numSuccessMRCR = 0;
+            int numCR = 0;
+            int numRallied = 0;
             int numFail = 0;
 
             foreach (Infantry infantry in infantriesToRally)
@@ -220,7 +220,7 @@ public class RallyRule : AbstractPhaseRule
                 // of them.
                 DiceRoll diceRoll = ww2t.dice.Roll(2);
                 int rallyDR = diceRoll.sum;
-                int rallyNF = 0;
+                int dmDRM = 0;
                 int result = 0;
 
                 // original DR of 12 results in Casualty Reduction
@@ -229,7 +229,7 @@ public class RallyRule : AbstractPhaseRule
                     vM.Log("Infantry: " + infantry.id + " Rally attempt failed with original DR of 12 which results in Casualty Reduction");
 
                     Infantry casualtyReduced = infantry.CasualtyReduction(false);
-                    numFailMRCR++;
+                    numCR++;
 
                     if (casualtyReduced != null)
                     {
@@ -243,10 +243,10 @@ public class RallyRule : AbstractPhaseRule
                     // R 146 MMC's in Desperation Morale that attempt to Rally DRM +4 (it is not limited by module all or french)
                     if (infantry.isDesperationMorale == true)
                     {
-                        rallyNF = 4;
+                        dmDRM = 4;
                     }
 
-                    result = rallyDR + rallyDRM + rallyNF;
+                    result = rallyDR + rallyDRM + dmDRM;
 
                     // Success when the modified roll is at most broken morale; for example, DR 7
                     // with DRM -1 gives 6, which rallies against morale 6 and fails against morale
@@ -254,7 +254,7 @@ public class RallyRule : AbstractPhaseRule
                     if (result <= infantry.brokenMorale)
                     {
                         infantry.Rally();
-                        numSuccessMRCR++;
+                        numRallied++;
                         vM.Log("Infantry: " + infantry.id + " succeeded in Rally with original DR/final DR of " + rallyDR + "/" + result);
                     }
                     else
@@ -269,13 +269,13 @@ public class RallyRule : AbstractPhaseRule
                 }
 
                 // Shows the sign of the combined DRM on its own, followed by its absolute value.
-                viewEvent.AddValue(lineIndex, infantry.GetType().ToString() + " #" + infantry.id + "  Morale " + infantry.brokenMorale + " DR " + rallyDR + (rallyDRM + rallyNF < 0 ? " -" : " +") + Math.Abs(rallyDRM + rallyNF) + " DRM = ", UnityEngine.Color.black);
+                viewEvent.AddValue(lineIndex, infantry.GetType().ToString() + " #" + infantry.id + "  Morale " + infantry.brokenMorale + " DR " + rallyDR + (rallyDRM + dmDRM < 0 ? " -" : " +") + Math.Abs(rallyDRM + dmDRM) + " DRM = ", UnityEngine.Color.black);
                 viewEvent.AddValue(lineIndex, result.ToString(), UnityEngine.Color.black);
             }
 
             // display all rally die rolls
             lineIndex = viewEvent.AddLine();
-            viewEvent.AddValue(lineIndex, "Rallied " + numSuccessMRCR.ToString() + " Failed " + numFail.ToString() + " CR " + numFailMRCR.ToString(), UnityEngine.Color.red);
+            viewEvent.AddValue(lineIndex, "Rallied " + numRallied.ToString() + " Failed " + numFail.ToString() + " CR " + numCR.ToString(), UnityEngine.Color.red);
             ww2t.game.vM.Display("ShowEvent", new object[] { viewEvent });
 
 

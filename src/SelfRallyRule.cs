@@ -1,13 +1,13 @@
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Rule behind the Self Rally button for a single broken unit; the starting DRM is +1 and the
+/// roll is 2d6.
+/// </summary>
 public class SelfRallyRule : AbstractPhaseRule
 {
 
-    /// <summary>
-    /// Rule behind the Self Rally button for a single broken unit; the starting DRM is +1 and the
-    /// roll is 2d6.
-    /// </summary>
     private Unit unitToSelfRally;
     private bool isFieldPromotion;
 
@@ -155,7 +155,7 @@ public class SelfRallyRule : AbstractPhaseRule
             viewEvent.AddValue(line, "Self Rally", Color.black);
             viewEvent.AddValue(line, ww2t.scenario.GetNationalityBySide(actor), Color.blue);
             int selfRallyCRs = 0;
-            int selfRallyOnlies = 0;
+            int selfRallySuccesses = 0;
             int selfRallyFails = 0;
 
             line = viewEvent.AddLine();
@@ -184,7 +184,7 @@ public class SelfRallyRule : AbstractPhaseRule
                         WW2TFieldPromotionEvent.Probe(ww2t, selfRallyDRnat, unitToSelfRally);
                     }
                     unitToSelfRally.Rally();
-                    selfRallyOnlies++;
+                    selfRallySuccesses++;
                     vM.Log("Infantry: " + unitToSelfRally.id + " succeeded in Self Rally with original DR/final DR of " + selfRallyDRnat + "/" + selfRallyDRfin);
                 }
                 else
@@ -205,7 +205,7 @@ public class SelfRallyRule : AbstractPhaseRule
 
             line = viewEvent.AddLine();
             viewEvent.AddValue(line,
-                            "Self Rallied " + selfRallyOnlies.ToString() + " Failed " + selfRallyFails.ToString() + " CR " + selfRallyCRs.ToString(),
+                            "Self Rallied " + selfRallySuccesses.ToString() + " Failed " + selfRallyFails.ToString() + " CR " + selfRallyCRs.ToString(),
                             Color.red);
 
             vM.Display("ShowEvent", viewEvent);
