@@ -115,8 +115,8 @@ public class PlaceDCRule : AbstractPhaseRule {
 				// The cost is the terrain MF to enter the target plus any stacking penalty from
 				// adding the placer there.
 				StackingLimit stackingLimit = location.stackingLimit;
- 				float newCapacity = stackingLimit.SimulateAddCounter (placingInfantry);
-				mfCost = ww2t.terrainChart.GetMF (placingInfantry.location, location) + newCapacity;
+ 				float stackingPenalty = stackingLimit.SimulateAddCounter (placingInfantry);
+				mfCost = ww2t.terrainChart.GetMF (placingInfantry.location, location) + stackingPenalty;
 				if (placingInfantry.mf < mfCost) {
 					tooltip = Tooltip.TOOLTIP_MOVEMENT_NOT_ENOUGH_MF + " MF: " + mfCost;
 					canDo = false;
@@ -161,8 +161,8 @@ public class PlaceDCRule : AbstractPhaseRule {
 			MovingStack movingStack = ww2t.scenario.GetMovingStack (movingStackQuery, movingUnits, placingInfantry.location);
 			foreach (Unit unit in movingStack.GetUnits ()) {
 				StackingLimit stackingLimit = location.stackingLimit;
-	 			float newCapacity = stackingLimit.SimulateAddCounter (unit);
-				movementPointsSpend = ww2t.terrainChart.GetMF (unit.location, location) + newCapacity;
+	 			float stackingPenalty = stackingLimit.SimulateAddCounter (unit);
+				movementPointsSpend = ww2t.terrainChart.GetMF (unit.location, location) + stackingPenalty;
 				unit.Move (movementPointsSpend, placingInfantry.location);
 	 			unit.Refresh ();
 				mfCost = UnityEngine.Mathf.Max (movementPointsSpend, mfCost);

@@ -123,8 +123,8 @@ public class WithdrawFromAmbushRule : AbstractPhaseRule
 				// Adds the stacking penalty for this unit entering the destination. For example,
 				// an entrance cost of 2 plus a penalty of 2 reaches the limit of 4 and exhausts
 				// the unit.
-				float unitMFCost = stackingLimit.SimulateAddCounter(u);
-				u_mfCost = terrainEntranceCost + unitMFCost;
+				float stackingPenalty = stackingLimit.SimulateAddCounter(u);
+				u_mfCost = terrainEntranceCost + stackingPenalty;
 				if (u_mfCost >= 4f)
 				{
 					u.Exhaust();
