@@ -147,7 +147,7 @@ public class RecombineHalfSquadRule : AbstractPhaseRule
             {
                 if (halfSquad.location != leader.location)
                 {
-                    tooltip = Tooltip.TOOLTIP_RECOMBINE_HALF_SQUAD_LOCATION; ;
+                    tooltip = Tooltip.TOOLTIP_RECOMBINE_HALF_SQUAD_LOCATION;
                     canDo = false;
                     break;
                 }

@@ -224,9 +224,9 @@ public class TargetSniperRule : AbstractPhaseRule
 		for (int radius = 1; radius <= maxDistance; radius++)
 		{
 			List<HexCubeCoord> hexCoords = HexCubeCoord.RING(h.cubeCoord, radius);
-			foreach (HexCubeCoord hex in hexCoords)
+			foreach (HexCubeCoord hexCoord in hexCoords)
 			{
-				Hex check_h = ww2t.map.GetHexByCubeCoord(hex);
+				Hex check_h = ww2t.map.GetHexByCubeCoord(hexCoord);
 				if (
 					check_h != null
 					&& !check_h.GetTerrain().Is(typeof(Offboard))
