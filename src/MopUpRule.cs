@@ -11,7 +11,7 @@ public class MopUpRule : AbstractPhaseRule
 
     private List<MMC> mmcs;
     private Building building;
-    private List<Location> uncontrolledGroundLevelLocations;
+    private List<Location> defenderControlledGroundLevelLocations;
     private List<Unit> enemyUnits;
 
     public MopUpRule(Phase phase_) : base(phase_)
@@ -143,7 +143,7 @@ public class MopUpRule : AbstractPhaseRule
         // Are there enemy Troops at Building?
         if (canDo)
         {
-            uncontrolledGroundLevelLocations = new List<Location>();
+            defenderControlledGroundLevelLocations = new List<Location>();
 
             enemyUnits = new List<Unit>();
             foreach (Location location in building.locations)
@@ -167,11 +167,9 @@ public class MopUpRule : AbstractPhaseRule
                         break;
                     }
                 }
-                // Despite the list name, it collects ground-level locations controlled by the
-                // defender.
                 if (location.IsOnGroundLevel() && location.IsControlledBy(ww2t.scenario.defender)) 
                 { 
-                    uncontrolledGroundLevelLocations.Add(location);
+                    defenderControlledGroundLevelLocations.Add(location);
                 }
             }
         }
@@ -182,7 +180,7 @@ public class MopUpRule : AbstractPhaseRule
             foreach (MMC mmc in mmcs)
             {
                 bool successfulDistanceTest = false;
-                foreach (Location location in uncontrolledGroundLevelLocations)
+                foreach (Location location in defenderControlledGroundLevelLocations)
                 {
                     // Each MMC must be within 2 hexes of at least one such location; if none
                     // exist, every MMC fails.
@@ -218,7 +216,7 @@ public class MopUpRule : AbstractPhaseRule
             }
 
             bool stillConcealedEnemyUnitLeft = false;
-            List<Unit> willBreakEnemyUnits = new List<Unit>();
+            List<Unit> brokenEnemyUnits = new List<Unit>();
 
             foreach (Unit unit in enemyUnits)
             {
@@ -243,7 +241,7 @@ public class MopUpRule : AbstractPhaseRule
                 } 
                 else if (unit.isBroken) // add these for removal
                 {
-                    willBreakEnemyUnits.Add(unit);
+                    brokenEnemyUnits.Add(unit);
                 }
             }
 
@@ -257,7 +255,7 @@ public class MopUpRule : AbstractPhaseRule
             if (!stillConcealedEnemyUnitLeft)
             {
                 // Killing broken enemy units
-                foreach (Unit unit in willBreakEnemyUnits)
+                foreach (Unit unit in brokenEnemyUnits)
                 {
                     unit.KillInAction();
                     vM.Log("Removed broken enemy Unit # " + unit.id);
