@@ -275,9 +275,8 @@ public class MinimumMovementRule : AbstractPhaseRule
             MovingStack movingStack = ww2t.scenario.GetMovingStack(movingStackQuery, movingUnits, originLocation);
             
             bool movingStackIsDummyStack = false;
-            // Shadows the field of the same name: the local is set only in the branch where the
-            // moving stack is not itself a dummy.
-            bool locationContainsDummyStack = false;
+            // Set only in the branch where the moving stack is not itself a dummy.
+            bool removeDummyUnits = false;
             bool returnMovingStackToOriginLocation = false;
             bool presentMovingStackUnitRemoveFromPlay = false;
 
@@ -297,7 +296,7 @@ public class MinimumMovementRule : AbstractPhaseRule
                 } 
                 else if (this.locationContainsDummyStack)
                 {
-                    locationContainsDummyStack = true; // remove dummy stack at location
+                    removeDummyUnits = true; // remove dummy stack at location
                 }
                 else
                 {
@@ -351,7 +350,7 @@ public class MinimumMovementRule : AbstractPhaseRule
             {
                 // Unconceals every defender in the location, which Test has shown to all be
                 // dummies.
-                if (locationContainsDummyStack)
+                if (removeDummyUnits)
                 {
                     foreach (Unit unit in defenderUnits)
                     {

@@ -294,7 +294,7 @@ public class MovementRule : AbstractPhaseRule
             MovingStack movingStack = ww2t.scenario.GetMovingStack(movingStackQuery, movingUnits, originLocation);
             
             bool movingStackIsDummyStack = false;
-            bool locationContainsDummyStack = false;
+            bool removeDummyUnits = false;
             bool returnMovingStackToOriginLocation = false;
             bool presentMovingStackUnitRemoveFromPlay = false;
 
@@ -312,7 +312,7 @@ public class MovementRule : AbstractPhaseRule
                 } 
                 else if (this.locationContainsDummyStack)
                 {
-                    locationContainsDummyStack = true; // remove dummy stack at location
+                    removeDummyUnits = true; // remove dummy stack at location
                 }
                 else
                 {
@@ -364,7 +364,7 @@ public class MovementRule : AbstractPhaseRule
             }
             else
             {
-                if (locationContainsDummyStack)
+                if (removeDummyUnits)
                 {
                     foreach (Unit unit in defenderUnits)
                     {
