@@ -164,8 +164,8 @@ public class DashRule : AbstractPhaseRule {
           tooltip = Tooltip.TOOLTIP_MOVEMENT_STACK_OLD_AND_NEW;
           canDo = false;
         } else {                                                      
-          MovingStack movingStack = ww2t.scenario.GetLastUnfinishedBypassStack();   
-          if(movingStack != null) {
+          MovingStack bypassStack = ww2t.scenario.GetLastUnfinishedBypassStack();   
+          if(bypassStack != null) {
             tooltip = Tooltip.TOOLTIP_MOVEMENT_BYPASS_NOT_ENDED;
             canDo = false;
           } else {
@@ -206,7 +206,7 @@ public class DashRule : AbstractPhaseRule {
   public void Command_Dash(string actor) {
     if(Test(actor)) {
       mfCost = 0;
-      float mfCost_Unit_x = 0;
+      float unitMfCost = 0;
       MovingStack movingStack = ww2t.scenario.GetMovingStack(movingStackQuery, movingUnits, originLocation);
 
       bool toTargetOnFirstMovement = false;
@@ -229,13 +229,13 @@ public class DashRule : AbstractPhaseRule {
       }
       foreach (Unit unit in movingStack.GetUnits()) {   
         float stackAdditionalMFInRoadLocation = roadLocation.stackingLimit.SimulateAddCounter(unit);       
-        mfCost_Unit_x = ww2t.terrainChart.GetMF(unit.location, firstMovementTargetLocation) + stackAdditionalMFInRoadLocation; 
-        unit.Move(mfCost_Unit_x, firstMovementTargetLocation);
+        unitMfCost = ww2t.terrainChart.GetMF(unit.location, firstMovementTargetLocation) + stackAdditionalMFInRoadLocation; 
+        unit.Move(unitMfCost, firstMovementTargetLocation);
         if(toTargetOnFirstMovement) {
           unit.Unconceal();
         } 
         // The stack pays the highest cost among its units.
-        mfCost = Mathf.Max(mfCost_Unit_x, mfCost);
+        mfCost = Mathf.Max(unitMfCost, mfCost);
       }                
       movingStack.Dash(originLocation, firstMovementTargetLocation, dashTargetLocation, mfCost);       
       movingStack.SyncUnits(movingStack.GetUnits());

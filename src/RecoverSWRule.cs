@@ -184,8 +184,8 @@ public class RecoverSWRule : AbstractPhaseRule
                 // always need to query before createstack because, if not repetition is not checked, what stacklevel recovering unit is at, etc
                 movingStackQuery = ww2t.scenario.QueryMovingStack(movingUnits);
 
-                MovingStack movingStack = ww2t.scenario.GetLastUnfinishedBypassStack();
-                if (movingStack != null)
+                MovingStack bypassStack = ww2t.scenario.GetLastUnfinishedBypassStack();
+                if (bypassStack != null)
                 {
                     tooltip = Tooltip.TOOLTIP_MOVEMENT_BYPASS_NOT_ENDED;
                     canDo = false;
@@ -200,10 +200,10 @@ public class RecoverSWRule : AbstractPhaseRule
                     }
 
                     // must be last stack, no choice of not enough MF as checked before in this test
-                    MovingStack movingStack2 = ww2t.scenario.GetLastUnfinishedDashStack();
+                    MovingStack dashStack = ww2t.scenario.GetLastUnfinishedDashStack();
                     // An unfinished dash stack blocks recovery, just as an unfinished bypass stack
                     // does.
-                    if (movingStack2 != null)
+                    if (dashStack != null)
                     {
                         tooltip = Tooltip.TOOLTIP_MOVEMENT_DASH_NOT_ENDED;
                         canDo = false;
