@@ -45,9 +45,9 @@ public class PlaceSmokeRule : AbstractPhaseRule {
 			movingUnits = new List<Unit> ();
 			foreach (Unit unit in ww2t.selection.GetUnits (actor, actor)) {
 				if (unit.Is (typeof(MMC))) {
-					MMC tmpMMC = (MMC) unit;
+					MMC mmc = (MMC) unit;
 					// A value of 0 means the unit cannot throw smoke.
-					if (tmpMMC.smokePlacementExponent == 0) {
+					if (mmc.smokePlacementExponent == 0) {
 						tooltip = Tooltip.TOOLTIP_PLACE_SMOKE_CAPABILITY;
 						canDo = false;
 						break;
@@ -77,12 +77,12 @@ public class PlaceSmokeRule : AbstractPhaseRule {
 						canDo = false;
 						break;
 					}
-					if (tmpMMC.hasPlacedSmoke) {
+					if (mmc.hasPlacedSmoke) {
 						tooltip = Tooltip.TOOLTIP_PLACE_SMOKE_HAS_PLACED;
 						canDo = false;
 						break;
 					}
-					placingMMC = tmpMMC;
+					placingMMC = mmc;
 					movingUnits.Add (placingMMC);
 				}
 			}
@@ -164,14 +164,14 @@ public class PlaceSmokeRule : AbstractPhaseRule {
 			viewEvent.AddLine ();
 			viewEvent.AddValue ("Throwing MMC #" + placingMMC.id + " in Loc #" + placingMMC.location.id);
 			viewEvent.AddLine ();
-			DiceRoll diceRoll1 = ww2t.dice.Roll (1);
-		    int sum1 = diceRoll1.sum;
-			viewEvent.AddValue ("Original dr " + sum1);
+			DiceRoll placementRoll = ww2t.dice.Roll (1);
+		    int placementDr = placementRoll.sum;
+			viewEvent.AddValue ("Original dr " + placementDr);
 		    // A 6 always fails and ends the move, even when the exponent is 6 or more.
-		    if (sum1 == 6) {
+		    if (placementDr == 6) {
 				viewEvent.AddValue ("Failed, Movement ended");
 				placingMMC.EndMove ();
-			} else if (sum1 <= placingMMC.smokePlacementExponent) { 
+			} else if (placementDr <= placingMMC.smokePlacementExponent) { 
 				viewEvent.AddValue ("Succeeded");
 		        // Smoke thrown to a higher level rolls back into the thrower's location on a
 		        // second dr of 4 to 6.
