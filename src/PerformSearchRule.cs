@@ -72,7 +72,7 @@ public class PerformSearchRule : AbstractPhaseRule {
 	public void Command_PerformSearch (string actor) {
 		if (Test (actor)) {
 			int drm = 0;
-			int drmRadio = 0;
+			int leaderDrm = 0;
 			List<MMC> concealedMMC = new List<MMC> ();
 			Leader concealedLeader = null;
 			// Concealed good-order Squads add -1 for the first MMC and -2 after that, while a
@@ -101,7 +101,7 @@ public class PerformSearchRule : AbstractPhaseRule {
 								if (concealedLeader == null || leader.GetLeadershipDRM () < concealedLeader.GetLeadershipDRM ()) {
 									if (!leader.isPinned) {
 										concealedLeader = leader;
-										drmRadio = concealedLeader.GetLeadershipDRM ();
+										leaderDrm = concealedLeader.GetLeadershipDRM ();
 									}
 								}
 							}
@@ -133,7 +133,7 @@ public class PerformSearchRule : AbstractPhaseRule {
 				// The modifier applies only when an MMC was found; a leader alone gives an
 				// unmodified roll.
 				if (concealedMMC.Count > 0) {
-					modifier = drm + drmRadio;
+					modifier = drm + leaderDrm;
 				}
 				DiceRoll diceRoll = this.ww2t.dice.Roll (1);
 				int sum = diceRoll.sum;

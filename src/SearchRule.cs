@@ -229,8 +229,8 @@ public class SearchRule : AbstractPhaseRule
                 unit.Refresh();
             }
             // The integer cast drops any fraction of the float drm.
-            DiceRoll d1 = ww2t.dice.Roll(1);
-            int drNatural = d1.sum;
+            DiceRoll diceRoll = ww2t.dice.Roll(1);
+            int drNatural = diceRoll.sum;
             int drFinal = drNatural + (int)drm;
             // The final roll is clamped to 0..6 and then inverted. Example: a die of 4 with drm -2
             // gives final 2 and useCounter 4; a final of 8 gives 0.
