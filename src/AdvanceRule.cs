@@ -87,13 +87,13 @@ public class AdvanceRule : AbstractPhaseRule {
 						break;
 					}
 				} else if (unit.Is (typeof(Unit))) {
-					Unit move = (Unit)unit;
-					if (move.hasAdvanced) {
+					Unit mover = (Unit)unit;
+					if (mover.hasAdvanced) {
 						tooltip = Tooltip.TOOLTIP_ADVANCE_UNIT_ALREADY_ADVANCED;
 						canDo = false;
 						break;
 					}
-					if (move.isPinned) {
+					if (mover.isPinned) {
 						tooltip = Tooltip.TOOLTIP_ADVANCE_UNIT_PINNED;
 						canDo = false;
 						break;
@@ -101,10 +101,10 @@ public class AdvanceRule : AbstractPhaseRule {
 
 					// check stackingLimit of the destination _before_ removing stacking penalty of the origin
 					StackingLimit stackingLimit = location.stackingLimit;
-					float stackingPenalty = stackingLimit.SimulateAddCounter (move);
+					float stackingPenalty = stackingLimit.SimulateAddCounter (mover);
 
-					if (move.Is (typeof(Infantry))) {
-						Infantry infantry = (Infantry)move;
+					if (mover.Is (typeof(Infantry))) {
+						Infantry infantry = (Infantry)mover;
 
 						// broken
 						if (infantry.isBroken) {
@@ -124,15 +124,15 @@ public class AdvanceRule : AbstractPhaseRule {
 
 					// An advance costing 4 MF or more needs a unit that is not exhausted. For
 					// example, terrain 3 plus penalty 1 gives 4, which is refused for a CX unit.
-					mfCost = (ww2t.terrainChart.GetMF (move.location, location) + stackingPenalty);
-					if (mfCost >= 4f && move.isExhausted) {
+					mfCost = (ww2t.terrainChart.GetMF (mover.location, location) + stackingPenalty);
+					if (mfCost >= 4f && mover.isExhausted) {
 						tooltip = Tooltip.TOOLTIP_ADVANCE_UNIT_CX;
 						canDo = false;
 						break;
 					}
 
 					// all tests passed for this unit? Add it to the list of moving units
-					advancingUnits.Add (move);
+					advancingUnits.Add (mover);
 				}
 			}
 			// A selection of only SW, with no unit, is rejected.
