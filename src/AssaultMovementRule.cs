@@ -20,14 +20,14 @@ public class AssaultMovementRule : AbstractPhaseRule
 	public override void IsInitialized() { base.IsInitialized(); }
 
 	public override bool Test_UI(string actor) {
-		bool tt = Test(actor);	
-		if (tt) {
+		bool canDo = Test(actor);	
+		if (canDo) {
 			vM.Display("EnableButton", "Assault Move");
 			tooltip = "Assault Move Infantry for MF";
 		} else {
 			vM.Display("DisableButton", "Assault Move");
 		} 
-		return tt;
+		return canDo;
    	}
 
 	public override bool Test(string actor) {
