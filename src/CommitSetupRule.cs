@@ -71,9 +71,9 @@ public class CommitSetupRule : AbstractPhaseRule {
         // within 16 hexes, are concealed for real and lose the setup flag.
         foreach (Unit unit in ww2t.scenario.GetUnits(ww2t.scenario.GetOtherSide(actor))) {
           if(unit.IsOnboard() && !unit.isConcealed) {  
-            List<Unit> list = ww2t.scenario.GetListOfUnitsInLOSOf(unit);
+            List<Unit> unitsInLOS = ww2t.scenario.GetListOfUnitsInLOSOf(unit);
             bool conceal = false;
-            if(list.Count == 0) {
+            if(unitsInLOS.Count == 0) {
               conceal = true;
             } else {
               bool canHide = true;
@@ -105,9 +105,9 @@ public class CommitSetupRule : AbstractPhaseRule {
           if(unit.IsOnboard()) {
             unit.Unhide();
             if(!unit.IsConcealed()) {
-              List<Unit> list = ww2t.scenario.GetListOfUnitsInLOSOf(unit);
+              List<Unit> unitsInLOS = ww2t.scenario.GetListOfUnitsInLOSOf(unit);
               bool conceal = false;
-              if(list.Count == 0) {
+              if(unitsInLOS.Count == 0) {
                 conceal = true;
               } else {
                 bool canHide = true;
