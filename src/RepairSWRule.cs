@@ -121,18 +121,18 @@ public class RepairSWRule : AbstractPhaseRule
 		// A squad may make two attempts, a half squad or SMC only one; other infantry types have
 		// no limit here.
 		if(canDo){
-			bool many = false;
+			bool tooManyAttempts = false;
 			if(repairingInfantry.Is(typeof(Squad))){
 				if(repairAttempts >= 2){
-					many = true;
+					tooManyAttempts = true;
 				} 
 			} 
 			else if(repairingInfantry.Is(typeof(HalfSquad)) || repairingInfantry.Is(typeof(SMC))){
 				if(repairAttempts >= 1){
-					many = true;
+					tooManyAttempts = true;
 				} 
 			}
-			if(many){
+			if(tooManyAttempts){
 				tooltip =  Tooltip.TOOLTIP_REPAIR_SW_TOO_MANY_REPAIR_ATTEMPTS;
 				canDo = false;
 			}
