@@ -99,8 +99,8 @@ public class RevealUnitRule : AbstractPhaseRule {
 				info =info + "Leader #" + leader.id + " " + leader.morale + " " + leader.GetLeadershipDRM();
 			}
 			else if(unitToReveal.Is(typeof(MMC))){
-				MMC mMC = (MMC) unitToReveal;
-				info =info + "MMC #" + mMC.id + " Class " + mMC.clazz + " " + mMC.fp + "-" + mMC.range+ "-" + mMC.morale;
+				MMC mmc = (MMC) unitToReveal;
+				info =info + "MMC #" + mmc.id + " Class " + mmc.clazz + " " + mmc.fp + "-" + mmc.range+ "-" + mmc.morale;
 			} 
 
 			viewEvent.AddValue(info);
