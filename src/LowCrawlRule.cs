@@ -32,8 +32,7 @@ public class LowCrawlRule : AbstractPhaseRule
         // returns false.
         UnityThreadHelper.CreateThread(() => TestCanLowCrawlInternal_UI(actor));
 
-        bool ok = false;
-        return ok;
+        return false;
     }
 
     private bool TestCanLowCrawlInternal_UI(string actor)
@@ -132,15 +131,15 @@ public class LowCrawlRule : AbstractPhaseRule
             // Step 1 of each path is its first move; the crawl hex must be that step or lie
             // adjacent to the step after it.
             routRule.pathStep = 1;
-            foreach (var k in routRule.paths)
+            foreach (var path in routRule.paths)
             {
-                Location pathLocation = k.Value[routRule.pathStep];
-                float terrainEntranceCost = ww2t.terrainChart.GetMF(k.Value[routRule.pathStep - 1], pathLocation);
+                Location pathLocation = path.Value[routRule.pathStep];
+                float terrainEntranceCost = ww2t.terrainChart.GetMF(path.Value[routRule.pathStep - 1], pathLocation);
                 if (mfCost >= terrainEntranceCost)
                 {
-                    if (k.Value.Count > routRule.pathStep + 1)
+                    if (path.Value.Count > routRule.pathStep + 1)
                     {
-                        if (location.IsADJACENT(k.Value[routRule.pathStep + 1]))
+                        if (location.IsADJACENT(path.Value[routRule.pathStep + 1]))
                         {
                             pathOK = true;
                             break;
