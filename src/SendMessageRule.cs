@@ -17,8 +17,7 @@ public class SendMessageRule : AbstractRule
 
     public override bool Test_UI(string actor)
     {
-        bool doTest = Test(actor);
-        return doTest;
+        return Test(actor);
     }
 
     public override bool Test(string actor)
