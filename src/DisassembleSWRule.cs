@@ -27,7 +27,7 @@ public class DisassembleSWRule : AbstractPhaseRule {
 	/// dismantling stays available during setup.
 	/// </summary>
 	public override bool IsAnyEventBlocking() {
-		if (setupUnitsEvent != null && ww2t.scenarioPlayer.GetBlockingEvent() == (WW2TEvent)setupUnitsEvent) {
+		if (setupUnitsEvent != null && ww2t.scenarioPlayer.GetBlockingEvent() == setupUnitsEvent) {
 			return false;
 		}
 		return base.IsAnyEventBlocking();
