@@ -143,7 +143,7 @@ public class PerformSearchRule : AbstractPhaseRule {
 				if (dicesum <= 1) {
 					List<Unit> units = new List<Unit> (this.ww2tSearchEvent.GetMovingStack ().GetUnits ());
 					List<Unit> casualInfantry = this.ww2t.dice.RandomSelectUnits (this.ww2tSearchEvent.GetMovingStack ().GetUnits ());
-					foreach (Unit infantry in casualInfantry.ToArray()) {
+					foreach (Unit infantry in casualInfantry) {
 						Infantry crInfantry = infantry.CasualtyReduction (false);
 						units.Remove (infantry);
 						if (crInfantry != null) {
@@ -181,7 +181,7 @@ public class PerformSearchRule : AbstractPhaseRule {
 			// The searchers moved in the open, so their own concealment is checked and reveal
 			// requests go to the other side before the event is freed.
 			ConcealmentCheck concealmentCheck = new ConcealmentCheck (this.ww2t);
-			List<Unit> movingUnits = new List<Unit> (this.ww2tSearchEvent.GetMovingStack ().GetUnits ().ToArray ());
+			List<Unit> movingUnits = new List<Unit> (this.ww2tSearchEvent.GetMovingStack ().GetUnits ());
 			concealmentCheck.CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit (movingUnits, true, false);
 			concealmentCheck.RequestRevealEvent (movingUnits, this.ww2tSearchEvent.previousActor, this.ww2t.scenario.GetOtherSide (actor));
 			this.ww2tEvent.Free ();
