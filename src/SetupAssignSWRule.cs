@@ -90,7 +90,7 @@ public class SetupAssignSWRule : AbstractPhaseRule
                         canDo = false;
                         break;
                     }
-                    assignedSWs.Add((SupportWeapon)playerCounter);
+                    assignedSWs.Add(sw);
                 }
             }
         }
