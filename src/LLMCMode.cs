@@ -1,7 +1,7 @@
 /// <summary>
 /// What a leader loss morale or task check covers: nothing pending, the units of the leader's side
-/// in his Location, or the units of the moving stack. Location is the mode fire on a Location and
-/// the first commit's callers set; LocationCheck is the name the leader loss events test for it.
+/// in his Location, or the units of the moving stack. Fire on a Location and a sniper set Location;
+/// LocationCheck, the same value, is the name the leader loss events test for it.
 /// </summary>
 public enum LLMCMode {
 	None,
