@@ -89,39 +89,33 @@ public class WW2TRoutEvent : WW2TEvent
         if (!isLowCrawl)
         {
             ww2t.llmcMode = LLMCMode.None;
-            string enemyNationality = (actor == ww2t.scenario.attacker) ? ww2t.scenario.defender : ww2t.scenario.attacker;
+            string enemySide = (actor == ww2t.scenario.attacker) ? ww2t.scenario.defender : ww2t.scenario.attacker;
             if (movingStack.GetLastLocation().hex.IsOpenGroundForMovement())
             {
-                foreach (Unit unit2 in movingStack.GetUnits())
+                foreach (Unit unit in movingStack.GetUnits())
                 {
-                    if (IsInterdicted(unit2, enemyNationality) && unit2.Is(typeof(Infantry)))
+                    if (IsInterdicted(unit, enemySide) && unit.Is(typeof(Infantry)))
                     {
-                        ViewEvent viewEvent = new ViewEvent(unit2.location);
+                        ViewEvent viewEvent = new ViewEvent(unit.location);
                         viewEvent.AddLine();
-                        viewEvent.AddValue("Interdiction!", new object[0]);
-                        viewEvent.AddValue(enemyNationality, Color.blue);
+                        viewEvent.AddValue("Interdiction!");
+                        viewEvent.AddValue(enemySide, Color.blue);
                         viewEvent.AddLine();
                         vM.Log("Infantry is interdicted in Open Ground, must pass NMC");
-                        MoraleCheckResult moraleCheckResult = unit2.MoraleCheck(0);
-                        viewEvent.AddValue(string.Concat(new object[]
-                        {
-                            "MC original/final DR ",
-                            moraleCheckResult.originalDR,
-                            "/",
-                            moraleCheckResult.finalDR
-                        }), new object[0]);
+                        MoraleCheckResult moraleCheckResult = unit.MoraleCheck(0);
+                        viewEvent.AddValue("MC original/final DR " + moraleCheckResult.originalDR + "/" + moraleCheckResult.finalDR);
                         viewEvent.AddLine();
                         // A final roll equal to the unit's broken morale pins the unit instead of
                         // breaking it.
-                        if (moraleCheckResult.finalDR == unit2.brokenMorale)
+                        if (moraleCheckResult.finalDR == unit.brokenMorale)
                         {
-                            unit2.isPinned = true;
-                            unit2.Refresh();
-                            viewEvent.AddValue("Unit #" + unit2.id + " is Pinned", new object[0]);
+                            unit.isPinned = true;
+                            unit.Refresh();
+                            viewEvent.AddValue("Unit #" + unit.id + " is Pinned");
                         }
-                        else if (unit2.isKIA || ww2t.GetCounterByID(unit2.id) == null)
+                        else if (unit.isKIA || ww2t.GetCounterByID(unit.id) == null)
                         {
-                            viewEvent.AddValue("Unit #" + unit2.id + " suffers Casualty Reduction", new object[0]);
+                            viewEvent.AddValue("Unit #" + unit.id + " suffers Casualty Reduction");
                         }
                         ww2t.game.vM.Display("ShowEvent", new object[]
                         {
@@ -152,45 +146,37 @@ public class WW2TRoutEvent : WW2TEvent
     /// functioning support weapon range. Infantry that is not an MMC and has no weapons has range
     /// 0, so it interdicts only at distance 0.
     /// </summary>
-    private bool IsInterdicted(Unit unit, string enemyNationality)
+    private bool IsInterdicted(Unit unit, string enemySide)
     {
         bool result = false;
-        using (List<Unit>.Enumerator enumerator = ww2t.scenario.GetListOfUnitsInLOSOf(unit).GetEnumerator())
+        foreach (Unit interdictor in ww2t.scenario.GetListOfUnitsInLOSOf(unit))
         {
-            while (enumerator.MoveNext())
+            // The units come from the LOS query, and nothing here checks their side.
+            if (!interdictor.isBroken)
             {
-                Unit unit2 = enumerator.Current;
-                // The units come from the LOS query, and nothing here checks their side.
-                if (!unit2.isBroken)
+                LineOfSight lineOfSight = new LineOfSight(ww2t, interdictor.location, unit.location);
+                if (lineOfSight.hasLOS && lineOfSight.hindranceDRM == 0f && interdictor.Is(typeof(Infantry)))
                 {
-                    LineOfSight lineOfSight = new LineOfSight(ww2t, unit2.location, unit.location);
-                    if (lineOfSight.hasLOS && lineOfSight.hindranceDRM == 0f && unit2.Is(typeof(Infantry)))
+                    Infantry infantry = (Infantry)interdictor;
+                    float range = 0f;
+                    if (infantry.Is(typeof(MMC)))
                     {
-                        Infantry infantry = (Infantry)unit2;
-                        float num = 0f;
-                        if (infantry.Is(typeof(MMC)))
+                        MMC mmc = (MMC)infantry;
+                        range = mmc.range;
+                    }
+                    foreach (SupportWeapon supportWeapon in infantry.GetFunctioningSupportWeapons())
+                    {
+                        if (supportWeapon.GetRange() > range)
                         {
-                            MMC mmc = (MMC)infantry;
-                            num = (float)mmc.range;
+                            range = supportWeapon.GetRange();
                         }
-                        using (List<SupportWeapon>.Enumerator enumerator2 = infantry.GetFunctioningSupportWeapons().GetEnumerator())
-                        {
-                            while (enumerator2.MoveNext())
-                            {
-                                SupportWeapon supportWeapon = enumerator2.Current;
-                                if (supportWeapon.GetRange() > num)
-                                {
-                                    num = supportWeapon.GetRange();
-                                }
-                            }
-                        }
-                        if (unit2.hex.DistanceFrom(unit.hex) <= num)
-                        {
-                            result = true;
-                            // The first unit that can interdict is enough, so the search stops
-                            // there.
-                            break;
-                        }
+                    }
+                    if (interdictor.hex.DistanceFrom(unit.hex) <= range)
+                    {
+                        result = true;
+                        // The first unit that can interdict is enough, so the search stops
+                        // there.
+                        break;
                     }
                 }
             }
