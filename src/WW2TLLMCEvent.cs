@@ -39,40 +39,40 @@ public class WW2TLLMCEvent : WW2TEvent
 
     public override void Display()
     {
-        List<Unit> list = new List<Unit>();
-        List<Unit> list2;
+        List<Unit> checkedUnits = new List<Unit>();
+        List<Unit> coveredUnits;
         // In location-check mode the check covers the leader's own side's units in his location.
         // Otherwise it covers the units of the last moving stack.
         if (ww2t.llmcMode == LLMCMode.LocationCheck)
         {
-            list2 = leader.location.GetUnits(leader.owner);
+            coveredUnits = leader.location.GetUnits(leader.owner);
         }
         else
         {
-            list2 = ww2t.scenario.GetLastMovingStack().GetUnits();
+            coveredUnits = ww2t.scenario.GetLastMovingStack().GetUnits();
         }
-        foreach (Unit unit in list2)
+        foreach (Unit unit in coveredUnits)
         {
             // The comparison is strict, so units whose morale equals the leader's are never
             // checked. If none qualify, the check still runs with an empty list.
             if (unit.GetMorale() < leader.GetMorale())
             {
-                list.Add(unit);
+                checkedUnits.Add(unit);
             }
         }
         // Only a negative leadership DRM counts, and it is passed as a positive number. For
         // example, -2 gives drm 2, while +1 gives 0.
         int drm = (leader.GetLeadershipDRM() >= 0) ? 0 : Mathf.Abs(leader.GetLeadershipDRM());
-        MoraleCheck moraleCheck = new MoraleCheck(list, drm, false);
+        MoraleCheck moraleCheck = new MoraleCheck(checkedUnits, drm, false);
         ViewEvent viewEvent = new ViewEvent(leader.location);
         viewEvent.AddLine();
-        viewEvent.AddValue("LLMC", new object[0]);
+        viewEvent.AddValue("LLMC");
         viewEvent.AddValue("by " + ww2t.scenario.GetNationalityBySide(leader.owner), Color.blue);
         viewEvent.AddLine();
-        viewEvent.AddValue("Units ", new object[0]);
-        foreach (Unit unit2 in list)
+        viewEvent.AddValue("Units ");
+        foreach (Unit unit in checkedUnits)
         {
-            viewEvent.AddValue("#" + unit2.id + " ", new object[0]);
+            viewEvent.AddValue("#" + unit.id + " ");
         }
         viewEvent.AddLine();
         viewEvent.AddValue("KIA " + moraleCheck.unitsEliminated.ToString(), Color.red);

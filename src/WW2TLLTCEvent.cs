@@ -35,36 +35,36 @@ public class WW2TLLTCEvent : WW2TEvent
 
     public override void Display()
     {
-        List<Unit> list = new List<Unit>();
-        List<Unit> list2;
+        List<Unit> checkedUnits = new List<Unit>();
+        List<Unit> coveredUnits;
         if (ww2t.llmcMode == LLMCMode.LocationCheck)
         {
-            list2 = leader.location.GetUnits(leader.owner);
+            coveredUnits = leader.location.GetUnits(leader.owner);
         }
         else
         {
-            list2 = ww2t.scenario.GetLastMovingStack().GetUnits();
+            coveredUnits = ww2t.scenario.GetLastMovingStack().GetUnits();
         }
-        foreach (Unit unit in list2)
+        foreach (Unit unit in coveredUnits)
         {
             // As in the morale check, units whose morale equals the leader's are left out.
             if (unit.GetMorale() < leader.GetMorale())
             {
-                list.Add(unit);
+                checkedUnits.Add(unit);
             }
         }
         // A negative leadership DRM such as -1 becomes 1. A DRM of zero or more gives 0.
         int drm = (leader.GetLeadershipDRM() >= 0) ? 0 : Mathf.Abs(leader.GetLeadershipDRM());
-        PinTaskCheck pinTaskCheck = new PinTaskCheck(list, drm, false);
+        PinTaskCheck pinTaskCheck = new PinTaskCheck(checkedUnits, drm, false);
         ViewEvent viewEvent = new ViewEvent(leader.location);
         viewEvent.AddLine();
-        viewEvent.AddValue("LLTC", new object[0]);
+        viewEvent.AddValue("LLTC");
         viewEvent.AddValue("by " + ww2t.scenario.GetNationalityBySide(leader.owner), Color.blue);
         viewEvent.AddLine();
-        viewEvent.AddValue("Units ", new object[0]);
-        foreach (Unit unit2 in list)
+        viewEvent.AddValue("Units ");
+        foreach (Unit unit in checkedUnits)
         {
-            viewEvent.AddValue("#" + unit2.id + " ", new object[0]);
+            viewEvent.AddValue("#" + unit.id + " ");
         }
         viewEvent.AddLine();
         viewEvent.AddValue("Pinned " + pinTaskCheck.unitsPinned.ToString(), Color.red);
