@@ -100,31 +100,17 @@ public class WW2TMFExpenditureInMovementPhaseEvent : WW2TEvent
             viewEvent.AddValue(movementType, Color.white);
             viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(ww2t.scenario.attacker), Color.cyan);
             viewEvent.AddLine();
-            Location locationByID = ww2t.map.GetLocationByID(originLocationID);
-            Location locationByID2 = ww2t.map.GetLocationByID(targetLocationID);
+            Location originLocation = ww2t.map.GetLocationByID(originLocationID);
+            Location targetLocation = ww2t.map.GetLocationByID(targetLocationID);
             viewEvent.AddValue("From/to Hex (Loc#)", Color.white);
-            viewEvent.AddValue(string.Concat(new object[]
-            {
-                locationByID.hex.x,
-                ",",
-                locationByID.hex.y,
-                " (#",
-                locationByID.id,
-                ") to ",
-                locationByID2.hex.x,
-                ",",
-                locationByID2.hex.y,
-                " (#",
-                locationByID2.id,
-                ")"
-            }), Color.yellow);
+            viewEvent.AddValue(originLocation.hex.x + "," + originLocation.hex.y + " (#" + originLocation.id + ") to " + targetLocation.hex.x + "," + targetLocation.hex.y + " (#" + targetLocation.id + ")", Color.yellow);
             viewEvent.AddLine();
             viewEvent.AddValue(mf.ToString() + " MF spent", Color.yellow);
             viewEvent.AddLine();
-            viewEvent.AddValue("Units", new object[0]);
+            viewEvent.AddValue("Units");
             foreach (Unit unit in movingStack.GetUnits())
             {
-                viewEvent.AddValue(" #" + unit.id, new object[0]);
+                viewEvent.AddValue(" #" + unit.id);
             }
             ww2t.game.vM.Display("ShowEventColored", new object[]
             {
