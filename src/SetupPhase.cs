@@ -92,30 +92,30 @@ public class SetupPhase : AbstractPhase {
 		}
 
 		vM.Log ("Setting up controlled hexes/locations/buildings at Scenario start...");
-		bool attackerOnBoard = true;
+		bool attackerOffboard = true;
 		// The flag is cleared when any unit of the side is on board, so a true value means none of
 		// that side's units are on board.
 		foreach (Unit unit in ww2t.scenario.GetUnits(Scenario.SCENARIO_ATTACKER)) {
 			if (unit.IsOnboard ()) {
-				attackerOnBoard = false;
+				attackerOffboard = false;
 				break;
 			}
 		}
-		bool defenderOnBoard = true;
+		bool defenderOffboard = true;
 		foreach (Unit unit in ww2t.scenario.GetUnits(Scenario.SCENARIO_DEFENDER)) {
 			if (unit.IsOnboard ()) {
-				defenderOnBoard = false;
+				defenderOffboard = false;
 				break;
 			}
 		}
 		// If only one side has units on board, that side controls every hex, offboard ones
 		// included.
-		if (attackerOnBoard && !defenderOnBoard) { // attacker offboard => everything is defender
+		if (attackerOffboard && !defenderOffboard) { // attacker offboard => everything is defender
 			foreach (Hex hex in ww2t.map.hexagons) {
 				hex.SetControl (Scenario.SCENARIO_DEFENDER);
 			}
 		}
-		else if (defenderOnBoard && !attackerOnBoard ) { // defender offboard => everything is attacker
+		else if (defenderOffboard && !attackerOffboard ) { // defender offboard => everything is attacker
 			foreach (Hex hex in ww2t.map.hexagons) {
 				hex.SetControl (Scenario.SCENARIO_ATTACKER);
 			}
