@@ -166,12 +166,12 @@ public class CloseCombatPhase : AbstractPhase
 			// either side cancels it.
 			if(ccA.location.terrain.Is(typeof(Wood)) || ccA.location.terrain.Is(typeof(Building)))
 				ccA.qualifiesForAmbush = true;
-			bool allInfantry = true;
+			bool noSMC = true;
 			foreach(Unit unit in ccA.attackerUnits)
 			{
 				// A lock flag is set on each side whose units include no SMC.
 				if(unit.Is(typeof(SMC)))
-					allInfantry = false;
+					noSMC = false;
 				if(ccA.qualifiesForAmbush)
 				{
 					if(unit.isInMelee)
@@ -180,15 +180,15 @@ public class CloseCombatPhase : AbstractPhase
 						GetAmbushDRM(ambushDRMAttacker, unit);
 				}
 			}
-			if(allInfantry)
+			if(noSMC)
 				ccA.attackerSMCLocked = true;
-			allInfantry = true;
+			noSMC = true;
 			DRM ambushDRMDefender = new DRM();
 			ambushDRMDefender.SetModifier(DRModifier.LEADERSHIP(99f));
 			foreach(Unit unit in ccA.defenderUnits)
 			{
 				if(unit.Is(typeof(SMC)))
-					allInfantry = false;
+					noSMC = false;
 				if(ccA.qualifiesForAmbush)
 				{
 					if(unit.isInMelee)
@@ -197,7 +197,7 @@ public class CloseCombatPhase : AbstractPhase
 						GetAmbushDRM(ambushDRMDefender, unit);
 				}
 			}
-			if(allInfantry)
+			if(noSMC)
 				ccA.defenderSMCLocked = true;
 			if(ccA.qualifiesForAmbush)
 			{
@@ -216,12 +216,10 @@ public class CloseCombatPhase : AbstractPhase
 			ambushDRMAttacker.SetModifier(DRModifier.LEADERSHIP(0f));
 		if(ambushDRMDefender.GetModifier(DRModifier.LEADERSHIP_NAME) == 99f)
 			ambushDRMDefender.SetModifier(DRModifier.LEADERSHIP(0f));
-		DiceRoll dr = ww2t.dice.Roll(1);
-		int result = dr.sum;
-		int totalAttacker = result + (int)ambushDRMAttacker.result;
-		DiceRoll dr2 = ww2t.dice.Roll(1);
-		int result2 = dr2.sum;
-		int totalDefender = result2 + (int)ambushDRMDefender.result;
+		int attackerDr = ww2t.dice.Roll(1).sum;
+		int totalAttacker = attackerDr + (int)ambushDRMAttacker.result;
+		int defenderDr = ww2t.dice.Roll(1).sum;
+		int totalDefender = defenderDr + (int)ambushDRMDefender.result;
 		// A side gains ambush only if its total is at least 3 below the other's. For example,
 		// attacker 2 against defender 5 gives ambush to the attacker; a difference of 2 or less
 		// gives ambush to nobody.
@@ -236,12 +234,12 @@ public class CloseCombatPhase : AbstractPhase
 		vEvent.AddValue(line, "Advance into Woods/Building CC", Color.blue);
 		line = vEvent.AddLine();
 		vEvent.AddValue(line, ww2t.scenario.GetNationalityBySide(ww2t.scenario.attacker), Color.blue);
-		vEvent.AddValue(line, "dr " + result + (ambushDRMAttacker.result < 0 ? " -" : " +") +
+		vEvent.AddValue(line, "dr " + attackerDr + (ambushDRMAttacker.result < 0 ? " -" : " +") +
 		Mathf.Abs(ambushDRMAttacker.result) + " DRM = ", Color.black);
 		vEvent.AddValue(line, totalAttacker.ToString(), Color.black);
 		line = vEvent.AddLine();
 		vEvent.AddValue(line, ww2t.scenario.GetNationalityBySide(ww2t.scenario.defender), Color.blue);
-		vEvent.AddValue(line, "dr " + result2 + (ambushDRMDefender.result < 0 ? " -" : " +") +
+		vEvent.AddValue(line, "dr " + defenderDr + (ambushDRMDefender.result < 0 ? " -" : " +") +
 		Mathf.Abs(ambushDRMDefender.result) + " DRM = ", Color.black);
 		vEvent.AddValue(line, totalDefender.ToString(), Color.black);
 		line = vEvent.AddLine();
