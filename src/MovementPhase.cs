@@ -64,15 +64,11 @@ public class MovementPhase : AbstractPhase
 		{
 			if(c.Is(typeof(ResidualFirepower)))
 			{
-				ResidualFirepower rf = (ResidualFirepower)c;
-				
-				ww2t.scenario.RemoveCounter(rf);
+				ww2t.scenario.RemoveCounter(c);
 			}
 			else if(c.Is(typeof(SmokeGrenade)))
 			{
-				SmokeGrenade grenade = (SmokeGrenade)c;
-				
-				ww2t.scenario.RemoveCounter(grenade);
+				ww2t.scenario.RemoveCounter(c);
 			}
 			else if(c.Is(typeof(Unit)))
 			{
