@@ -87,22 +87,14 @@ public class WW2TSearchEvent : WW2TEvent
             viewEvent.AddValue("Search for concealed Units (1 MF)", Color.white);
             viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(ww2t.scenario.attacker), Color.blue);
             viewEvent.AddLine();
-            viewEvent.AddValue(string.Concat(new object[]
-            {
-                "dr ",
-                originalDr,
-                " + ",
-                drm,
-                " (drm) = ",
-                finalDr
-            }), new object[0]);
+            viewEvent.AddValue("dr " + originalDr + " + " + drm + " (drm) = " + finalDr);
             viewEvent.AddLine();
-            viewEvent.AddValue("Searchable Hexes: " + searchableHexesOtherThanOwn + " + occupied Hex", new object[0]);
+            viewEvent.AddValue("Searchable Hexes: " + searchableHexesOtherThanOwn + " + occupied Hex");
             viewEvent.AddLine();
-            viewEvent.AddValue("Units", new object[0]);
+            viewEvent.AddValue("Units");
             foreach (Unit unit in movingStack.GetUnits())
             {
-                viewEvent.AddValue(" #" + unit.id, new object[0]);
+                viewEvent.AddValue(" #" + unit.id);
             }
             ww2t.game.vM.Display("ShowEventColored", new object[]
             {

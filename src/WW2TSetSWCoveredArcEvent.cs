@@ -106,18 +106,12 @@ public class WW2TSetSWCoveredArcEvent : WW2TEvent
             viewEvent.AddValue("Set Covered Arc", Color.white);
             viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(actor), Color.cyan);
             viewEvent.AddLine();
-            viewEvent.AddValue(string.Concat(new object[]
-            {
-                "Support Weapon # ",
-                sw.id,
-                " in Loc #",
-                sw.location.id
-            }), Color.yellow);
+            viewEvent.AddValue("Support Weapon # " + sw.id + " in Loc #" + sw.location.id, Color.yellow);
             viewEvent.AddLine();
-            viewEvent.AddValue("So it covers the target Locations(s)", new object[0]);
+            viewEvent.AddValue("So it covers the target Locations(s)");
             foreach (Location location in coveredLocations)
             {
-                viewEvent.AddValue(" #" + location.id, new object[0]);
+                viewEvent.AddValue(" #" + location.id);
             }
             ww2t.game.vM.Display("ShowEventColored", new object[]
             {
