@@ -114,12 +114,12 @@ public class WW2TRevealUnitEvent : WW2TEvent
             viewEvent.AddValue("Reveal Unit temp.", Color.white);
             viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(revealingActor), Color.cyan);
             viewEvent.AddLine();
-            viewEvent.AddValue("To unconceal Enemy Unit # " + this.unitToUnconceal.id + " in Loc #" + locationID, Color.yellow);
+            viewEvent.AddValue("To unconceal Enemy Unit # " + unitToUnconceal.id + " in Loc #" + locationID, Color.yellow);
             viewEvent.AddLine();
-            viewEvent.AddValue("Units", new object[0]);
+            viewEvent.AddValue("Units");
             foreach (Unit unit in revealableUnits)
             {
-                viewEvent.AddValue(" #" + unit.id, new object[0]);
+                viewEvent.AddValue(" #" + unit.id);
                 // Marking the units here is what makes them selectable for the reveal. This
                 // happens only when the event blocks.
                 unit.canReveal = true;
