@@ -106,7 +106,7 @@ public abstract class AbstractPhase : AbstractFact, Phase {
 		Retest(actor);
 	}
 
-	public virtual void Command_SelectLocation(string actor, string type) {
+	public virtual void Command_SelectLocation(string actor, string id_) {
 		Retest(actor);
 	}
 

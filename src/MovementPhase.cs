@@ -174,7 +174,7 @@ public class MovementPhase : AbstractPhase
 		}
 	}
 	
-	public override void Command_SelectLocation(string actor, string type)
+	public override void Command_SelectLocation(string actor, string id_)
 	{
 		if(ww2t.scenarioPlayer.GetCurrentPhase() == this)
 		{
