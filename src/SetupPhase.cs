@@ -48,14 +48,14 @@ public class SetupPhase : AbstractPhase {
 		if (ww2t.scenario.sanAttacker >= 2) {
 			// Each call searches again. The first sniper's hex may still count as free, so both
 			// snipers can share a hex.
-			Hex lastHex = GetFirstUnoccupiedHex ();
-			Sniper sniper = new Sniper (ww2t.scenario.GetNationalityBySide (ww2t.scenario.attacker), ww2t.scenario.attacker, lastHex);
+			Hex freeHex = GetFirstUnoccupiedHex ();
+			Sniper sniper = new Sniper (ww2t.scenario.GetNationalityBySide (ww2t.scenario.attacker), ww2t.scenario.attacker, freeHex);
 			ww2t.scenario.AddSniper (sniper);
 			sniper.Refresh ();
 		}
 		if (ww2t.scenario.sanDefender >= 2) {
-			Hex lastHex = GetFirstUnoccupiedHex ();
-			Sniper sniper = new Sniper (ww2t.scenario.GetNationalityBySide (ww2t.scenario.defender), ww2t.scenario.defender, lastHex);
+			Hex freeHex = GetFirstUnoccupiedHex ();
+			Sniper sniper = new Sniper (ww2t.scenario.GetNationalityBySide (ww2t.scenario.defender), ww2t.scenario.defender, freeHex);
 			ww2t.scenario.AddSniper (sniper);
 			sniper.Refresh ();
 		}
@@ -72,8 +72,7 @@ public class SetupPhase : AbstractPhase {
 		{
 			if (hex.IsOffboard())
 				continue;
-			int nbCounter = hex.GetPlayerCounters().Count;
-			if (nbCounter == 0)
+			if (hex.GetPlayerCounters().Count == 0)
 			{
 				eligibleHex = hex;
 				break;
