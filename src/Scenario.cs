@@ -700,7 +700,7 @@ public class Scenario : AbstractFact {
         // Does nothing before IsInitialized has built the index.
         if (locationControlByLocationID != null) {
             if (locationControlByLocationID.ContainsKey(locationID)) {
-                ((LocControl)locationControlByLocationID[locationID]).SetControl(side, byDummyUnit);
+                locationControlByLocationID[locationID].SetControl(side, byDummyUnit);
             }
             else {
                 LocControl lC = new LocControl(locationID, side);
