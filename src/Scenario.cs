@@ -236,11 +236,11 @@ public class Scenario : AbstractFact {
 
     private void GatherLOSBetweenUnits(string side) {
         foreach (Unit unit in unitsByOwner[side]) {
-            List< Unit> list = new List<Unit>();
+            List< Unit> visibleUnits = new List<Unit>();
             foreach (Unit enemyUnit in unitsByOwner[GetOtherSide(side)]) {
                 LineOfSight los = new LineOfSight(ww2t, unit.location, enemyUnit.location);
                 if (los.hasLOS) {
-                    list.Add(enemyUnit);
+                    visibleUnits.Add(enemyUnit);
                     UnitKeyPair unitKeyPair = new UnitKeyPair(unit, enemyUnit);
                     // Hindrance is keyed by an ordered unit pair. Only the first sighting of a
                     // pair is stored, so later duplicates keep the first value.
@@ -251,7 +251,7 @@ public class Scenario : AbstractFact {
             }
             // Every unit gets an entry, even with an empty list, so that GetListOfUnitsInLOSOf and
             // UpdateLOSBetweenUnits find a key for any unit added before initialization.
-            losBetweenUnits.Add(unit, list);
+            losBetweenUnits.Add(unit, visibleUnits);
         }
     }
 
