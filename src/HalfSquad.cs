@@ -120,10 +120,10 @@ public class HalfSquad : MMC
             if (copyWithSupportWeapons) {
                 // Copied to an array first because each transfer removes the weapon from the
                 // squad's list while it is being walked.
-                SupportWeapon[] copyF = copiedFromSquad.supportWeapons.ToArray();
+                SupportWeapon[] weapons = copiedFromSquad.supportWeapons.ToArray();
 
-                for (int i = 0; i < copyF.Length; i++) {
-                    copyF[i].TransferFromInfantryToInfantry(this);
+                for (int i = 0; i < weapons.Length; i++) {
+                    weapons[i].TransferFromInfantryToInfantry(this);
                 }
             }
             copiedFromSquad = null;

@@ -108,16 +108,16 @@ public class Squad : MMC
             if (copyWithSupportWeapons) {
                 // Weapons from both halves move to this squad; arrays are used because each
                 // transfer edits the source list.
-                SupportWeapon[] copyF = copiedFromHalfSquad1.supportWeapons.ToArray();
+                SupportWeapon[] weapons = copiedFromHalfSquad1.supportWeapons.ToArray();
 
-                for (int i = 0; i < copyF.Length; i++) {
-                    copyF[i].TransferFromInfantryToInfantry(this);
+                for (int i = 0; i < weapons.Length; i++) {
+                    weapons[i].TransferFromInfantryToInfantry(this);
                 }
 
-                copyF = copiedFromHalfSquad2.supportWeapons.ToArray();
+                weapons = copiedFromHalfSquad2.supportWeapons.ToArray();
                 
-                for (int i = 0; i < copyF.Length; i++) {
-                    copyF[i].TransferFromInfantryToInfantry(this);
+                for (int i = 0; i < weapons.Length; i++) {
+                    weapons[i].TransferFromInfantryToInfantry(this);
                 }
             }
             copiedFromHalfSquad1 = null;
