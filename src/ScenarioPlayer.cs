@@ -320,9 +320,9 @@ public class ScenarioPlayer : AbstractFact {
 	/// play starts there is none to take it.
 	/// </summary>
 	public void Command_EndPhase(string actor) {
-		Phase currentPhase = GetCurrentPhase();
-		if (currentPhase != null) {
-			currentPhase.EndPhaseCommand(actor);
+		Phase phase = GetCurrentPhase();
+		if (phase != null) {
+			phase.EndPhaseCommand(actor);
 		}
 	}
 
