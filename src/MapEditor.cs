@@ -74,18 +74,18 @@ public class MapEditor : AbstractFact {
 	}
 
 	/// <summary>
-	/// Puts a building of the kind name, drawn with the template at the scale value1 and turned
-	/// clockwise by value2 degrees, on the selected hex; on a hex that has a building already, it
+	/// Puts a building of the kind name, drawn with the template at the scale and turned
+	/// clockwise by rotation degrees, on the selected hex; on a hex that has a building already, it
 	/// adds a level on top, reached by a stairwell.
 	/// </summary>
-	public void Command_AddBuilding(string actor, string name, string templateID, string value1, string value2) {
+	public void Command_AddBuilding(string actor, string name, string templateID, string scale, string rotation) {
 		Hex hex = GetSelectedHex(actor);
 		if (hex == null) {
 			return;
 		}
 		if (hex.building == null) {
-			hex.building = new Building { name = name, template = templateID, scale = float.Parse(value1, System.Globalization.CultureInfo.InvariantCulture),
-				rotation = (int)float.Parse(value2, System.Globalization.CultureInfo.InvariantCulture) };
+			hex.building = new Building { name = name, template = templateID, scale = float.Parse(scale, System.Globalization.CultureInfo.InvariantCulture),
+				rotation = (int)float.Parse(rotation, System.Globalization.CultureInfo.InvariantCulture) };
 		}
 		else {
 			hex.building.levels++;
@@ -95,15 +95,15 @@ public class MapEditor : AbstractFact {
 	}
 
 	/// <summary>
-	/// Puts a road drawn with the template, turned clockwise by value degrees, on the selected hex.
+	/// Puts a road drawn with the template, turned clockwise by rotation degrees, on the selected hex.
 	/// </summary>
-	public void Command_AddRoad(string actor, string templateID, string value) {
+	public void Command_AddRoad(string actor, string templateID, string rotation) {
 		Hex hex = GetSelectedHex(actor);
 		if (hex == null) {
 			return;
 		}
 		hex.roadTemplate = templateID;
-		hex.roadRotation = int.Parse(value);
+		hex.roadRotation = int.Parse(rotation);
 		Changed(actor, hex, "Road " + templateID);
 	}
 
