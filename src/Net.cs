@@ -21,7 +21,7 @@ public class Net : Photon.PunBehaviour
 	
 
 	private Game game;
-	private UDPBroadcast udpBroadcoast;
+	private UDPBroadcast udpBroadcast;
 	public NetSync netSync;
 	private bool isInitialized;
 	public bool isConnected;
@@ -45,7 +45,7 @@ public class Net : Photon.PunBehaviour
 		
 		PhotonNetwork.autoJoinLobby = false;	// rooms are joined by ID, no need to join a lobby to get the list of rooms.
 		
-		udpBroadcoast = new UDPBroadcast (this);
+		udpBroadcast = new UDPBroadcast (this);
 		
 		isInitialized = true;
 	}
@@ -61,10 +61,10 @@ public class Net : Photon.PunBehaviour
 	/// </summary>
 	void Update ()
 	{
-		if (isInitialized && udpBroadcoast.ipReceived != string.Empty) {
-			string tip = udpBroadcoast.ipReceived;
-			udpBroadcoast.ipReceived = string.Empty;
-			StartClient (tip);
+		if (isInitialized && udpBroadcast.ipReceived != string.Empty) {
+			string ip = udpBroadcast.ipReceived;
+			udpBroadcast.ipReceived = string.Empty;
+			StartClient (ip);
 		}
 	}
 
@@ -125,7 +125,7 @@ public class Net : Photon.PunBehaviour
 	public void StartBroadcastingIP ()
 	{
 		isHost = true;
-		udpBroadcoast.StartBroadcastingIP ();
+		udpBroadcast.StartBroadcastingIP ();
 		// Sends the host address once a second, starting after one second, until a player connects
 		// or the network stops.
 		InvokeRepeating ("BroadcastIP", 1, 1);
@@ -134,13 +134,13 @@ public class Net : Photon.PunBehaviour
 	private void BroadcastIP ()
 	{
 		game.vM.Log ("Waiting for other player to join ...");
-		udpBroadcoast.BroadcastIP ();
+		udpBroadcast.BroadcastIP ();
 	}
 		
 	public void StartReceivingIP (string password_)
 	{
 		password = password_;
-		udpBroadcoast.StartReceivingIP ();
+		udpBroadcast.StartReceivingIP ();
 		isConnected = false;
 		game.vM.Log ("Waiting for master to start game...");
 	}
@@ -186,7 +186,7 @@ public class Net : Photon.PunBehaviour
 					Destroy (netsyncGO);
 			}
 		}
-		udpBroadcoast.StopUDPClient ();
+		udpBroadcast.StopUDPClient ();
 		if (isHost) {
 			CancelInvoke ("BroadcastIP");
 		}
@@ -217,14 +217,14 @@ public class Net : Photon.PunBehaviour
 	private void OnPlayerConnected (NetworkPlayer player)
 	{
 		CancelInvoke ("BroadcastIP");
-		udpBroadcoast.StopUDPClient ();
+		udpBroadcast.StopUDPClient ();
 		game.vM.Log ("Other player connected, setting up scenario ...");
 		Network.Instantiate (unityNetSyncPrefab, Vector3.zero, Quaternion.identity, 0);
 	}
 	
 	private void OnConnectedToServer ()
 	{
-		udpBroadcoast.StopUDPClient ();
+		udpBroadcast.StopUDPClient ();
 		game.vM.Log ("Connected to Master");
 	}
 	
