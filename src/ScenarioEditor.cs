@@ -137,8 +137,7 @@ public class ScenarioEditor : AbstractFact {
         int locationID = int.Parse(locationID_);
         Location loc = ww2t.map.GetLocationByID(locationID);
         if (loc != null) {
-            var chart = ww2t.nationalCapabilitiesChart;
-            MMCCapability capability = chart.GetMMCCapability(nationality_, clazz_, type, variant_);
+            MMCCapability capability = ww2t.nationalCapabilitiesChart.GetMMCCapability(nationality_, clazz_, type, variant_);
             Infantry mmc = null;
             // The type is matched against the full CLR type name; any other string leaves mmc
             // null, so nothing is added but the inspector still refreshes.
@@ -170,8 +169,7 @@ public class ScenarioEditor : AbstractFact {
         int locationID = int.Parse(locationID_);
         Location loc = ww2t.map.GetLocationByID(locationID);
         if (loc != null) {
-            var chart = ww2t.nationalCapabilitiesChart;
-            SMCCapability capability = chart.GetSMCCapability(nationality_, type, morale_, leadershipDRM_);
+            SMCCapability capability = ww2t.nationalCapabilitiesChart.GetSMCCapability(nationality_, type, morale_, leadershipDRM_);
             SMC smc = null;
             // Only Leader is built here; any other SMC type name adds nothing.
             if (type == typeof(Leader).ToString()) {
@@ -195,8 +193,7 @@ public class ScenarioEditor : AbstractFact {
         int locationID = int.Parse(locationID_);
         Location loc = ww2t.map.GetLocationByID(locationID);
         if (loc != null) {
-            var chart = ww2t.nationalCapabilitiesChart;
-            SWCapability capability = chart.GetSWCapability(nationality_, type, variant_);
+            SWCapability capability = ww2t.nationalCapabilitiesChart.GetSWCapability(nationality_, type, variant_);
             SupportWeapon sw = null;
             // Unknown support weapon type names fall through to null and add nothing.
             if (type == typeof(LightMachineGun).ToString()) {
