@@ -53,7 +53,7 @@ public class InfoBarView : AbstractView
         TEXT_PHASE
     };
 
-    private static string[] ITEMS_RALLY = {
+    private static string[] ITEMS_SCENARIO = {
         TEXT_VERSION,
         TEXT_MODE,
         TEXT_MATCH,
@@ -248,13 +248,13 @@ public class InfoBarView : AbstractView
     }
 
     /// <summary>
-    /// Rebuilds the full scenario bar from ITEMS_RALLY; every key passed to SetLabel below must be
+    /// Rebuilds the full scenario bar from ITEMS_SCENARIO; every key passed to SetLabel below must be
     /// in that array or the indexer throws.
     /// </summary>
     void SetScenarioLabels()
     {
         this.Clear();
-        this.AddLabels(ITEMS_RALLY);
+        this.AddLabels(ITEMS_SCENARIO);
 
         SetLabel(TEXT_MODE, "Mode\nScenario", Color.white);
         SetLabel(TEXT_MATCH, "Match\n" + vM.game.ww2t.match.name, Color.white);
@@ -484,8 +484,6 @@ public class InfoBarView : AbstractView
 
     private void AddLabels(string[] items)
     {
-        int iter = 0;
-
         foreach (string item in items)
         {
             GameObject go = Instantiate(infoBarTextPrefab);
@@ -495,7 +493,6 @@ public class InfoBarView : AbstractView
             this.labels.Add(item, text);
             go.transform.SetParent(this.transform, false);
             go.GetComponent<Text>().text = item;
-            iter++;
         }
     }
 
@@ -535,11 +532,11 @@ public class InfoBarView : AbstractView
             this.buttons.Add(item, button);
             go.transform.SetParent(this.transform, false);
             go.GetComponentInChildren<Text>().text = item;
-            string i = item;
+            string label = item;
             // The loop variable is copied into a local before the lambda captures it, so each
             // button reports its own name to Clicked rather than whichever item the loop ended on.
-            button.onClick.AddListener(() => { infoBarInput.Clicked(i); });
-            go.GetComponent<ButtonEventHandler>().Initialize(infoBarInput, i);
+            button.onClick.AddListener(() => { infoBarInput.Clicked(label); });
+            go.GetComponent<ButtonEventHandler>().Initialize(infoBarInput, label);
         }
     }
 
