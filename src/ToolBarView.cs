@@ -662,7 +662,7 @@ public class ToolBarView : AbstractView
         RemoveButtons();
         // Buttons are appended as children in array order, so the order of each ITEMS array is the
         // left-to-right order on screen.
-        foreach (string i in items)
+        foreach (string item in items)
         {
             // Instantiated buttons are interactable. The Enable methods below request
             // DisableButton for their labels afterwards, so the game turns each one on when it
@@ -671,25 +671,25 @@ public class ToolBarView : AbstractView
             Button b = button.GetComponent<Button>();
             // Labels must be unique within one list. Dictionary.Add throws ArgumentException on a
             // duplicate key, and the buttons after the duplicate would then not be built.
-            buttons.Add(i, b);
+            buttons.Add(item, b);
             // Passing false keeps the prefab's local layout values instead of keeping its world
             // position, so the toolbar's layout places the button.
             button.transform.SetParent(this.transform, false);
-            button.GetComponentInChildren<Text>().text = i;
+            button.GetComponentInChildren<Text>().text = item;
             // Copy the loop variable so each delegate captures its own label. Older C# compilers
             // share one foreach variable across all iterations, so every button would otherwise
             // report the last label.
-            string str = i;
+            string label = item;
             b.onClick.AddListener(delegate
             {
                 // The label is the only thing passed on a click, so the input side must match
                 // these exact strings.
-                toolBarInput.Clicked(str);
+                toolBarInput.Clicked(label);
             });
 
             // The hover handler gets the same label, which ShowToolBarTooltip later uses to find
             // the button.
-            button.GetComponent<ButtonEventHandler>().Initialize(toolBarInput, str);
+            button.GetComponent<ButtonEventHandler>().Initialize(toolBarInput, label);
         }
     }
 
