@@ -29,7 +29,7 @@ public class ScenarioDescriptionDialogInput : MonoBehaviour, InputInterface {
 			// CLOSE only destroys the dialog through the view manager and sends nothing to the
 			// game.
 			case "CLOSE":
-				iM.ww2t.game.vM.DestroyScemarioDescriptionDialog ();
+				iM.ww2t.game.vM.DestroyScenarioDescriptionDialog ();
 				break;
 		}
 

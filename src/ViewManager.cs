@@ -77,7 +77,7 @@ public class ViewManager {
 	/// <summary>
 	/// Closes the scenario description dialog.
 	/// </summary>
-	public void DestroyScemarioDescriptionDialog() {
+	public void DestroyScenarioDescriptionDialog() {
 		views.Remove(scenarioDescriptionDialog.GetComponent<ScenarioDescriptionDialogView>());
 		Object.Destroy(scenarioDescriptionDialog);
 	}
