@@ -5,7 +5,7 @@ public class LANSelectInput : MonoBehaviour, InputInterface {
 
 	LANSelectView lanSelectView;
 
-	#region Command implementation
+	#region InputInterface implementation
 
 	public void SetInputManager (InputManager iM_) {
 		this.iM = iM_;

@@ -6,7 +6,7 @@ public class MapToolBarInput : MonoBehaviour, InputInterface {
 
 	MapToolBarView mV;
 
-	#region Command implementation
+	#region InputInterface implementation
 
 	public void SetInputManager(InputManager iM_) {
 		this.iM = iM_;

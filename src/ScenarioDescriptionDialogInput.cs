@@ -6,7 +6,7 @@ using UnityEngine;
 public class ScenarioDescriptionDialogInput : MonoBehaviour, InputInterface {
 	InputManager iM;
 
-	#region Command implementation
+	#region InputInterface implementation
 
 	public void SetInputManager (InputManager iM_) {
 		this.iM = iM_;
