@@ -18,7 +18,7 @@ public class InputManager {
 		this.ww2t = ww2t_;
 	}
 
-	// Exectute Command
+	// Execute Command
 	public void ExecuteCommand(Command c) {
 		// Sends a Command through the same Do entry point the inputs call directly, using its
 		// actor, action and parameters.
