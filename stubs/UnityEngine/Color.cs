@@ -22,7 +22,7 @@ namespace UnityEngine {
         public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
+        public static Color yellow { get { return new Color(1f, 235f / 255f, 4f / 255f, 1f); } }
 
         // Like Unity: equal when the four channels are closer than 1e-5 (as a 4D vector).
         public static bool operator ==(Color lhs, Color rhs) {
@@ -30,7 +30,7 @@ namespace UnityEngine {
             float dg = lhs.g - rhs.g;
             float db = lhs.b - rhs.b;
             float da = lhs.a - rhs.a;
-            return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
+            return dr * dr + dg * dg + db * db + da * da < 1e-5f * 1e-5f;
         }
 
         public static bool operator !=(Color lhs, Color rhs) {

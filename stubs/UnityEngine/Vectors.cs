@@ -40,7 +40,7 @@ namespace UnityEngine {
         public static bool operator ==(Vector2 a, Vector2 b) {
             float dx = a.x - b.x;
             float dy = a.y - b.y;
-            return dx * dx + dy * dy < 9.99999944E-11f;
+            return dx * dx + dy * dy < 1e-5f * 1e-5f;
         }
 
         public static bool operator !=(Vector2 a, Vector2 b) {
@@ -100,7 +100,7 @@ namespace UnityEngine {
             float dx = a.x - b.x;
             float dy = a.y - b.y;
             float dz = a.z - b.z;
-            return dx * dx + dy * dy + dz * dz < 9.99999944E-11f;
+            return dx * dx + dy * dy + dz * dz < 1e-5f * 1e-5f;
         }
 
         public static bool operator !=(Vector3 a, Vector3 b) {
