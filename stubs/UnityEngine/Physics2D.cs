@@ -13,7 +13,7 @@ namespace UnityEngine {
         public float radius { get; set; } = 0.5f;
 
         internal override bool ContainsPoint(Vector2 point) {
-            Vector2 centre = (Vector2)transform.position;
+            Vector2 centre = transform.position;
             return (point - centre).magnitude <= radius;
         }
     }
@@ -22,7 +22,7 @@ namespace UnityEngine {
         public Vector2 size { get; set; } = Vector2.one;
 
         internal override bool ContainsPoint(Vector2 point) {
-            Vector2 d = point - ((Vector2)transform.position);
+            Vector2 d = point - (Vector2)transform.position;
             return Mathf.Abs(d.x) <= size.x / 2f && Mathf.Abs(d.y) <= size.y / 2f;
         }
     }
