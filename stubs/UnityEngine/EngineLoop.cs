@@ -45,8 +45,7 @@ namespace UnityEngine {
                 if (!clock.IsRunning) {
                     clock.Start();
                 }
-                float now = (float)clock.Elapsed.TotalSeconds;
-                Time.time = now;
+                Time.time = (float)clock.Elapsed.TotalSeconds;
                 Input.BeginFrame();
                 RunInvokes();
                 Network.HandleReceived();
