@@ -121,8 +121,8 @@ namespace UnityThreading {
         private object result;
         private bool awaitedByWorker;
 
-        internal Task(Func<object> work_) {
-            work = work_;
+        internal Task(Func<object> work) {
+            this.work = work;
         }
 
         /// <summary>
