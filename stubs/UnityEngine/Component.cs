@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Component, Behaviour, MonoBehaviour, Coroutine and WaitForSeconds: only the members the project calls.
+// Stand-in for Unity's UnityEngine.Component, Behaviour, MonoBehaviour and WaitForSeconds: only the members the project calls.
 using System.Collections.Generic;
 
 namespace UnityEngine {
