@@ -196,7 +196,7 @@ public class Scene {
 	}
 
 	/// <summary>
-	/// The active buttons, in screen order, whose label is the given text.
+	/// The first active button, in screen order, whose label is the given text; null when there is none.
 	/// </summary>
 	public Button FindButton(string label) {
 		foreach (GameObject root in Roots()) {
