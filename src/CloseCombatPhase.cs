@@ -145,13 +145,11 @@ public class CloseCombatPhase : AbstractPhase
 				// duplicates.
 				CloseCombatAttack ccA = ww2t.scenario.GetCloseCombatAttack(loc);
 				
-				Task task = UnityThreadHelper.Dispatcher.Dispatch(() => ccA.AddUnit(attackerUnit));
-				task.Wait();
+				UnityThreadHelper.Dispatcher.Dispatch(() => ccA.AddUnit(attackerUnit)).Wait();
 				
 				foreach(Unit enemyUnit in enemyUnits)
 				{
-					Task task2 = UnityThreadHelper.Dispatcher.Dispatch(() => ccA.AddUnit(enemyUnit));
-					task2.Wait();
+					UnityThreadHelper.Dispatcher.Dispatch(() => ccA.AddUnit(enemyUnit)).Wait();
 				}
 			}
 		}
@@ -201,13 +199,11 @@ public class CloseCombatPhase : AbstractPhase
 				ccA.defenderSMCLocked = true;
 			if(ccA.qualifiesForAmbush)
 			{
-				Task task = UnityThreadHelper.Dispatcher.Dispatch(() => DoAmbushDr(ccA, ambushDRMAttacker, ambushDRMDefender));
-				task.Wait();
+				UnityThreadHelper.Dispatcher.Dispatch(() => DoAmbushDr(ccA, ambushDRMAttacker, ambushDRMDefender)).Wait();
 			}
 		}
 		
-		Task finalTask = UnityThreadHelper.Dispatcher.Dispatch(() => Test_UI(ww2t.guiActor));
-		finalTask.Wait();
+		UnityThreadHelper.Dispatcher.Dispatch(() => Test_UI(ww2t.guiActor)).Wait();
 	}
 	
 	private void DoAmbushDr(CloseCombatAttack ccA, DRM ambushDRMAttacker, DRM ambushDRMDefender)
