@@ -104,13 +104,13 @@ public class SetupUnitRule : AbstractPhaseRule
         {
             // This looks for a concealed unit that stays behind in the source location of any
             // moving unit.
-            foreach (Unit unit1 in units)
+            foreach (Unit movingUnit in units)
             {
-                foreach (Unit unit2 in unit1.location.GetUnits(actor))
+                foreach (Unit unitInLocation in movingUnit.location.GetUnits(actor))
                 {
-                    if (!units.Contains(unit2))
+                    if (!units.Contains(unitInLocation))
                     {
-                        if (unit2.IsConcealed())
+                        if (unitInLocation.IsConcealed())
                         {
                             permanentContainsConcealedUnit = true;
                             break;
