@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityThreading;
 /// <summary>
 /// Close combat phase: builds one close combat attack per location shared by attacker and defender
 /// units, rolls for ambush, and lets both sides act at once.
